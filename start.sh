@@ -1,0 +1,58 @@
+#!/usr/bin/env bash
+# Builds the module and the host stand-in, lays out the site in site/ and serves it with
+# fastcgi-mono-server4 behind nginx on 127.0.0.1 until stopped (Ctrl+C stops both).
+#   bash start.sh [port]          default port 8080
+#   SITE=/some/dir bash start.sh  lay out and serve another folder (the tests do this)
+set -euo pipefail
+cd "$(dirname "$0")"
+root=$(pwd)
+port=${1:-8080}
+fcgi=$((port + 1000))
+site=${SITE:-$root/site}
+module=$site/DesktopModules/NorteNor_xBlog
+
+dotnet build xBlog.slnx -v q -nologo >/dev/null
+
+mkdir -p "$site/bin" "$site/App_Data" "$site/Portals/0" "$module"
+cp stubs/DotNetNuke/Site/* "$site/"
+cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.dll "$site/bin/"
+# The module's markup and resource files: everything in src/ but code, build files and outputs.
+(cd src && find . -type f ! -name '*.cs' ! -name '*.csproj' ! -path './bin/*' ! -path './obj/*' \
+  -exec cp --parents {} "$module/" \;)
+
+conf=$(mktemp -d)
+cat > "$conf/nginx.conf" <<CONF
+worker_processes 1;
+pid $conf/nginx.pid;
+error_log $conf/error.log;
+daemon off;
+events { worker_connections 64; }
+http {
+  access_log off;
+  client_max_body_size 50m;
+  client_body_temp_path $conf/body;
+  fastcgi_temp_path $conf/fastcgi;
+  proxy_temp_path $conf/proxy;
+  uwsgi_temp_path $conf/uwsgi;
+  scgi_temp_path $conf/scgi;
+  server {
+    listen 127.0.0.1:$port;
+    root $site;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_index Default.aspx;
+      fastcgi_pass 127.0.0.1:$fcgi;
+    }
+  }
+}
+CONF
+export MONO_IOMAP=all
+fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$site/App_Data/fastcgi.log" 2>&1 &
+mono_pid=$!
+nginx -c "$conf/nginx.conf" &
+nginx_pid=$!
+trap 'kill $mono_pid $nginx_pid 2>/dev/null; wait 2>/dev/null; rm -rf "$conf"' EXIT INT TERM
+echo "Serving http://127.0.0.1:$port/ (Ctrl+C stops)"
+wait
