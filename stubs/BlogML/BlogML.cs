@@ -134,9 +134,7 @@ namespace BlogML.Xml
         public const string Namespace = "http://www.blogml.com/2006/09/BlogML";
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(BlogMLBlog), Namespace);
 
-        public static BlogMLBlog Deserialize(Stream stream) { return (BlogMLBlog)Serializer.Deserialize(stream); }
         public static BlogMLBlog Deserialize(TextReader reader) { return (BlogMLBlog)Serializer.Deserialize(reader); }
-        public static void Serialize(Stream stream, BlogMLBlog blog) { Serializer.Serialize(stream, blog); }
         public static void Serialize(TextWriter writer, BlogMLBlog blog) { Serializer.Serialize(writer, blog); }
     }
 }

@@ -43,7 +43,7 @@ namespace NorteNor.Modules.License3
 
     public static class Authenticator
     {
-        public const int TrialDays = 30;
+        private const int TrialDays = 30;
         private static readonly object Sync = new object();
 
         /// <summary>
