@@ -28,9 +28,10 @@ namespace SqlServer.StandIn
             return path.Replace(new string(Path.DirectorySeparatorChar, 2), Path.DirectorySeparatorChar.ToString());
         }
 
+        // Write-ahead logging lets one connection write while another still reads.
         public override void Open()
         {
-            if (Inner == null) Inner = new SqliteConnection("Data Source=" + FilePath() + ";BinaryGUID=False;Default Timeout=30");
+            if (Inner == null) Inner = new SqliteConnection("Data Source=" + FilePath() + ";BinaryGUID=False;Default Timeout=30;Journal Mode=WAL");
             if (Inner.State != ConnectionState.Open) Inner.Open();
         }
 

@@ -50,7 +50,7 @@ namespace SqlServer.StandIn
         public override object GetValue(int ordinal)
         {
             object v = inner.GetValue(ordinal);
-            return v is long l && GetFieldType(ordinal) == typeof(int) ? (object)checked((int)l) : v;
+            return v is long l && l >= int.MinValue && l <= int.MaxValue && GetFieldType(ordinal) == typeof(int) ? (object)(int)l : v;
         }
 
         public override int GetValues(object[] values)
