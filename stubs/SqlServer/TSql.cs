@@ -19,6 +19,7 @@ namespace SqlServer.StandIn
         static readonly Regex Identity = new Regex(@"\[?(\w+)\]?\s+\[?(?:big)?int(?:eger)?\]?(?:\s+NOT\s+NULL)?\s+IDENTITY\s*(?:\(\s*\d+\s*,\s*\d+\s*\))?(?:\s+NOT\s+NULL)?(?:\s+PRIMARY\s+KEY)?(?:\s+(?:NON)?CLUSTERED)?", Opt);
         static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(\(|\d+|@\w+)", Opt);
         static readonly Regex Compound = new Regex(@"\G(?:UNION|EXCEPT|INTERSECT)\b", Opt);
+        static readonly Regex TextColumn = new Regex(@"(\[?\w+\]?\s+\[?(?:n?varchar|n?char|n?text)\]?(?:\s*\(\s*\d+\s*\))?)", Opt);
         static readonly Regex Token = new Regex(@"\w+|[();]");
         static readonly string[] Starts = { "INSERT", "UPDATE", "DELETE", "CREATE", "DROP", "ALTER" };
         static readonly string[] SetOps = { "UNION", "ALL", "EXCEPT", "INTERSECT" };
@@ -45,7 +46,9 @@ namespace SqlServer.StandIn
                 s = Regex.Replace(s, @",\s*(?:CONSTRAINT\s+\[?\w+\]?\s+)?PRIMARY\s+KEY\s*(?:(?:NON)?CLUSTERED\s*)?\(\s*\[?" + Regex.Escape(m.Groups[1].Value) + @"\]?\s*(?:ASC|DESC)?\s*\)", "", Opt);
             s = Identity.Replace(s, "$1 INTEGER PRIMARY KEY AUTOINCREMENT");
             s = Regex.Replace(s, @"\b(?:NON)?CLUSTERED\b", "", Opt);
-            s = Limit(Split(s));
+            s = Limit(Split(Regex.Replace(s, @"\bCOLLATE\s+\w+", "", Opt)));
+            // Text compares without regard to case, as under SQL Server's default collation.
+            s = Regex.Replace(s, @"\b(?:CREATE|ALTER)\s+TABLE\b[^;]*", m => TextColumn.Replace(m.Value, "$1 COLLATE NOCASE"), Opt);
             return Placeholder.Replace(s, m => lits[int.Parse(m.Groups[1].Value)]);
         }
 
