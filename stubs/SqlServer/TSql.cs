@@ -20,6 +20,22 @@ namespace SqlServer.StandIn
         static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(\(|\d+|@\w+)", Opt);
         static readonly Regex Compound = new Regex(@"\G(?:UNION|EXCEPT|INTERSECT)\b", Opt);
         static readonly Regex TextColumn = new Regex(@"(\[?\w+\]?\s+\[?(?:n?varchar|n?char|n?text)\]?(?:\s*\(\s*\d+\s*\))?)", Opt);
+        static readonly Regex NewId = new Regex(@"\bnewid\s*\(\s*\)", Opt);
+        static readonly Regex OrderBy = new Regex(@"\bORDER\s+BY\b", Opt);
+        static readonly Regex Clause = new Regex(@"\b(?:SELECT|VALUES|SET|DEFAULT|WHERE|FROM|ON)\b|;", Opt);
+        static readonly Regex OffsetFetch = new Regex(@"\bOFFSET\s+(.+?)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(.+?)\s+ROWS?\s+ONLY\b", Opt | RegexOptions.Singleline);
+        static readonly Regex DatePart = new Regex(@"\b(YEAR|MONTH|DAY)\s*\(", Opt);
+        static readonly Regex Clustered = new Regex(@"\b(?:NON)?CLUSTERED\b|\bCOLLATE\s+\w+", Opt);
+        static readonly Regex Table = new Regex(@"\b(?:CREATE|ALTER)\s+TABLE\b[^;]*", Opt);
+        static readonly KeyValuePair<Regex, string>[] Plain = new[]
+        {
+            new KeyValuePair<Regex, string>(new Regex(@"\bWITH\s*\(\s*NOLOCK\s*\)|\bSET\s+NOCOUNT\s+(?:ON|OFF)\b|\(\s*max\s*\)|\s*\b(?:TEXTIMAGE_)?ON\s+\[PRIMARY\]", Opt), ""),
+            new KeyValuePair<Regex, string>(new Regex(@"(?<![\w.\]])\[?dbo\]?\.(?=[\[\w""])", Opt), ""),
+            new KeyValuePair<Regex, string>(new Regex(@"\bISNULL\s*\(", Opt), "IFNULL("),
+            new KeyValuePair<Regex, string>(new Regex(@"\bLEN\s*\(", Opt), "LENGTH("),
+            new KeyValuePair<Regex, string>(new Regex(@"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", Opt), "last_insert_rowid()"),
+            new KeyValuePair<Regex, string>(new Regex(@"@@ROWCOUNT\b", Opt), "changes()"),
+        };
         static readonly Regex Token = new Regex(@"\w+|[();]");
         static readonly string[] Starts = { "INSERT", "UPDATE", "DELETE", "CREATE", "DROP", "ALTER" };
         static readonly string[] SetOps = { "UNION", "ALL", "EXCEPT", "INTERSECT" };
@@ -30,25 +46,24 @@ namespace SqlServer.StandIn
             string s = Literal.Replace(sql, m => m.Value[0] == '-' || m.Value[0] == '/' ? " " : Lit(lits, m.Value.TrimStart('N', 'n')));
             Func<string, string> now = mod => "(strftime(" + Lit(lits, "'%Y-%m-%d %H:%M:%f'") + "," + Lit(lits, "'now'") + mod + "))";
             string guid = "(" + string.Join("||" + Lit(lits, "'-'") + "||", new[] { 4, 2, 2, 2, 6 }.Select(n => "hex(randomblob(" + n + "))")) + ")";
-            s = Regex.Replace(s, @"\bWITH\s*\(\s*NOLOCK\s*\)|\bSET\s+NOCOUNT\s+(?:ON|OFF)\b|\(\s*max\s*\)|\s*\b(?:TEXTIMAGE_)?ON\s+\[PRIMARY\]", "", Opt);
-            s = Regex.Replace(s, @"(?<![\w.\]])\[?dbo\]?\.(?=[\[\w""])", "", Opt);
-            s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", Opt);
-            s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", Opt);
+            foreach (var r in Plain) s = r.Key.Replace(s, r.Value);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", m => now("," + Lit(lits, "'localtime'")), Opt);
             s = Regex.Replace(s, @"\bGETUTCDATE\s*\(\s*\)", m => now(""), Opt);
-            s = Regex.Replace(s, @"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", "last_insert_rowid()", Opt);
-            s = Regex.Replace(s, @"@@ROWCOUNT\b", "changes()", Opt);
-            s = Regex.Replace(s, @"\bnewid\s*\(\s*\)", m => LastAt(s, m.Index, @"\bORDER\s+BY\b") > LastAt(s, m.Index, @"\b(?:SELECT|VALUES|SET|DEFAULT|WHERE|FROM|ON)\b|;") ? "random()" : guid, Opt);
-            s = Regex.Replace(s, @"\bOFFSET\s+(.+?)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(.+?)\s+ROWS?\s+ONLY\b", "LIMIT $2 OFFSET $1", Opt | RegexOptions.Singleline);
-            foreach (var f in new[] { "Y", "m", "d" })
-                s = Call(s, f == "Y" ? "YEAR" : f == "m" ? "MONTH" : "DAY", a => "CAST(strftime(" + Lit(lits, "'%" + f + "'") + "," + a + ") AS INT)");
-            foreach (Match m in Identity.Matches(s))
+            s = NewId.Replace(s, m => LastAt(s, m.Index, OrderBy) > LastAt(s, m.Index, Clause) ? "random()" : guid);
+            s = OffsetFetch.Replace(s, "LIMIT $2 OFFSET $1");
+            for (Match m; (m = DatePart.Match(s)).Success;)
+            {
+                int open = m.Index + m.Length - 1, close = Close(s, open);
+                string f = Lit(lits, m.Groups[1].Value.ToUpperInvariant() == "YEAR" ? "'%Y'" : m.Groups[1].Value.ToUpperInvariant() == "MONTH" ? "'%m'" : "'%d'");
+                s = s.Substring(0, m.Index) + "CAST(strftime(" + f + "," + s.Substring(open + 1, close - open - 1) + ") AS INT)" + s.Substring(Math.Min(close + 1, s.Length));
+            }
+            var identities = s.IndexOf("IDENTITY", StringComparison.OrdinalIgnoreCase) < 0 ? new Match[0] : Identity.Matches(s).Cast<Match>().ToArray();
+            foreach (Match m in identities)
                 s = Regex.Replace(s, @",\s*(?:CONSTRAINT\s+\[?\w+\]?\s+)?PRIMARY\s+KEY\s*(?:(?:NON)?CLUSTERED\s*)?\(\s*\[?" + Regex.Escape(m.Groups[1].Value) + @"\]?\s*(?:ASC|DESC)?\s*\)", "", Opt);
-            s = Identity.Replace(s, "$1 INTEGER PRIMARY KEY AUTOINCREMENT");
-            s = Regex.Replace(s, @"\b(?:NON)?CLUSTERED\b", "", Opt);
-            s = Limit(Split(Regex.Replace(s, @"\bCOLLATE\s+\w+", "", Opt)));
+            if (identities.Length > 0) s = Identity.Replace(s, "$1 INTEGER PRIMARY KEY AUTOINCREMENT");
+            s = Limit(Split(Clustered.Replace(s, "")));
             // Text compares without regard to case, as under SQL Server's default collation.
-            s = Regex.Replace(s, @"\b(?:CREATE|ALTER)\s+TABLE\b[^;]*", m => TextColumn.Replace(m.Value, "$1 COLLATE NOCASE"), Opt);
+            s = Table.Replace(s, m => TextColumn.Replace(m.Value, "$1 COLLATE NOCASE"));
             return Placeholder.Replace(s, m => lits[int.Parse(m.Groups[1].Value)]);
         }
 
@@ -82,8 +97,8 @@ namespace SqlServer.StandIn
             return "\u0001" + (lits.Count - 1) + "\u0001";
         }
 
-        static int LastAt(string s, int before, string pattern) =>
-            Regex.Matches(s.Substring(0, before), pattern, Opt).Cast<Match>().Select(m => m.Index).DefaultIfEmpty(-1).Last();
+        static int LastAt(string s, int before, Regex pattern) =>
+            pattern.Matches(s.Substring(0, before)).Cast<Match>().Select(m => m.Index).DefaultIfEmpty(-1).Last();
 
         static int Close(string s, int open)
         {
@@ -92,17 +107,6 @@ namespace SqlServer.StandIn
                 if (s[i] == '(') depth++;
                 else if (s[i] == ')' && --depth == 0) break;
             return i;
-        }
-
-        // Rewrites every call NAME(args) by its argument text.
-        static string Call(string s, string name, Func<string, string> rewrite)
-        {
-            for (Match m; (m = Regex.Match(s, @"\b" + name + @"\s*\(", Opt)).Success;)
-            {
-                int open = m.Index + m.Length - 1, close = Close(s, open);
-                s = s.Substring(0, m.Index) + rewrite(s.Substring(open + 1, close - open - 1)) + s.Substring(Math.Min(close + 1, s.Length));
-            }
-            return s;
         }
 
         // T-SQL needs no ';' between statements, SQLite does: one goes before each keyword that
