@@ -7,6 +7,9 @@ using System.Text.RegularExpressions;
 using System.Web;
 using DotNetNuke.Common;
 using DotNetNuke.Entities.Modules;
+using DotNetNuke.Entities.Users;
+using DotNetNuke.Security.Membership;
+using DotNetNuke.Security.Roles;
 using DotNetNuke.Services.Scheduling;
 using Xunit;
 
@@ -17,14 +20,19 @@ namespace NorteNor.Modules.xBlog.Tests
     {
         public HostDatabase()
         {
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install", "Host.SqlDataProvider")).Replace("{databaseOwner}", "dbo.").Replace("{objectQualifier}", "");
+            var drops = Regex.Matches(script, @"CREATE (TABLE|VIEW) (\S+)").Cast<Match>().Select(m => "DROP " + m.Groups[1].Value + " IF EXISTS " + m.Groups[2].Value);
+            Execute(drops.Concat(Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline)).ToArray());
+        }
+
+        public void Execute(params string[] batches)
+        {
             var cs = ConfigurationManager.ConnectionStrings["SiteSqlServer"];
             using (var conn = DbProviderFactories.GetFactory(cs.ProviderName).CreateConnection())
             {
                 conn.ConnectionString = cs.ConnectionString;
                 conn.Open();
-                string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install", "Host.SqlDataProvider")).Replace("{databaseOwner}", "dbo.").Replace("{objectQualifier}", "");
-                var drops = Regex.Matches(script, @"CREATE (TABLE|VIEW) (\S+)").Cast<Match>().Select(m => "DROP " + m.Groups[1].Value + " IF EXISTS " + m.Groups[2].Value);
-                foreach (string batch in drops.Concat(Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline)).Where(b => b.Trim().Length > 0))
+                foreach (string batch in batches.Where(b => b.Trim().Length > 0))
                 {
                     var cmd = conn.CreateCommand();
                     cmd.CommandText = batch;
@@ -50,6 +58,10 @@ namespace NorteNor.Modules.xBlog.Tests
 
     public class HostTests : IClassFixture<HostDatabase>
     {
+        private readonly HostDatabase db;
+
+        public HostTests(HostDatabase db) { this.db = db; }
+
         [Fact]
         public void ModuleSettingWrittenIsReadBackByANewController()
         {
@@ -60,6 +72,23 @@ namespace NorteNor.Modules.xBlog.Tests
             var settings = new ModuleController().GetModuleSettings(7);
             Assert.Equal("Dark", settings["xBlog_SkinName"]);
             Assert.Single(settings);
+        }
+
+        [Fact]
+        public void SignInAndRoleMembersComeFromTheDatabase()
+        {
+            db.Execute("INSERT INTO Users (Username, DisplayName, Email, Password) VALUES ('writer', 'Writer', 'writer@localhost', '2bb80d537b1da3e38bd30361aa855686bde0eacd7162fef6a25fe97bf527a25b')",
+                "INSERT INTO UserPortals (UserId, PortalId, Authorised) SELECT UserID, 0, 1 FROM Users WHERE Username = 'writer'",
+                "INSERT INTO Roles (PortalID, RoleName) VALUES (0, 'Authors')",
+                "INSERT INTO UserRoles (UserID, RoleID) SELECT u.UserID, r.RoleID FROM Users u, Roles r WHERE u.Username = 'writer' AND r.RoleName = 'Authors'");
+            var status = UserLoginStatus.LOGIN_SUCCESS;
+
+            Assert.Null(UserController.ValidateUser(0, "writer", "wrong", "DNN", "", "", "127.0.0.1", ref status));
+            Assert.Equal(UserLoginStatus.LOGIN_FAILED, status);
+            var user = UserController.ValidateUser(0, "writer", "secret", "DNN", "", "", "127.0.0.1", ref status);
+            Assert.Equal(UserLoginStatus.LOGIN_SUCCESS, status);
+            Assert.True(user.IsInRole("Authors"));
+            Assert.Equal("writer@localhost", new RoleController().GetUsersByRole(0, "Authors").Single().Email);
         }
 
         [Fact]

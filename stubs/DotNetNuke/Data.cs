@@ -115,8 +115,7 @@ namespace DotNetNuke.Data
         internal static System.Collections.Hashtable Values(string table, string keyColumn, object key)
         {
             var h = new System.Collections.Hashtable();
-            string sql = "SELECT SettingName, SettingValue FROM {o}" + table + (keyColumn == null ? "" : " WHERE " + keyColumn + " = @p0");
-            foreach (var kv in Query(sql, r => new KeyValuePair<string, string>(r.GetString(0), r.IsDBNull(1) ? "" : r.GetString(1)), key))
+            foreach (var kv in Query("SELECT SettingName, SettingValue FROM {o}" + table + " WHERE " + keyColumn + " = @p0", r => new KeyValuePair<string, string>(r.GetString(0), r.IsDBNull(1) ? "" : r.GetString(1)), key))
                 h[kv.Key] = kv.Value;
             return h;
         }

@@ -130,7 +130,7 @@ namespace DotNetNuke.Services.Localization
 
         public static string GetString(string key) { return GetString(key, null); }
 
-        /// <summary>The key's text (".Text" added to a key without a dot) from the current culture's .resx, then the neutral one; null when not found.</summary>
+        /// <summary>The key's text (".Text" added to a key without a dot, tried with and without it) from the current culture's .resx, then the neutral one; null when not found.</summary>
         public static string GetString(string key, string resourceFileRoot)
         {
             if (string.IsNullOrEmpty(key)) return null;
@@ -138,7 +138,7 @@ namespace DotNetNuke.Services.Localization
             var roots = string.IsNullOrEmpty(resourceFileRoot) ? new[] { SharedResourceFile, GlobalResourceFile } : new[] { resourceFileRoot };
             foreach (string root in roots)
             {
-                string value = Lookup(root, key);
+                string value = Lookup(root, key) ?? (key.EndsWith(".Text") ? Lookup(root, key.Substring(0, key.Length - 5)) : null);
                 if (value != null) return value;
             }
             return null;
@@ -300,6 +300,25 @@ namespace DotNetNuke.UI.UserControls
         {
             get { EnsureChildControls(); return box.Text; }
             set { EnsureChildControls(); box.Text = value; }
+        }
+    }
+}
+
+namespace DotNetNuke.Services.UserProfile
+{
+    /// <summary>profilepic.ashx?userId=N: redirects to the user's "Photo" file (a file id) in the portal home directory; 404 when there is none.</summary>
+    public class UserProfilePicHandler : IHttpHandler
+    {
+        public bool IsReusable { get { return true; } }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            int userId, fileId;
+            var settings = PortalSettings.Current;
+            var user = int.TryParse(context.Request.QueryString["userId"], out userId) ? Entities.Users.UserController.GetUserById(settings.PortalId, userId) : null;
+            var file = user != null && int.TryParse(user.Profile.GetPropertyValue("Photo"), out fileId) ? FileSystem.FileManager.Instance.GetFile(fileId) : null;
+            if (file == null) context.Response.StatusCode = 404;
+            else context.Response.Redirect(settings.HomeDirectory + file.Folder + HttpUtility.UrlPathEncode(file.FileName), false);
         }
     }
 }
