@@ -238,6 +238,15 @@ namespace DotNetNuke.Services.Mail
                     message.Body = body;
                     message.IsBodyHtml = bodyFormat == MailFormat.Html;
                     foreach (var a in attachments ?? new List<Attachment>()) message.Attachments.Add(a);
+                    // Mono's SmtpClient does not take the delivery method from web.config itself.
+                    var section = System.Configuration.ConfigurationManager.GetSection("system.net/mailSettings/smtp") as System.Net.Configuration.SmtpSection;
+                    if (section != null && section.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                    {
+                        string dir = section.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                        client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                        client.PickupDirectoryLocation = dir.StartsWith("~") ? Globals.MapPath(dir) : dir;
+                        Directory.CreateDirectory(client.PickupDirectoryLocation);
+                    }
                     if (string.IsNullOrEmpty(smtpServer)) smtpServer = Entities.Host.HostSettings.GetHostSetting("SMTPServer");
                     if (client.DeliveryMethod == SmtpDeliveryMethod.Network && !string.IsNullOrEmpty(smtpServer))
                     {

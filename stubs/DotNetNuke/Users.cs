@@ -132,12 +132,12 @@ namespace DotNetNuke.Entities.Users
 
         public static ArrayList GetUsers(int portalId, int pageIndex, int pageSize, ref int totalRecords)
         {
-            return Page(HostDb.Query(Select + "AND u.IsDeleted = 0 ORDER BY u.Username", Map, portalId), pageIndex, pageSize, ref totalRecords);
+            return Page(HostDb.Query(Select + "AND up.PortalId IS NOT NULL AND u.IsDeleted = 0 ORDER BY u.Username", Map, portalId), pageIndex, pageSize, ref totalRecords);
         }
 
         public static ArrayList GetUsersByUserName(int portalId, string userNameToMatch, int pageIndex, int pageSize, ref int totalRecords)
         {
-            return Page(HostDb.Query(Select + "AND u.IsDeleted = 0 AND u.Username LIKE @p1 ORDER BY u.Username", Map, portalId, userNameToMatch), pageIndex, pageSize, ref totalRecords);
+            return Page(HostDb.Query(Select + "AND up.PortalId IS NOT NULL AND u.IsDeleted = 0 AND u.Username LIKE @p1 ORDER BY u.Username", Map, portalId, userNameToMatch), pageIndex, pageSize, ref totalRecords);
         }
 
         private static ArrayList Page(List<UserInfo> all, int pageIndex, int pageSize, ref int totalRecords)
