@@ -13,8 +13,10 @@ module=$site/DesktopModules/NorteNor_xBlog
 
 dotnet build xBlog.slnx -v q -nologo >/dev/null
 
-mkdir -p "$site/bin" "$site/App_Data" "$site/Portals/0" "$module"
+mkdir -p "$site/bin" "$site/App_Data/Install" "$site/App_Data/Mail" "$site/Portals/0" "$module"
 cp stubs/DotNetNuke/Site/* "$site/"
+sed -i "s#{MailFolder}#$site/App_Data/Mail#" "$site/web.config"
+cp stubs/DotNetNuke/Install/Host.SqlDataProvider "$site/App_Data/Install/"
 cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.dll "$site/bin/"
 # The module's markup and resource files: everything in src/ but code, build files and outputs.
 (cd src && find . -type f ! -name '*.cs' ! -name '*.csproj' ! -path './bin/*' ! -path './obj/*' \
