@@ -83,7 +83,7 @@ namespace NorteNor.Modules.xBlog
         /// <summary>
         /// 是否发送邮件 false true
         /// </summary>
-        string SendSubscribe { get; set; }
+        int SendSubscribe { get; set; }
 
         string Source { get; set; }
 

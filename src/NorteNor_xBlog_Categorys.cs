@@ -13,7 +13,7 @@ namespace NorteNor.Modules.xBlog
     [DataObject]
     [Description("分类")]
     [BindTable("NorteNor_xBlog_Categorys", Description = "分类", ConnName = "SiteSqlServer")]
-    public class NorteNor_xBlog_Categorys : Entity<NorteNor_xBlog_Categorys>
+    public class NorteNor_xBlog_Categorys : Entity<NorteNor_xBlog_Categorys>, IDNNGo_xBlog_Categorys
     {
         /// <summary>
         /// Creating one throwaway instance when the type is first touched means its field
