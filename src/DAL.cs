@@ -43,7 +43,7 @@ namespace NorteNor.Modules.xBlog
                 do
                 {
                     DataTable dt = ds.Tables.Add(n < tableNames.Length ? tableNames[n] : "Table" + n);
-                    for (int i = 0; i < dr.FieldCount; i++) dt.Columns.Add(dr.GetName(i), dr.GetFieldType(i) ?? typeof(object));
+                    for (int i = 0; i < dr.FieldCount; i++) dt.Columns.Add(dr.GetName(i), typeof(object));
                     object[] values = new object[dr.FieldCount];
                     while (dr.Read())
                     {

@@ -116,11 +116,8 @@ namespace NorteNor.Modules.xBlog
 
         private static string Literal(object v)
         {
-            if (v == null || v is DBNull) return "NULL";
-            if (v is DateTime) return "'" + ((DateTime)v).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
-            if (v is bool) return (bool)v ? "1" : "0";
-            if (v is string || v is char || v is Guid) return "N'" + v.ToString().Replace("'", "''") + "'";
-            return Convert.ToString(v is Enum ? Convert.ToInt64(v) : v, CultureInfo.InvariantCulture);
+            if (v is string) return "N'" + ((string)v).Replace("'", "''") + "'";
+            return Convert.ToString(v, CultureInfo.InvariantCulture);
         }
     }
 }
