@@ -59,8 +59,21 @@ namespace NorteNor.Modules.xBlog
         {
             private static readonly BindTableAttribute Table = (BindTableAttribute)Attribute.GetCustomAttribute(typeof(T), typeof(BindTableAttribute));
             private static List<FieldItem> _fields;
+            private static string _tableName;
 
-            public static string TableName { get { return Table.TableName; } }
+            /// <summary>The table with DNN's database owner and object qualifier, as the install script makes it.</summary>
+            public static string TableName
+            {
+                get
+                {
+                    if (_tableName == null)
+                    {
+                        DotNetNuke.Data.DataProvider dp = DotNetNuke.Data.DataProvider.Instance();
+                        _tableName = dp.DatabaseOwner + dp.ObjectQualifier + Table.TableName;
+                    }
+                    return _tableName;
+                }
+            }
             public static string ConnName { get { return Table.ConnName; } }
 
             public static List<FieldItem> Fields

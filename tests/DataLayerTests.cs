@@ -17,11 +17,13 @@ namespace NorteNor.Modules.xBlog.Tests
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             AppDomain.CurrentDomain.SetData("DataDirectory", dir);
-            string script = File.ReadAllText(Path.Combine(Root, "src/Install/01.00.00.SqlDataProvider"));
+            var dp = DotNetNuke.Data.DataProvider.Instance();
+            string script = File.ReadAllText(Path.Combine(Root, "stubs/DotNetNuke/Install/Host.SqlDataProvider")) + "\nGO\n"
+                + File.ReadAllText(Path.Combine(Root, "src/Install/01.00.00.SqlDataProvider"));
             foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
             {
                 if (batch.Trim().Length > 0)
-                    DAL.Create("SiteSqlServer").Select(batch.Replace("{databaseOwner}", "").Replace("{objectQualifier}", ""));
+                    DAL.Create("SiteSqlServer").Select(batch.Replace("{databaseOwner}", dp.DatabaseOwner).Replace("{objectQualifier}", dp.ObjectQualifier));
             }
         }
 
