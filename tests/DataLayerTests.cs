@@ -201,5 +201,20 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal(NorteNor_xBlog_Articles.FindAll("Title", "Last").Single(x => x.ModuleId == m).ID, Convert.ToInt32(NorteNor_xBlog_Articles.FindScalar(max)));
             Assert.Equal(" [Title] LIKE N'%O''B%' ", new SearchParam("Title", "O'B", SearchType.Like).ToSql());
         }
+
+        [Fact]
+        public void UsersAreFoundByDisplayNameWithTheTotal()
+        {
+            var dal = DAL.Create("SiteSqlServer");
+            foreach (string name in new[] { "Ann Lee", "Bob", "Anna", "Joanne" })
+            {
+                dal.Select(string.Format("INSERT INTO {0}Users (Username, DisplayName, Email) VALUES ('{1}', '{1}', 'x@example.com')", DotNetNuke.Data.DataProvider.Instance().DatabaseOwner, name));
+                dal.Select(string.Format("INSERT INTO {0}UserPortals (UserId, PortalId) SELECT MAX(UserID), 7 FROM {0}Users", DotNetNuke.Data.DataProvider.Instance().DatabaseOwner));
+            }
+            int total = 0;
+            var users = DNNController.GetUsersByDisplayName(7, "%Ann%", 1, 2, ref total, "UserID", true);
+            Assert.Equal(3, total);
+            Assert.Equal("Joanne", ((DotNetNuke.Entities.Users.UserInfo)users.Cast<object>().Single()).DisplayName);
+        }
     }
 }
