@@ -5,40 +5,26 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NorteNor.Modules.xBlog.Tests
 {
     /// <summary>
-    /// A temp SQLite file database (SiteSqlServer, |DataDirectory|) made by the module's install script.
+    /// The host's tables (HostDatabase) and the module's, made afresh from the module's install script.
     /// </summary>
-    public class DataLayerFixture
+    public class ModuleDatabase : HostDatabase
     {
-        public DataLayerFixture()
+        public ModuleDatabase()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            AppDomain.CurrentDomain.SetData("DataDirectory", dir);
             var dp = DotNetNuke.Data.DataProvider.Instance();
-            string script = File.ReadAllText(Path.Combine(Root, "stubs/DotNetNuke/Install/Host.SqlDataProvider")) + "\nGO\n"
-                + File.ReadAllText(Path.Combine(Root, "src/Install/01.00.00.SqlDataProvider"));
-            foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-            {
-                if (batch.Trim().Length > 0)
-                    DAL.Create("SiteSqlServer").Select(batch.Replace("{databaseOwner}", dp.DatabaseOwner).Replace("{objectQualifier}", dp.ObjectQualifier));
-            }
-        }
-
-        public static string Root
-        {
-            get
-            {
-                string d = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(d, "xBlog.slnx"))) d = Path.GetDirectoryName(d);
-                return d;
-            }
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install", "01.00.00.SqlDataProvider"))
+                .Replace("{databaseOwner}", dp.DatabaseOwner).Replace("{objectQualifier}", dp.ObjectQualifier);
+            var drops = Regex.Matches(script, @"CREATE TABLE (\S+)").Cast<Match>().Select(m => "DROP TABLE IF EXISTS " + m.Groups[1].Value);
+            Execute(drops.Concat(Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline)).ToArray());
         }
     }
 
-    public class DataLayerTests : IClassFixture<DataLayerFixture>
+    public class DataLayerTests : IClassFixture<ModuleDatabase>
     {
         static int module = 100;
 
