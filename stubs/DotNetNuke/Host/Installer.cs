@@ -102,7 +102,7 @@ namespace DotNetNuke.HostSite
             {
                 string name = package.Attributes["name"].Value;
                 foreach (XmlNode script in package.SelectNodes("components/component[@type='Script']/scripts/script[@type='Install']"))
-                    RunScript(Path.Combine(folder, script.SelectSingleNode("name").InnerText));
+                    RunScript(Path.Combine(folder, script.SelectSingleNode("path")?.InnerText ?? "", script.SelectSingleNode("name").InnerText));
                 foreach (XmlNode item in package.SelectNodes("components/component[@type='Scheduler']/scheduleItem"))
                     SchedulingProvider.Instance().AddSchedule(new ScheduleItem
                     {
