@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using NorteNor.Modules.xBlog.Business.Data;
 
 namespace NorteNor.Modules.xBlog
 {

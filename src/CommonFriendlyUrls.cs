@@ -1,4 +1,3 @@
-using NorteNor.Modules.xBlog.Business.Data;
 
 namespace NorteNor.Modules.xBlog
 {

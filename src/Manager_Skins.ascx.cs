@@ -16,7 +16,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.XPath;
 
-using DataAccessLayer.Context;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -41,11 +40,9 @@ using DotNetNuke.Web.Client.ClientResourceManagement;
 
 using DotNetNuke.Framework;
 
-using DotNetNuke.Modules.xBlog.Components;
 using DotNetNuke.Services.Log.EventLog;
 
 using NorteNor.Modules.xBlog;
-using NorteNor.Modules.xBlog.Controllers;
 using DotNetNuke.Services.Exceptions;
 using BlogML;
 

@@ -1,6 +1,5 @@
 using DotNetNuke.Framework.Providers;
 using NorteNor.Modules.xBlog.contract;
-using NorteNor.Modules.xBlog.Business.Data;
 using DotNetNuke.Entities.Modules;
 using System;
 using System.Collections.Generic;

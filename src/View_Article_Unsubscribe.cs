@@ -49,7 +49,7 @@ namespace NorteNor.Modules.xBlog
                     {
                         // Any exception while decrypting is swallowed and leaves the address
                         // empty, which every caller treats as having no usable link.
-                        _UnsubscribeEmail = CryptionHelper.DecryptString1(WebHelper.GetStringParam(HttpContext.Current.Request, "Email", "", true), "UNSUBSCRIBE_KEY_PLACEHOLDER");
+                        _UnsubscribeEmail = CryptionHelper.DecryptString1(WebHelper.GetStringParam(HttpContext.Current.Request, "Email", "", true), "xBlog#Unsubscribe123");
                     }
                     catch
                     { }
