@@ -205,7 +205,8 @@ namespace NorteNor.Modules.xBlog
     public enum EnumHideOldArticles
     {
         [TextAttribute("No")] No = 0,
-        [TextAttribute("Yes")] Yes = 1
+        [TextAttribute("Hide articles published before now")] BeforeNow = 1,
+        [TextAttribute("Hide articles published before today")] BeforeToday = 2
     }
 
     public enum EnumOrder
@@ -217,9 +218,9 @@ namespace NorteNor.Modules.xBlog
     public enum EnumOrderBy
     {
         [TextAttribute("Publish Time")] PublishTime = 0,
-        [TextAttribute("View Count")] ViewCount = 1,
         [TextAttribute("Comment Count")] CommentCount = 2,
-        [TextAttribute("Title")] Title = 3
+        [TextAttribute("View Count")] ViewCount = 3,
+        [TextAttribute("Title")] Title = 4
     }
 
     /// <summary>
@@ -267,8 +268,10 @@ namespace NorteNor.Modules.xBlog
 
     public enum EnumListSort
     {
-        [TextAttribute("Publish Time")] PublishTime = 0,
-        [TextAttribute("Top, then publish time")] TopStatus = 1
+        [TextAttribute("Oldest first")] PublishTimeAsc = 0,
+        [TextAttribute("Newest first")] PublishTimeDesc = 1,
+        [TextAttribute("Title A-Z")] TitleAsc = 2,
+        [TextAttribute("Title Z-A")] TitleDesc = 3
     }
 
     public enum EnumDetailPage
@@ -279,14 +282,15 @@ namespace NorteNor.Modules.xBlog
 
     public enum EnumFeedArticle
     {
-        [TextAttribute("Full Text")] FullText = 0,
-        [TextAttribute("Excerpt")] Excerpt = 1
+        [TextAttribute("Excerpt")] Excerpt = 0,
+        [TextAttribute("Full Text")] FullText = 1
     }
 
     public enum EnumFeedPictureLink
     {
-        [TextAttribute("No")] No = 0,
-        [TextAttribute("Yes")] Yes = 1
+        [TextAttribute("No link")] None = 0,
+        [TextAttribute("Link to the image")] Image = 1,
+        [TextAttribute("Link to the article")] Article = 2
     }
 
     public enum EnumJournalView

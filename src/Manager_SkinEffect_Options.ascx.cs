@@ -16,6 +16,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml.XPath;
 using System.Text.RegularExpressions;
 
+using DataAccessLayer.Context;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -40,6 +41,7 @@ using DotNetNuke.Web.Client.ClientResourceManagement;
 
 using DotNetNuke.Framework;
 
+using DotNetNuke.Modules.xBlog.Components;
 using DotNetNuke.Services.Log.EventLog;
 
 using NorteNor.Modules.xBlog;
