@@ -314,6 +314,27 @@ namespace NorteNor.Modules.xBlog
         #endregion
 
         /// <summary>
+        /// Unzip a package into the folder, creating its sub-folders; entries that would land
+        /// outside the folder are skipped.
+        /// </summary>
+        public static void xUnzipFile(string ZipFile, string Folder, DotNetNuke.Entities.Portals.PortalSettings Settings)
+        {
+            string root = System.IO.Path.GetFullPath(Folder).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(ZipFile)))
+            {
+                ICSharpCode.SharpZipLib.Zip.ZipEntry entry;
+                while ((entry = zip.GetNextEntry()) != null)
+                {
+                    string target = System.IO.Path.GetFullPath(System.IO.Path.Combine(root, entry.Name.Replace('\\', '/')));
+                    if (!target.StartsWith(root)) continue;
+                    if (entry.IsDirectory) { Directory.CreateDirectory(target); continue; }
+                    Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
+                    using (FileStream fw = File.Create(target)) zip.CopyTo(fw);
+                }
+            }
+        }
+
+        /// <summary>
         /// 判断文件名是否安全合法
         /// </summary>
         /// <param name="fileName"></param>

@@ -164,6 +164,14 @@ namespace NorteNor.Modules.xBlog
         }
 
         /// <summary>
+        /// inline if
+        /// </summary>
+        public static string IIF(bool Condition, string TrueValue, string FalseValue)
+        {
+            return Condition ? TrueValue : FalseValue;
+        }
+
+        /// <summary>
         /// 不区分大小写的替换
         /// </summary>
         /// <param name="realaceValue"></param>

@@ -67,6 +67,41 @@ namespace NorteNor.Modules.xBlog
             Context = __Context;
         }
 
+        private int _PageIndex, _PageSize, _ModuleId, _RecordCount;
+        private EnumPageType _UrlType;
+        private bool _AllQuerys;
+
+        /// <summary>
+        /// Pager of a stand-alone page: links to the current page with pageindex{ModuleId}; with
+        /// AllQuerys the other query values are kept, NormalURL keeps the page's path, otherwise
+        /// the DNN page URL is used.
+        /// </summary>
+        public Pager(int PageIndex, int PageSize, int ModuleId, int RecordCount, EnumPageType UrlType, bool AllQuerys)
+        {
+            _PageIndex = PageIndex; _PageSize = PageSize; _ModuleId = ModuleId; _RecordCount = RecordCount;
+            _UrlType = UrlType; _AllQuerys = AllQuerys;
+        }
+
+        public string CreateHtml()
+        {
+            return CreateHtml(_PageIndex, _PageSize, _RecordCount);
+        }
+
+        private string CreatePageUrl(int _PageIndex)
+        {
+            string pageQueryKey = string.Format("pageindex{0}", _ModuleId);
+            NameValueCollection Querys = HttpContext.Current.Request.QueryString;
+            List<string> queryValues = new List<string>();
+            foreach (var Qkey in Querys.AllKeys)
+            {
+                if (!string.IsNullOrEmpty(Qkey) && Qkey.ToLower() != pageQueryKey && (_AllQuerys || Qkey.ToLower() == "moduleid"))
+                    queryValues.Add(string.Format("{0}={1}", Qkey, HttpUtility.UrlEncode(Querys[Qkey])));
+            }
+            if (_PageIndex > 1) { queryValues.Add(string.Format("{0}={1}", pageQueryKey, _PageIndex)); }
+            if (_UrlType != EnumPageType.NormalURL) return Globals.NavigateURL("", queryValues.ToArray());
+            return HttpContext.Current.Request.Path + (queryValues.Count > 0 ? "?" + string.Join("&", queryValues) : "");
+        }
+
         /// <summary>
         /// Returns an empty string when there are no records or the page size is zero, which also
         /// prevents division by zero below.
@@ -183,6 +218,7 @@ namespace NorteNor.Modules.xBlog
 
         private string CreateUrl(int _PageIndex)
         {
+            if (Context == null) return CreatePageUrl(_PageIndex);
             // The page key includes the module id, so several list modules on one page keep
             // separate page numbers, for example pageindex412.
             string pageQueryKey = string.Format("pageindex{0}", Context.ModuleId);

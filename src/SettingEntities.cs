@@ -96,18 +96,6 @@ namespace NorteNor.Modules.xBlog
     }
 
     /// <summary>
-    /// 分享服务 (Resource/xml/ShareService.xml)
-    /// </summary>
-    [XmlEntityAttributes("NorteNor_xBlog//Services//Service")]
-    public class ServiceDB
-    {
-        public string Token { get; set; }
-        public string Name { get; set; }
-        public string assemblyName { get; set; }
-        public string typeName { get; set; }
-    }
-
-    /// <summary>
     /// 管理菜单项 (Resource/xml/Tabs*.xml)
     /// </summary>
     [XmlEntityAttributes("NorteNor_xBlog//Tabs//Tab")]
@@ -241,5 +229,20 @@ namespace NorteNor.Modules.xBlog.UI.SkinControls
     {
         public string Text { get; set; }
         public string Value { get; set; }
+    }
+}
+
+namespace NorteNor.Modules.xBlog.contract
+{
+    /// <summary>
+    /// 分享服务 (Resource/xml/ShareService.xml)
+    /// </summary>
+    [XmlEntityAttributes("NorteNor_xBlog//Services//Service")]
+    public class ServiceDB
+    {
+        public string Token { get; set; }
+        public string Name { get; set; }
+        public string assemblyName { get; set; }
+        public string typeName { get; set; }
     }
 }

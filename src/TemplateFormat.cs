@@ -93,6 +93,11 @@ namespace NorteNor.Modules.xBlog
             set { _TabId = value; }
         }
 
+        /// <summary>
+        /// Name of the theme view XML in use (set by the view before rendering).
+        /// </summary>
+        public string ThemeXmlName { get; set; }
+
         private Button _ViewButton;
         public Button ViewButton
         {
@@ -1885,7 +1890,7 @@ namespace NorteNor.Modules.xBlog
             return (baseModule.xBlog_Settings[_Name] != null ? Common.FormatValue(baseModule.xBlog_Settings[_Name].ToString(), DefaultValue.GetType()) : DefaultValue);
         }
 
-        public T ViewSkinSettingT<T>(string Name, object DefaultValue)
+        public T ViewSkinSettingT<T>(string Name, T DefaultValue)
         {
             object _Value = ViewSkinSetting(Name, DefaultValue);
             return (T)Convert.ChangeType(_Value, typeof(T));

@@ -130,6 +130,11 @@ namespace NorteNor.Modules.xBlog
             Control.DataBind();
         }
 
+        public static void BindList<T>(ListControl Control, IEnumerable<T> DataSource, string TextField, string ValueField)
+        {
+            BindList(Control, (object)DataSource, TextField, ValueField);
+        }
+
         public static void BindItem(ListControl Control, string Text, string Value)
         {
             Control.Items.Insert(0, new ListItem(Text, Value));
