@@ -77,11 +77,6 @@ namespace NorteNor.Modules.xBlog
             Load(doc);
         }
 
-        public XMLRPCRequest(XmlDocument doc)
-        {
-            Load(doc);
-        }
-
         public string MethodName { get; private set; }
         public string AppKey { get; private set; }
         public string BlogID { get; private set; }
@@ -209,7 +204,7 @@ namespace NorteNor.Modules.xBlog
             context.Response.Write(ToXml());
         }
 
-        public string ToXml()
+        private string ToXml()
         {
             var sb = new StringBuilder();
             using (XmlWriter w = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = false, Encoding = Encoding.UTF8 }))
