@@ -5,38 +5,26 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NorteNor.Modules.xBlog.Tests
 {
     /// <summary>
-    /// A temp SQLite file database (SiteSqlServer, |DataDirectory|) made by the module's install script.
+    /// The host's tables (HostDatabase) and the module's, made afresh from the module's install script.
     /// </summary>
-    public class DataLayerFixture
+    public class ModuleDatabase : HostDatabase
     {
-        public DataLayerFixture()
+        public ModuleDatabase()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            AppDomain.CurrentDomain.SetData("DataDirectory", dir);
-            string script = File.ReadAllText(Path.Combine(Root, "src/Install/01.00.00.SqlDataProvider"));
-            foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
-            {
-                if (batch.Trim().Length > 0)
-                    DAL.Create("SiteSqlServer").Select(batch.Replace("{databaseOwner}", "").Replace("{objectQualifier}", ""));
-            }
-        }
-
-        public static string Root
-        {
-            get
-            {
-                string d = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(d, "xBlog.slnx"))) d = Path.GetDirectoryName(d);
-                return d;
-            }
+            var dp = DotNetNuke.Data.DataProvider.Instance();
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install", "01.00.00.SqlDataProvider"))
+                .Replace("{databaseOwner}", dp.DatabaseOwner).Replace("{objectQualifier}", dp.ObjectQualifier);
+            var drops = Regex.Matches(script, @"CREATE TABLE (\S+)").Cast<Match>().Select(m => "DROP TABLE IF EXISTS " + m.Groups[1].Value);
+            Execute(drops.Concat(Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline)).ToArray());
         }
     }
 
-    public class DataLayerTests : IClassFixture<DataLayerFixture>
+    public class DataLayerTests : IClassFixture<ModuleDatabase>
     {
         static int module = 100;
 
@@ -198,6 +186,21 @@ namespace NorteNor.Modules.xBlog.Tests
             var max = new QueryParam { ReturnFields = "ID", Orderfld = "ID", OrderType = 1, Where = all.Where };
             Assert.Equal(NorteNor_xBlog_Articles.FindAll("Title", "Last").Single(x => x.ModuleId == m).ID, Convert.ToInt32(NorteNor_xBlog_Articles.FindScalar(max)));
             Assert.Equal(" [Title] LIKE N'%O''B%' ", new SearchParam("Title", "O'B", SearchType.Like).ToSql());
+        }
+
+        [Fact]
+        public void UsersAreFoundByDisplayNameWithTheTotal()
+        {
+            var dal = DAL.Create("SiteSqlServer");
+            foreach (string name in new[] { "Ann Lee", "Bob", "Anna", "Joanne" })
+            {
+                dal.Select(string.Format("INSERT INTO {0}Users (Username, DisplayName, Email) VALUES ('{1}', '{1}', 'x@example.com')", DotNetNuke.Data.DataProvider.Instance().DatabaseOwner, name));
+                dal.Select(string.Format("INSERT INTO {0}UserPortals (UserId, PortalId) SELECT MAX(UserID), 7 FROM {0}Users", DotNetNuke.Data.DataProvider.Instance().DatabaseOwner));
+            }
+            int total = 0;
+            var users = DNNController.GetUsersByDisplayName(7, "%Ann%", 1, 2, ref total, "UserID", true);
+            Assert.Equal(3, total);
+            Assert.Equal("Joanne", ((DotNetNuke.Entities.Users.UserInfo)users.Cast<object>().Single()).DisplayName);
         }
     }
 }
