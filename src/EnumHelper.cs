@@ -25,7 +25,7 @@ namespace NorteNor.Modules.xBlog
     public static class EnumHelper
     {
         /// <summary>
-        /// Text of the first member (in declaration order) with this value; empty when none.
+        /// Text of the first member with this value; empty when none.
         /// </summary>
         public static string GetEnumTextVal(int value, Type enumType)
         {
@@ -33,13 +33,18 @@ namespace NorteNor.Modules.xBlog
             return item != null ? item.Text : string.Empty;
         }
 
+        /// <summary>
+        /// One item per value: of members sharing a value, the first declared.
+        /// </summary>
         public static List<EnumEntity> GetEnumList(Type enumType)
         {
             var list = new List<EnumEntity>();
             foreach (FieldInfo field in enumType.GetFields(BindingFlags.Public | BindingFlags.Static))
             {
+                int value = Convert.ToInt32(field.GetRawConstantValue());
+                if (list.Exists(r => r.Value == value)) continue;
                 var text = (TextAttribute)Attribute.GetCustomAttribute(field, typeof(TextAttribute));
-                list.Add(new EnumEntity { Text = text != null ? text.Text : field.Name, Value = Convert.ToInt32(field.GetRawConstantValue()) });
+                list.Add(new EnumEntity { Text = text != null ? text.Text : field.Name, Value = value });
             }
             return list;
         }

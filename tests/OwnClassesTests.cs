@@ -126,7 +126,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal((int)EnumAjax.Sitemap, (int)ajaxType.Sitemap);
             Assert.Equal((int)EnumAjax.RssFeeds, (int)ajaxType.RSS);
             Assert.Equal((int)EnumSubscriptionType.UserRoles, (int)EnumSubscriptionType.Role);
-            Assert.Equal("Alert", EnumHelper.GetEnumTextVal((int)EnumTips.Alert, typeof(EnumTips)));
+            Assert.Single(EnumHelper.GetEnumList(typeof(EnumArticleStatus)), r => r.Value == (int)EnumArticleStatus.Published);
         }
     }
 }
