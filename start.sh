@@ -3,6 +3,7 @@
 # fastcgi-mono-server4 behind nginx on 127.0.0.1 until stopped (Ctrl+C stops both).
 #   bash start.sh [port]          default port 8080
 #   SITE=/some/dir bash start.sh  lay out and serve another folder (the tests do this)
+#   NOBUILD=1 bash start.sh       skip the build (the tests, which have built everything)
 set -euo pipefail
 cd "$(dirname "$0")"
 root=$(pwd)
@@ -11,10 +12,10 @@ fcgi=$((port + 1000))
 site=${SITE:-$root/site}
 module=$site/DesktopModules/NorteNor_xBlog
 
-dotnet build xBlog.slnx -v q -nologo >/dev/null
+[ -n "${NOBUILD:-}" ] || dotnet build xBlog.slnx -v q -nologo >/dev/null
 
 mkdir -p "$site/bin" "$site/App_Data/Install" "$site/App_Data/Mail" "$site/Portals/0" "$module"
-cp stubs/DotNetNuke/Site/* "$site/"
+cp -r stubs/DotNetNuke/Site/* "$site/"
 sed -i "s#{MailFolder}#$site/App_Data/Mail#" "$site/web.config"
 cp stubs/DotNetNuke/Install/Host.SqlDataProvider "$site/App_Data/Install/"
 cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.dll "$site/bin/"
