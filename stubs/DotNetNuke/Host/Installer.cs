@@ -115,7 +115,7 @@ namespace DotNetNuke.HostSite
                     name, package.SelectSingleNode("friendlyName").InnerText, module.SelectSingleNode("foldername").InnerText, package.Attributes["version"].Value,
                     module.SelectSingleNode("businessControllerClass")?.InnerText);
                 string page;
-                int tab = tabs[PageOfPackage.TryGetValue(name, out page) ? page : "Blog"], order = 0;
+                int tab = tabs[PageOfPackage.TryGetValue(name, out page) ? page : "Blog"];
                 foreach (XmlNode definition in module.SelectNodes("moduleDefinitions/moduleDefinition"))
                 {
                     string friendlyName = definition.SelectSingleNode("friendlyName").InnerText;
@@ -128,12 +128,12 @@ namespace DotNetNuke.HostSite
                             moduleDef, key == "" ? null : key, control.SelectSingleNode("controlTitle").InnerText, control.SelectSingleNode("controlSrc").InnerText, (int)type);
                     }
                     int moduleId = HostDb.Insert("INSERT INTO {o}Modules (PortalID, ModuleDefID) VALUES (0, @p0)", moduleDef);
+                    int order = Convert.ToInt32(HostDb.Scalar("SELECT COUNT(*) FROM {o}TabModules WHERE TabID = @p0", tab));
                     HostDb.Execute("INSERT INTO {o}TabModules (TabID, ModuleID, PaneName, ModuleOrder, ModuleTitle) VALUES (@p0, @p1, @p2, @p3, @p4)",
                         tab, moduleId, order == 0 ? "ContentPane" : "RightPane", order, friendlyName.Substring(friendlyName.LastIndexOf('.') + 1));
                     HostDb.Execute("INSERT INTO {o}ModulePermission (ModuleID, PermissionKey, AllowAccess, RoleID) VALUES (@p0, 'VIEW', 1, -1)", moduleId);
                     HostDb.Execute("INSERT INTO {o}ModulePermission (ModuleID, PermissionKey, AllowAccess, RoleID) VALUES (@p0, 'EDIT', 1, @p1)", moduleId, admins);
                     HostDb.Execute("INSERT INTO {o}ModulePermission (ModuleID, PermissionKey, AllowAccess, RoleID, UserID) VALUES (@p0, 'EDIT', 1, NULL, @p1)", moduleId, author);
-                    order++;
                 }
             }
         }
