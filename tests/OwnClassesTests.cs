@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Configuration;
-using System.Reflection;
 using System.IO;
 using System.Text;
 using System.Web;
@@ -10,17 +8,8 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    [Collection("Test collection for NorteNor.Modules.xBlog.Tests.HostTests")]
-    public class OwnClassesTests : System.IDisposable
+    public class OwnClassesTests
     {
-        // Under Mono, System.Web takes over the process's configuration the first time it reads its
-        // own, and app.config (the database tests' data provider and connection string) is lost:
-        // the configuration system is put back after each test, and the host's tests do not run
-        // beside these.
-        static readonly FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-        readonly object savedConfig = configSystem.GetValue(null);
-        public void Dispose() { configSystem.SetValue(null, savedConfig); }
-
         /// <summary>A POST request whose body is given (HttpRequest reads it from the worker request).</summary>
         class PostRequest : SimpleWorkerRequest
         {
