@@ -3,7 +3,10 @@
 <html>
 <head runat="server">
   <title></title>
+  <meta id="MetaDescription" runat="server" name="description" />
+  <meta id="MetaKeywords" runat="server" name="keywords" />
   <link rel="stylesheet" href="Site.css" />
+  <asp:PlaceHolder ID="CSS" runat="server" />
 </head>
 <body>
   <form id="Form" runat="server" enctype="multipart/form-data">
