@@ -44,7 +44,6 @@ using DotNetNuke.Modules.xBlog.Components;
 using DotNetNuke.Services.Log.EventLog;
 
 using NorteNor.Modules.xBlog;
-using NorteNor.Modules.xBlog.Controllers;
 using DotNetNuke.Services.Exceptions;
 using BlogML;
 
