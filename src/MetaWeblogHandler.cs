@@ -78,7 +78,7 @@ namespace NorteNor.Modules.xBlog
 
 
 
-        public void ProcessRequest(HttpContext context)
+        public override void ProcessRequest(HttpContext context)
         {
             try
             {

@@ -438,7 +438,7 @@ namespace NorteNor.Modules.xBlog
             if (uInfo == null || uInfo.UserID <= 0)
                 return false;
             else
-                return !HasModuleAccess(SecurityAccessLevel.Edit, "MANAGE", ModuleConfiguration, uInfo);
+                return HasModuleAccess(SecurityAccessLevel.Edit, "MANAGE", ModuleConfiguration, uInfo);
         }
         #endregion
 
