@@ -21,7 +21,7 @@ namespace NorteNor.Modules.xBlog.Tests
             public override bool IsEntireEntityBodyIsPreloaded() { return true; }
         }
 
-        static HttpContext Post(string body, TextWriter output) { return new HttpContext(new PostRequest(body, output)); }
+        static HttpContext Post(string body, TextWriter output) { WebHost.Init(); return new HttpContext(new PostRequest(body, output)); }
 
         [Fact]
         public void UnsubscribeAndConfirmLinksDecryptWithTheReadersKeys()
@@ -71,7 +71,7 @@ namespace NorteNor.Modules.xBlog.Tests
 
             var output = new StringWriter();
             var response = new XMLRPCResponse("metaWeblog.newPost") { PostID = "15" };
-            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(output));
+            var context = WebHost.Context("http://localhost/", output);
             response.Response(context);
             var doc = new XmlDocument();
             doc.LoadXml(output.ToString());
@@ -82,7 +82,7 @@ namespace NorteNor.Modules.xBlog.Tests
         public void FaultAndStructAnswersFollowXmlRpc()
         {
             var output = new StringWriter();
-            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(output));
+            var context = WebHost.Context("http://localhost/", output);
             new XMLRPCResponse("fault") { Fault = new MWAFault { faultCode = "11", faultString = "User authentication failed" } }.Response(context);
             var doc = new XmlDocument();
             doc.LoadXml(output.ToString());
@@ -90,7 +90,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal("User authentication failed", doc.SelectSingleNode("//member[name='faultString']/value/string").InnerText);
 
             output = new StringWriter();
-            context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(output));
+            context = WebHost.Context("http://localhost/", output);
             new XMLRPCResponse("blogger.getUsersBlogs") { Blogs = new List<MWABlogInfo> { new MWABlogInfo { blogID = "0", blogName = "Blog", url = "http://localhost/" } } }.Response(context);
             doc.LoadXml(output.ToString());
             Assert.Equal("Blog", doc.SelectSingleNode("/methodResponse/params/param/value/array/data/value/struct/member[name='blogName']/value/string").InnerText);
@@ -99,7 +99,7 @@ namespace NorteNor.Modules.xBlog.Tests
         [Fact]
         public void QueuedMessageIsShownOnceByTheNextPost()
         {
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+            HttpContext.Current = WebHost.Context("http://localhost/", TextWriter.Null);
             new MessageTips { MsgType = EnumTips.Warning, Content = "Not permitted" }.Put();
             new MessageTips("Subscription") { MsgType = EnumTips.success, Content = "Subscribed" }.Put();
             Assert.Equal("<div class=\"dnnFormMessage dnnFormWarning\">Not permitted</div>", new MessageTips().PostHtml(null));

@@ -1,33 +1,39 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Web;
-
-namespace System.Runtime.CompilerServices
-{
-    internal sealed class ModuleInitializerAttribute : Attribute { }
-}
 
 namespace NorteNor.Modules.xBlog.Tests
 {
     /// <summary>
-    /// The test directory is the root of a web application ("/"). System.Web, once started, puts its
-    /// own configuration reader in place, which finds no web.config outside a web server; the test
-    /// assembly's own configuration (connection string, data provider) is put back.
+    /// Request contexts for tests, in a web application rooted at the test directory ("/"). The
+    /// first context starts System.Web, which puts its own configuration reader in place and finds
+    /// no web.config outside a web server; the test assembly's configuration (connection string,
+    /// data provider) is put back.
     /// </summary>
     internal static class WebHost
     {
-        [ModuleInitializer]
-        internal static void Init()
+        static WebHost()
         {
             FieldInfo field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
             ConfigurationManager.GetSection("connectionStrings");
             object own = field.GetValue(null);
             AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(System.IO.TextWriter.Null));
+            new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
             field.SetValue(null, own);
+        }
+
+        /// <summary>
+        /// Runs the set-up above; call before System.Web is first used another way.
+        /// </summary>
+        internal static void Init() { }
+
+        internal static HttpContext Context(string url, TextWriter output)
+        {
+            var uri = new Uri(url);
+            return new HttpContext(new HttpRequest("", uri.GetLeftPart(UriPartial.Path), uri.Query.TrimStart('?')), new HttpResponse(output));
         }
     }
 }
