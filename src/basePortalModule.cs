@@ -251,9 +251,12 @@ namespace NorteNor.Modules.xBlog
             return new XmlFormat(MapPath(string.Format("{0}Resource/xml/{1}", ModulePath, FileName)));
         }
 
+        /// <summary>
+        /// File of a site URL, also outside a request (scheduler threads, tests: from the application base).
+        /// </summary>
         private string MapPath(string Url)
         {
-            return HttpContext.Server.MapPath(Url);
+            return System.Web.Hosting.HostingEnvironment.MapPath(Url) ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Url.TrimStart('~', '/').Replace('/', Path.DirectorySeparatorChar));
         }
 
         #endregion
