@@ -122,9 +122,10 @@ namespace DotNetNuke.Services.Localization
     {
         private static readonly ConcurrentDictionary<string, Tuple<DateTime, Dictionary<string, string>>> files = new ConcurrentDictionary<string, Tuple<DateTime, Dictionary<string, string>>>();
 
-        public static string SharedResourceFile { get { return "~/App_GlobalResources/SharedResources.resx"; } }
+        // Not App_GlobalResources: Mono compiles that folder with warnings as errors, which the bin assemblies' copies of mscorlib types (CS1685) fail.
+        public static string SharedResourceFile { get { return "~/GlobalResources/SharedResources.resx"; } }
 
-        internal static string GlobalResourceFile { get { return "~/App_GlobalResources/GlobalResources.resx"; } }
+        internal static string GlobalResourceFile { get { return "~/GlobalResources/GlobalResources.resx"; } }
 
         public static string GetResourceFile(Control control, string fileName) { return control.TemplateSourceDirectory + "/App_LocalResources/" + fileName; }
 

@@ -1,0 +1,14 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="NorteNor.Modules.xBlog.View_Index" %>
+<%@ Import Namespace="DotNetNuke.Services.Localization" %>
+<asp:PlaceHolder ID="phScript" runat="server" />
+<asp:Panel ID="panNavigation" runat="server" CssClass="xblog-navigation">
+    <asp:HyperLink ID="hlNewArticle" runat="server" CssClass="dnnPrimaryAction"><%= ViewResourceText("hlNewArticle.Text", "New article") %></asp:HyperLink>
+    <asp:HyperLink ID="hlManager" runat="server" CssClass="dnnSecondaryAction"><%= ViewResourceText("hlManager.Text", "Manager") %></asp:HyperLink>
+    <asp:HyperLink ID="hlLicense" runat="server" CssClass="dnnSecondaryAction"><%= ViewResourceText("hlLicense.Text", "License") %></asp:HyperLink>
+</asp:Panel>
+<asp:Label ID="lblMessages" runat="server" CssClass="dnnFormMessage dnnFormWarning" Visible="false" />
+<asp:PlaceHolder ID="phContainer" runat="server" />
+<asp:Panel ID="plLicense" runat="server" CssClass="xblog-license">
+    <asp:Panel ID="pnlTrial" runat="server" CssClass="dnnFormMessage dnnFormInfo" Visible="false"><%= string.Format(Localization.GetString("Trial", Localization.GetResourceFile(this, "License.ascx.resx")), ExpirationDays) %></asp:Panel>
+    <asp:Literal ID="litTrial" runat="server" Visible="false" />
+</asp:Panel>
