@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
@@ -9,6 +11,21 @@ namespace NorteNor.Modules.xBlog.Tests
         private readonly SiteFixture site;
 
         public SiteJobsTests(SiteFixture site) { this.site = site; }
+
+        [Fact]
+        public void ArticleInTheDatabaseIsListedOnTheBlogPageUnderTheTrialNoticeAndOpens()
+        {
+            var article = new NorteNor_xBlog_Articles { Title = "Job J1 " + Guid.NewGuid().ToString("N"), Summary = "Summary", ModuleId = 1, Status = 1, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
+            object data = AppDomain.CurrentDomain.GetData("DataDirectory");
+            AppDomain.CurrentDomain.SetData("DataDirectory", Path.Combine(site.Site, "App_Data"));
+            try { article.Insert(); }
+            finally { AppDomain.CurrentDomain.SetData("DataDirectory", data); }
+
+            string list = site.Open(null, null).Get("Default.aspx?tabid=1");
+            Assert.Contains("ArticleID=" + article.ID + "\">" + article.Title + "</a>", list);
+            Assert.Contains("Trial edition", list);
+            Assert.Contains("<h1 class=\"xblog-title\">" + article.Title + "</h1>", site.Open(null, null).Get("Default.aspx?tabid=1&ArticleID=" + article.ID));
+        }
 
         [Fact]
         public void WidgetBoundToTheBlogInItsSettingsKeepsTheBinding()
