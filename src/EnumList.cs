@@ -173,7 +173,6 @@ namespace NorteNor.Modules.xBlog
 
     public enum EnumArticleTopList
     {
-        [TextAttribute("Latest")] PublishTime = EnumTopList.PublishTime,
         [TextAttribute("Most Viewed")] ViewCount = EnumTopList.ViewCount,
         [TextAttribute("Most Commented")] CommentCount = EnumTopList.CommentCount
     }
@@ -186,8 +185,7 @@ namespace NorteNor.Modules.xBlog
 
     public enum EnumArticleFeature
     {
-        [TextAttribute("Yes")] Yes = EnumYesNo.Yes,
-        [TextAttribute("No")] No = EnumYesNo.No
+        [TextAttribute("Yes")] Yes = EnumYesNo.Yes
     }
 
     public enum EnumArticleTopStatus
@@ -455,7 +453,7 @@ namespace NorteNor.Modules.xBlog.UI.SkinControls
 {
     public enum EnumControlDirection
     {
-        Horizontal, Vertical
+        Vertical
     }
 
     public enum EnumVerification

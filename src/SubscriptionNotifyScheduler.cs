@@ -14,8 +14,6 @@ namespace NorteNor.Modules.xBlog
 {
     public class SubscriptionNotifyScheduler : SchedulerClient
     {
-        public SubscriptionNotifyScheduler() : base() { }
-
         public SubscriptionNotifyScheduler(ScheduleHistoryItem objScheduleHistoryItem) : base()
         {
             this.ScheduleHistoryItem = objScheduleHistoryItem;

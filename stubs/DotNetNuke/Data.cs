@@ -17,8 +17,6 @@ namespace DotNetNuke.Data
 
         public virtual string ObjectQualifier { get { return Setting("objectQualifier", ""); } }
 
-        public virtual string ConnectionString { get { return ConnectionSettings.ConnectionString; } }
-
         internal static ConnectionStringSettings ConnectionSettings
         {
             get { return ConfigurationManager.ConnectionStrings["SiteSqlServer"] ?? throw new InvalidOperationException("No SiteSqlServer connection string."); }

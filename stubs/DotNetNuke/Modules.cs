@@ -138,12 +138,6 @@ namespace DotNetNuke.Entities.Modules
             ClearCache("ModuleSettings", moduleId);
         }
 
-        public void UpdateTabModuleSetting(int tabModuleId, string settingName, string settingValue)
-        {
-            HostDb.SetValue("TabModuleSettings", "TabModuleID", tabModuleId, settingName, settingValue ?? "");
-            ClearCache("TabModuleSettings", tabModuleId);
-        }
-
         public void UpdateModule(ModuleInfo module)
         {
             HostDb.Execute("UPDATE {o}TabModules SET ModuleTitle = @p1, CacheTime = @p2, CacheMethod = @p3, CultureCode = @p4 WHERE TabModuleID = @p0",

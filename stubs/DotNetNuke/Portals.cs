@@ -74,8 +74,6 @@ namespace DotNetNuke.Entities.Portals
 
     public class PortalSettings
     {
-        public PortalSettings() { }
-
         public PortalSettings(int portalID) : this(Null.NullInteger, portalID) { }
 
         public PortalSettings(int tabID, PortalAliasInfo objPortalAliasInfo) : this(tabID, objPortalAliasInfo.PortalID)

@@ -28,8 +28,6 @@ namespace DotNetNuke.Services.Scheduling
     {
         private readonly StringBuilder notes = new StringBuilder();
 
-        public ScheduleHistoryItem() { }
-
         public ScheduleHistoryItem(ScheduleItem item)
         {
             foreach (var p in typeof(ScheduleItem).GetProperties()) p.SetValue(this, p.GetValue(item));

@@ -121,7 +121,6 @@ namespace DotNetNuke.Security.Permissions
 
     public class ModulePermissionInfo : PermissionInfoBase
     {
-        public int ModulePermissionID { get; set; }
         public int ModuleID { get; set; }
     }
 

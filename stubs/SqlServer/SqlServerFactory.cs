@@ -12,10 +12,5 @@ namespace SqlServer.StandIn
         public override DbConnection CreateConnection() => new SqlServerConnection();
         public override DbCommand CreateCommand() => new SqlServerCommand();
         public override DbParameter CreateParameter() => new SqliteParameter();
-        public override DbDataAdapter CreateDataAdapter() => new SqlServerDataAdapter();
-    }
-
-    public sealed class SqlServerDataAdapter : DbDataAdapter
-    {
     }
 }
