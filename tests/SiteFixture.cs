@@ -43,6 +43,15 @@ namespace NorteNor.Modules.xBlog.Tests
             Directory.Delete(Site, true);
         }
 
+        /// <summary>Runs the action with the module's data layer pointed at the site's database.</summary>
+        public void InDatabase(Action action)
+        {
+            object data = AppDomain.CurrentDomain.GetData("DataDirectory");
+            AppDomain.CurrentDomain.SetData("DataDirectory", Path.Combine(Site, "App_Data"));
+            try { action(); }
+            finally { AppDomain.CurrentDomain.SetData("DataDirectory", data); }
+        }
+
         /// <summary>A client with its own cookies, signed in as the given user unless null.</summary>
         public Browser Open(string user, string password)
         {

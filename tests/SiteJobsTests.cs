@@ -16,10 +16,7 @@ namespace NorteNor.Modules.xBlog.Tests
         public void ArticleInTheDatabaseIsListedOnTheBlogPageUnderTheTrialNoticeAndOpens()
         {
             var article = new NorteNor_xBlog_Articles { Title = "Job J1 " + Guid.NewGuid().ToString("N"), Summary = "Summary", ModuleId = 1, Status = 1, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
-            object data = AppDomain.CurrentDomain.GetData("DataDirectory");
-            AppDomain.CurrentDomain.SetData("DataDirectory", Path.Combine(site.Site, "App_Data"));
-            try { article.Insert(); }
-            finally { AppDomain.CurrentDomain.SetData("DataDirectory", data); }
+            site.InDatabase(() => article.Insert());
 
             string list = site.Open(null, null).Get("Default.aspx?tabid=1");
             Assert.Contains("ArticleID=" + article.ID + "\">" + article.Title + "</a>", list);
