@@ -243,13 +243,13 @@ namespace NorteNor.Modules.xBlog
         private void BindGroupsToPage()
         {
             // Builds the option groups. When no groups are configured, one group is made for each
-            // distinct Group name in the effect settings.
+            // distinct Group name in the category settings.
             List<GroupEntity> Groups = Setting_CategoryGroupDB;
             //配置文件 
             if (Groups == null || Groups.Count <= 0)
             {
                 //配置文件 
-                foreach (SettingEntity ItemSetting in Setting_EffectSettingDB)
+                foreach (SettingEntity ItemSetting in Setting_CategorySettingDB)
                 {
                     if (!Groups.Exists(r1 => r1.Name == ItemSetting.Group))
                     {
