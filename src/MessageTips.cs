@@ -62,6 +62,8 @@ namespace NorteNor.Modules.xBlog
         public string Post(Control Owner)
         {
             var sb = new StringBuilder();
+            // A page that redirects (Redirect(url, false) runs on) leaves the messages to the next one.
+            if (HttpContext.Current.Response.RedirectLocation != null) return sb.ToString();
             foreach (var m in Take(HttpContext.Current.Session != null ? Store(true) : null).Concat(Take(Store(false))))
             {
                 sb.AppendFormat("<div class=\"dnnFormMessage {0}\">{1}</div>", CssClass(m.Key), m.Value);
