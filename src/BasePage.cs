@@ -44,7 +44,8 @@ namespace NorteNor.Modules.xBlog
 
         public string ModulePath
         {
-            get { return TemplateSourceDirectory + "/"; }
+            // A handler (.ashx) is no template: its folder is that of the requested file.
+            get { return string.IsNullOrEmpty(TemplateSourceDirectory) ? VirtualPathUtility.GetDirectory(CurrentRequest.FilePath) : TemplateSourceDirectory + "/"; }
         }
 
         private basePortalModule _Module;
@@ -114,14 +115,14 @@ namespace NorteNor.Modules.xBlog
 
         /// <summary>
         /// Whether the user has the access level on the module: super users and administrators
-        /// always; Edit needs a grant of the permission key (default CONTENT,EDIT) without a deny.
+        /// always; Edit needs a grant of the permission key (default CONTENT,EDIT) or of EDIT without a deny.
         /// </summary>
         public bool HasModuleAccess(SecurityAccessLevel Level, string PermissionKey, ModuleInfo Module, UserInfo User)
         {
             if (User == null || Module == null) return false;
             if (User.IsSuperUser || (PortalSettings != null && User.IsInRole(PortalSettings.AdministratorRoleName)) || Level == SecurityAccessLevel.Anonymous) return true;
             if (Level > SecurityAccessLevel.Edit) return false;
-            string[] keys = (Level == SecurityAccessLevel.View ? "VIEW" : string.IsNullOrEmpty(PermissionKey) ? "CONTENT,EDIT" : PermissionKey).Split(',');
+            string[] keys = (Level == SecurityAccessLevel.View ? "VIEW" : string.IsNullOrEmpty(PermissionKey) ? "CONTENT,EDIT" : PermissionKey + ",EDIT").Split(',');
             var grants = Module.ModulePermissions.Cast<ModulePermissionInfo>()
                 .Where(p => keys.Contains(p.PermissionKey, StringComparer.OrdinalIgnoreCase) && (p.UserID >= 0 ? p.UserID == User.UserID && User.UserID >= 0 : User.IsInRole(p.RoleName))).ToList();
             return grants.Any(p => p.AllowAccess) && !grants.Any(p => !p.AllowAccess);

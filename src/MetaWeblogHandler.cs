@@ -213,7 +213,7 @@ namespace NorteNor.Modules.xBlog
             {
 
                 bool xBlogArticleCheck = (xBlog_Settings["xBlog_ArticleCheck"] == null || string.IsNullOrEmpty(xBlog_Settings["xBlog_ArticleCheck"].ToString()) ? true : Convert.ToBoolean(xBlog_Settings["xBlog_ArticleCheck"]));
-                int status = publish && !xBlogArticleCheck ? (int)ArtilceStatus.WaitApprove : (int)ArtilceStatus.Draft;
+                int status = publish ? (xBlogArticleCheck ? (int)ArtilceStatus.WaitApprove : (int)ArtilceStatus.Approved) : (int)ArtilceStatus.Draft;
                 if (IsAdministrator(uInfo) || IsAdmin(uInfo))
                 {
                     status = publish ? (int)ArtilceStatus.Approved : (int)ArtilceStatus.Draft;
@@ -474,7 +474,7 @@ namespace NorteNor.Modules.xBlog
 
             //Make the new post
             bool xBlogArticleCheck = (xBlog_Settings["xBlog_ArticleCheck"] == null || string.IsNullOrEmpty(xBlog_Settings["xBlog_ArticleCheck"].ToString()) ? true : Convert.ToBoolean(xBlog_Settings["xBlog_ArticleCheck"]));
-            int status = publish && !xBlogArticleCheck ? (int)ArtilceStatus.WaitApprove : (int)ArtilceStatus.Draft;
+            int status = publish ? (xBlogArticleCheck ? (int)ArtilceStatus.WaitApprove : (int)ArtilceStatus.Approved) : (int)ArtilceStatus.Draft;
             if (IsAdministrator(uInfo) || IsAdmin(uInfo))
             {
                 status = publish ? (int)ArtilceStatus.Approved : (int)ArtilceStatus.Draft;
@@ -692,8 +692,8 @@ namespace NorteNor.Modules.xBlog
         {
             
             string language = WebHelper.GetStringParam(HttpContext.Current.Request, "language", PortalSettings.DefaultLanguage, true);
-            string url = string.Format("{0}Resource_Service.aspx?ModuleId={1}&Token={2}&TabId={3}&PortalId={4}&language={5}{6}",
-                Module.ModuleControl.ControlSrc, ModuleId, "rss", TabId, PortalId, language,
+            string url = string.Format("{0}Resource_Ajax.aspx?ModuleId={1}&ajaxType={2}&TabId={3}&PortalId={4}&language={5}{6}",
+                ModulePath, ModuleId, (int)ajaxType.RSS, TabId, PortalId, language,
                 (DataItem.ID == 0 ? "" : string.Format("&Category={0}", DataItem.ID)));
             if (!string.IsNullOrEmpty(url) && url.ToLower().IndexOf("http://") < 0 && url.ToLower().IndexOf("https://") < 0)
             {
@@ -707,7 +707,7 @@ namespace NorteNor.Modules.xBlog
         public string GoUrl(NorteNor_xBlog_Categorys DataItem)
         {
 
-            string url = Globals.NavigateURL(TabId, "", "CategoryID=" + DataItem.ID.ToString());
+            string url = Globals.NavigateURL(TabId, "", ViewSettingT<string>("SEOSettings.CategoryUrl", "CategoryID") + "=" + DataItem.ID.ToString());
 
             if (!string.IsNullOrEmpty(url) && url.ToLower().IndexOf("http://") < 0 && url.ToLower().IndexOf("https://") < 0) {
                 url = string.Format("{2}://{0}{1}", WebHelper.GetHomeUrl(),url, (IsSSL ? "https" : "http"));

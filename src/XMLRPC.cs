@@ -206,8 +206,8 @@ namespace NorteNor.Modules.xBlog
 
         private string ToXml()
         {
-            var sb = new StringBuilder();
-            using (XmlWriter w = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = false, Encoding = Encoding.UTF8 }))
+            var ms = new MemoryStream();
+            using (XmlWriter w = XmlWriter.Create(ms, new XmlWriterSettings { OmitXmlDeclaration = false, Encoding = new UTF8Encoding(false) }))
             {
                 w.WriteStartElement("methodResponse");
                 if (_MethodName == "fault")
@@ -227,7 +227,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 w.WriteEndElement();
             }
-            return sb.ToString();
+            return Encoding.UTF8.GetString(ms.ToArray());
         }
 
         private object Result()

@@ -152,7 +152,9 @@ namespace DotNetNuke.Entities.Users
             HostDb.Execute("UPDATE {o}Users SET Username = @p1, FirstName = @p2, LastName = @p3, DisplayName = @p4, Email = @p5, IsDeleted = @p6, UpdatePassword = @p7 WHERE UserID = @p0",
                 user.UserID, user.Username, user.FirstName, user.LastName, user.DisplayName, user.Email, user.IsDeleted, user.Membership.UpdatePassword);
             HostDb.Execute("UPDATE {o}UserPortals SET Authorised = @p2 WHERE UserId = @p0 AND PortalId = @p1", user.UserID, portalId, user.Membership.Approved);
-            HttpContext.Current?.Items.Remove("UserInfo");
+            var current = HttpContext.Current?.Items["UserInfo"] as UserInfo;
+            if (current != null && current.UserID == user.UserID) HttpContext.Current.Items["UserInfo"] = user;
+            else HttpContext.Current?.Items.Remove("UserInfo");
         }
 
         public static void UserLogin(int portalId, UserInfo user, string portalName, string ip, bool createPersistentCookie)
