@@ -46,7 +46,8 @@ namespace NorteNor.Modules.xBlog
                     g.SmoothingMode = SmoothingMode.HighQuality;
                     g.Clear(Color.Transparent);
                     g.DrawImage(source, new Rectangle(0, 0, thumb.Width, thumb.Height), new Rectangle(sx, sy, sw, sh), GraphicsUnit.Pixel);
-                    thumb.Save(ThumbnailFile, FormatOf(ThumbnailFile));
+                    using (FileStream file = File.Create(ThumbnailFile))
+                        thumb.Save(file, FormatOf(ThumbnailFile));
                 }
             }
             HttpResponse Response = HttpContext.Current.Response;
