@@ -254,11 +254,11 @@ namespace NorteNor.Modules.xBlog
                         {
                             if (IsPhotoExtension)
                             {
-                                RealUrl = Server.UrlPathEncode(GetPhotoExtension(m.FileExtension, m.FilePath));
+                                RealUrl = HttpUtility.UrlPathEncode(GetPhotoExtension(m.FileExtension, m.FilePath));
                             }
                             else
                             {
-                                RealUrl = Server.UrlPathEncode(GetPhotoPath(m.FilePath));
+                                RealUrl = HttpUtility.UrlPathEncode(GetPhotoPath(m.FilePath));
                             }
                         }
                     }
