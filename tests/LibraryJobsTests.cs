@@ -170,6 +170,8 @@ namespace NorteNor.Modules.xBlog.Tests
             string folder = string.Format("xBlog/uploads/{0}/{1}/{2}/", DateTime.UtcNow.Year, DateTime.UtcNow.Month, DateTime.UtcNow.Day);
             Assert.Contains("\"url\":\"/Portals/0/" + folder + "reddot.png\"", json);
             Assert.Equal(png, File.ReadAllBytes(Path.Combine(site.Site, "Portals/0", folder, "reddot.png")));
+            string thumbnail = Regex.Unescape(Regex.Match(json, "\"thumbnailUrl\":\"([^\"]+)\"").Groups[1].Value);
+            Assert.Equal("image/png", client.GetAsync(thumbnail.TrimStart('/')).Result.Content.Headers.ContentType.MediaType);
             Assert.Equal(zip.ToArray(), File.ReadAllBytes(Path.Combine(site.Site, "Portals/0", folder, "pack.zip")));
             site.InDatabase(() =>
             {
