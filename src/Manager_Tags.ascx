@@ -30,3 +30,7 @@
         </asp:TemplateField>
     </Columns>
 </asp:GridView>
+<div>
+    <% if (PageIndex > 1) { %><a href="<%= CurrentUrl %>&amp;PageIndex=<%= PageIndex - 1 %>">Previous</a><% } %>
+    <% if (PageIndex < RecordPages) { %><a href="<%= CurrentUrl %>&amp;PageIndex=<%= PageIndex + 1 %>">Next</a><% } %>
+</div>
