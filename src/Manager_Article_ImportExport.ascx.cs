@@ -279,8 +279,8 @@ namespace NorteNor.Modules.xBlog
             {
             }
 
-            mTips.LoadMessage("ImportArticleSuccess", EnumTips.Success, this, i.ToString());
-            return false;
+            ImportRecordCount = i;
+            return i > 0;
         }
 
 

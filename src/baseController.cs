@@ -38,12 +38,12 @@ namespace NorteNor.Modules.xBlog
             ModuleController objInfo = new ModuleController();
             Hashtable objSettings = objInfo.GetModule(ModInfo.ModuleID).ModuleSettings;
 
-            // Missing settings fall back to defaults: indexing on, a count of 10000000, and
-            // "ArticleID" as the URL parameter name, which is also used when the stored name is
-            // empty.
+            // Missing settings fall back to defaults: indexing on, a count of 10000000, and the URL
+            // parameter name read as article links read it (SEOSettings.ArticleUrl, then
+            // xBlog_Seo_UrlParameterName, then "ArticleID"), an empty stored name counting as missing.
             bool Searchable = objSettings["xBlog_Searchable"] != null ? Convert.ToBoolean(objSettings["xBlog_Searchable"]) : true;
             int SearchableCount = objSettings["xBlog_SearchableCount"] != null ? Convert.ToInt32(objSettings["xBlog_SearchableCount"]) : 10000000;
-            string UrlParameterName = (objSettings["xBlog_Seo_UrlParameterName"] != null && !string.IsNullOrEmpty(objSettings["xBlog_Seo_UrlParameterName"].ToString())) ? Convert.ToString(objSettings["xBlog_Seo_UrlParameterName"]) : "ArticleID";
+            string UrlParameterName = (objSettings["SEOSettings.ArticleUrl"] != null && !string.IsNullOrEmpty(objSettings["SEOSettings.ArticleUrl"].ToString())) ? Convert.ToString(objSettings["SEOSettings.ArticleUrl"]) : (objSettings["xBlog_Seo_UrlParameterName"] != null && !string.IsNullOrEmpty(objSettings["xBlog_Seo_UrlParameterName"].ToString())) ? Convert.ToString(objSettings["xBlog_Seo_UrlParameterName"]) : "ArticleID";
 
             if (Searchable)
             {

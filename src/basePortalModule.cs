@@ -196,7 +196,7 @@ namespace NorteNor.Modules.xBlog
         public string Settings_EffectName { get { return ViewSettingT("xBlog_EffectName", ""); } }
         public string Settings_EffectThemeName { get { return ViewSettingT("xBlog_EffectThemeName", ""); } }
         public bool Settings_EnablePublishTime { get { return ViewSettingT("xBlog_EnablePublishTime", true); } }
-        public string Settings_Seo_UrlParameterName { get { return ViewSettingT("xBlog_Seo_UrlParameterName", "ArticleID"); } }
+        public string Settings_Seo_UrlParameterName { get { return ViewSettingT("SEOSettings.ArticleUrl", ViewSettingT("xBlog_Seo_UrlParameterName", "ArticleID")); } }
         public string xBlog_ManagerModuleAdmin { get { return ViewSettingT("xBlog_ManagerModuleAdmin", ""); } }
 
         public void UpdateModuleSetting(string Name, string Value)
@@ -629,10 +629,11 @@ namespace NorteNor.Modules.xBlog
         #region 列表与文件
 
         /// <summary>
-        /// Binds one placeholder row so an empty grid keeps its header; the row shows EmptyDataText.
+        /// When the grid has no rows, binds one placeholder row so it keeps its header; the row shows EmptyDataText.
         /// </summary>
         public void BindGridViewEmpty<T>(GridView Grid, T EmptyItem)
         {
+            if (Grid.Rows.Count > 0) return;
             Grid.DataSource = new List<T> { EmptyItem };
             Grid.DataBind();
             if (Grid.Rows.Count == 0) return;
