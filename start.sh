@@ -24,6 +24,7 @@ cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.d
   -exec cp --parents {} "$module/" \;)
 
 conf=$(mktemp -d)
+chmod 755 "$conf"  # the nginx worker (not root) keeps large request bodies (uploads) under it
 cat > "$conf/nginx.conf" <<CONF
 worker_processes 1;
 pid $conf/nginx.pid;
