@@ -81,13 +81,14 @@ namespace NorteNor.Modules.xBlog
         }
 
         /// <summary>
-        /// Link the article to the named categories, creating the missing ones.
+        /// Link the article to the named categories (separated by "," as exported here, or ";/" as the
+        /// news-article importer joins them), creating the missing ones.
         /// </summary>
         public void ImportCategories(NorteNor_xBlog_Articles Article, string Categories)
         {
             List<NorteNor_xBlog_Categorys> all = NorteNor_xBlog_Categorys.FindAllByModuleID(ModuleID);
             var linked = new List<NorteNor_xBlog_Categorys>();
-            foreach (string name in WebHelper.GetList(Categories).Select(n => n.Trim()).Where(n => n.Length > 0).Distinct())
+            foreach (string name in Categories.Split(new[] { ",", ";/" }, StringSplitOptions.RemoveEmptyEntries).Select(n => n.Trim()).Where(n => n.Length > 0).Distinct())
             {
                 NorteNor_xBlog_Categorys category = all.Find(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
                 if (category == null)

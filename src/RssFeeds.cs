@@ -1,7 +1,8 @@
 /*
  * Feed aggregation for the scheduler: every active feed is read (RSS 2.0 or Atom) and each entry
- * whose link is not yet the Source of an article of the feed's module becomes a published
- * article of the feed's author, in the feed's category.
+ * whose link is not yet the Source of an article of the feed's module becomes an article of the
+ * feed's author, in the feed's category: published, or a draft when the module's
+ * xBlog_Schedule_Publish setting is off.
  */
 using System;
 using System.Globalization;
@@ -52,6 +53,8 @@ namespace NorteNor.Modules.xBlog
                 Summary = (string)i.Element(atom + "summary"),
                 Date = (string)i.Element(atom + "updated") ?? (string)i.Element(atom + "published")
             }));
+            object publish = new DotNetNuke.Entities.Modules.ModuleController().GetModuleSettings(Feed.ModuleId)["xBlog_Schedule_Publish"];
+            bool published = publish == null || string.IsNullOrEmpty(publish.ToString()) || Convert.ToBoolean(publish);
             int count = 0;
             foreach (var entry in entries)
             {
@@ -69,7 +72,7 @@ namespace NorteNor.Modules.xBlog
                 article.Summary = WebHelper.leftx(Common.LostHTML(entry.Summary), 500, "...");
                 article.PublishTime = article.CreateTime = xUserTime.LocalTime(date);
                 article.EndTime = xUserTime.LocalTime().AddYears(100);
-                article.Status = (int)EnumArticleStatus.Published;
+                article.Status = (int)(published ? EnumArticleStatus.Published : EnumArticleStatus.Drafts);
                 article.Source = entry.Link;
                 article.FriendlyUrl = Common.CreateFriendlySlugTitle(article.Title);
                 article.CreateUser = article.LastUser = Feed.Author;
