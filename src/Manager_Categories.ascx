@@ -41,7 +41,7 @@
         <asp:TemplateField HeaderText="Order" SortExpression="Sort">
             <ItemTemplate><asp:LinkButton ID="lbSortUp" runat="server" Text="Up" ToolTip="up" OnClick="lbSort_Click" /> <asp:LinkButton ID="lbSortDown" runat="server" Text="Down" ToolTip="down" OnClick="lbSort_Click" /></ItemTemplate>
         </asp:TemplateField>
-        <asp:BoundField HeaderText="Articles" />
+        <asp:TemplateField HeaderText="Articles" />
         <asp:TemplateField>
             <ItemTemplate><asp:HyperLink ID="hlEdit" runat="server" Text="Edit" /> <asp:LinkButton ID="btnRemove" runat="server" Text="Delete" OnClick="btnRemove_Click" /></ItemTemplate>
         </asp:TemplateField>

@@ -28,9 +28,9 @@
                 <span><asp:HyperLink ID="hlMobileEdit" runat="server" Text="Edit" /> <asp:LinkButton ID="btnMobileRemove" runat="server" Text="Delete" OnClick="btnRemove_Click" /></span>
             </ItemTemplate>
         </asp:TemplateField>
-        <asp:BoundField HeaderText="Author" SortExpression="UserName" />
-        <asp:BoundField HeaderText="Date" SortExpression="CreateTime" />
-        <asp:BoundField HeaderText="Status" SortExpression="Status" />
+        <asp:TemplateField HeaderText="Author" SortExpression="UserName" />
+        <asp:TemplateField HeaderText="Date" SortExpression="CreateTime" />
+        <asp:TemplateField HeaderText="Status" SortExpression="Status" />
         <asp:TemplateField>
             <ItemTemplate><asp:HyperLink ID="hlEdit" runat="server" Text="Edit" /> <asp:LinkButton ID="btnRemove" runat="server" Text="Delete" OnClick="btnRemove_Click" /></ItemTemplate>
         </asp:TemplateField>

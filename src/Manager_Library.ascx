@@ -31,9 +31,9 @@
         <asp:TemplateField HeaderText="Type" SortExpression="FileSize">
             <ItemTemplate><asp:Label ID="lblFileExtension" runat="server" /> <asp:Label ID="lblSize" runat="server" /></ItemTemplate>
         </asp:TemplateField>
-        <asp:BoundField HeaderText="User" SortExpression="LastUser" />
-        <asp:BoundField HeaderText="Date" SortExpression="LastTime" />
-        <asp:BoundField HeaderText="Status" SortExpression="Status" />
+        <asp:TemplateField HeaderText="User" SortExpression="LastUser" />
+        <asp:TemplateField HeaderText="Date" SortExpression="LastTime" />
+        <asp:TemplateField HeaderText="Status" SortExpression="Status" />
         <asp:TemplateField>
             <ItemTemplate><asp:HyperLink ID="hlEdit" runat="server" Text="Edit" /> <asp:LinkButton ID="btnRemove" runat="server" Text="Delete" OnClick="btnRemove_Click" /></ItemTemplate>
         </asp:TemplateField>

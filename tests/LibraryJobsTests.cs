@@ -57,6 +57,9 @@ namespace NorteNor.Modules.xBlog.Tests
             string travel = Regex.Match(admin.Get(url), "<option value=\"(\\d+)\">[^<]*Travel</option>").Groups[1].Value;
             string list = admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", "Walks", "Categories$ddlParent", travel));
             Assert.Equal(new[] { "Uncategorized", "Travel", "-Walks", "Food" }, Names(list, "hlCategorie"));
+            var article = new NorteNor_xBlog_Articles { Title = "Across the hills", ModuleId = 1, Status = 1, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
+            site.InDatabase(() => new NorteNor_xBlog_Category_Relationships { ArticleID = article.Insert(), CategoryID = int.Parse(travel) }.Insert());
+            Assert.Matches("<td>1</td>", Regex.Match(admin.Get(url), ">Travel</a>.*?</tr>", RegexOptions.Singleline).Value);
 
             list = ClickInRow(admin, url, "hlCategorie", "Food", "lbSortUp");
             Assert.Equal("The category was moved up.", Message(list));
@@ -68,7 +71,9 @@ namespace NorteNor.Modules.xBlog.Tests
             list = admin.PostBack(url + "&CategoryID=" + walks, "Categories$cmdDelete", Form());
             Assert.Equal("The category Walks was deleted.", Message(list));
             Assert.DoesNotContain("-Walks", Names(list, "hlCategorie"));
-            Assert.Matches("<title>\\s*Travel notes - Travel - ", site.Open(null, null).Get("Default.aspx?tabid=1&CategoryID=" + travel));
+            string filtered = site.Open(null, null).Get("Default.aspx?tabid=1&CategoryID=" + travel);
+            Assert.Matches("<title>\\s*Travel notes - Travel - ", filtered);
+            Assert.Contains("Across the hills", filtered);
 
             list = admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", ""));
             Assert.Equal("The category  was saved.", Message(list));
