@@ -62,6 +62,8 @@ namespace NorteNor.Modules.xBlog
         public string Post(Control Owner)
         {
             var sb = new StringBuilder();
+            // A response that redirects leaves the messages for the page it redirects to.
+            if (HttpContext.Current.Response.IsRequestBeingRedirected || HttpContext.Current.Response.StatusCode == 302) return sb.ToString();
             foreach (var m in Take(HttpContext.Current.Session != null ? Store(true) : null).Concat(Take(Store(false))))
             {
                 sb.AppendFormat("<div class=\"dnnFormMessage {0}\">{1}</div>", CssClass(m.Key), m.Value);

@@ -90,6 +90,7 @@ namespace NorteNor.Modules.xBlog.Tests
             admin.Post(Manager + "RssFeed_add", "RssFeed_add$cmdUpdate", new Dictionary<string, string> { { "RssFeed_add$txtTitle", "Local feed" }, { "RssFeed_add$txtUrl", site.BaseUrl + "Portals/0/feed.xml" }, { "RssFeed_add$cbActivation", "on" }, { "RssFeed_add$ddlCategories", "1" } });
             string list = admin.Post(Manager + "RssFeed", "RssFeed$cmdUpdate", new Dictionary<string, string> { { "RssFeed$cbScheduleEnabled", "on" }, { "RssFeed$txtTimeLapse", "6" }, { "RssFeed$txtRetryFrequency", "30" }, { "RssFeed$txtRetainScheduleHistory", "5" }, { "RssFeed$cbPublish", "on" } });
             Assert.Contains("<td>Local feed</td><td>Uncategorized</td>", list);
+            Assert.Contains("The settings were saved.", list);
 
             Assert.Contains("feed.xml: 3 new article(s).", admin.Get("HostTools.aspx?runnow=1"));
             string second = admin.Get("HostTools.aspx?runnow=1");
