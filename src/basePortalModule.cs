@@ -196,7 +196,7 @@ namespace NorteNor.Modules.xBlog
         public string Settings_EffectName { get { return ViewSettingT("xBlog_EffectName", ""); } }
         public string Settings_EffectThemeName { get { return ViewSettingT("xBlog_EffectThemeName", ""); } }
         public bool Settings_EnablePublishTime { get { return ViewSettingT("xBlog_EnablePublishTime", true); } }
-        public string Settings_Seo_UrlParameterName { get { return ViewSettingT("xBlog_Seo_UrlParameterName", "ArticleID"); } }
+        public string Settings_Seo_UrlParameterName { get { return ViewSettingT("SEOSettings.ArticleUrl", ViewSettingT("xBlog_Seo_UrlParameterName", "ArticleID")); } }
         public string xBlog_ManagerModuleAdmin { get { return ViewSettingT("xBlog_ManagerModuleAdmin", ""); } }
 
         public void UpdateModuleSetting(string Name, string Value)
