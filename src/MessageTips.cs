@@ -62,7 +62,7 @@ namespace NorteNor.Modules.xBlog
         public string Post(Control Owner)
         {
             // A page that is redirecting keeps its messages for the page it redirects to.
-            if (HttpContext.Current.Response.IsRequestBeingRedirected) return string.Empty;
+            if (HttpContext.Current.Response.StatusCode == 302) return string.Empty;
             var sb = new StringBuilder();
             foreach (var m in Take(HttpContext.Current.Session != null ? Store(true) : null).Concat(Take(Store(false))))
             {
