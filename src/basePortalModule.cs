@@ -629,10 +629,11 @@ namespace NorteNor.Modules.xBlog
         #region 列表与文件
 
         /// <summary>
-        /// Binds one placeholder row so an empty grid keeps its header; the row shows EmptyDataText.
+        /// When the grid has no rows, binds one placeholder row so it keeps its header; the row shows EmptyDataText.
         /// </summary>
         public void BindGridViewEmpty<T>(GridView Grid, T EmptyItem)
         {
+            if (Grid.Rows.Count > 0) return;
             Grid.DataSource = new List<T> { EmptyItem };
             Grid.DataBind();
             if (Grid.Rows.Count == 0) return;
