@@ -61,8 +61,6 @@ namespace NorteNor.Modules.xBlog
 
         public string Post(Control Owner)
         {
-            // A page that is redirecting keeps its messages for the page it redirects to.
-            if (HttpContext.Current.Response.StatusCode == 302) return string.Empty;
             var sb = new StringBuilder();
             // A response that redirects leaves the messages for the page it redirects to.
             if (HttpContext.Current.Response.IsRequestBeingRedirected || HttpContext.Current.Response.StatusCode == 302) return sb.ToString();
