@@ -56,7 +56,7 @@ namespace NorteNor.Modules.xBlog
                     }
 
                     mTips.LoadMessage("ImportThemeSuccess", EnumTips.Success, this, ThemeName);
-                    Response.Redirect(xUrl("Skin_Skins"), false);
+                    Response.Redirect(xUrl("Skin_Skin"), false);
                 }
             }
             catch (Exception ex)
