@@ -90,11 +90,13 @@ namespace NorteNor.Modules.xBlog.Tests
             });
             var admin = site.Open("admin", "admin123");
             admin.PostBack("Default.aspx?tabid=3&ctl=Settings&mid=12", "cmdUpdate12", new Dictionary<string, string> { { "ctr12$ddlModule", "1-1" } });
+            Apply(admin, Dash + "Effect_List", "gvEffectList", "Articles");
+            ArticleOptions(admin, "", "", "0", "1", "0");
             DateTime day = a.PublishTime;
             var shows = new Dictionary<string, string[]>
             {
                 { "Articles", new[] { "Alpha " + key + "</a>", "Beta " + key + "</a>", "Gamma " + key + "</a>" } },
-                { "CategoryArticles", new[] { "Cats " + key + "</a></h4>\n  <ul>\n    <li><a href=\"http://127.0.0.1" } },
+                { "CategoryArticles", new[] { "Cats " + key + "</a></h4> <ul> <li><a href=\"http://127.0.0.1" } },
                 { "Categories", new[] { ">Cats " + key + "</a></li>", ">Dogs " + key + "</a></li>" } },
                 { "Archive", new[] { string.Format("Archive={0}-{1}\">{0}-{1}</a> (", day.Year, day.Month) } },
                 { "ArchiveYears", new[] { string.Format("ArchiveYear={0}\">{0}</a>", day.Year) } },
@@ -106,7 +108,7 @@ namespace NorteNor.Modules.xBlog.Tests
             foreach (var effect in shows)
             {
                 Apply(admin, Dash + "Effect_List", "gvEffectList", effect.Key);
-                string page = admin.Get("Default.aspx?tabid=3").Replace("\r", "");
+                string page = Regex.Replace(admin.Get("Default.aspx?tabid=3"), "\\s+", " ");
                 Assert.Contains("class=\"dash-" + effect.Key.ToLower() + "\"", page);
                 foreach (string text in effect.Value) Assert.Contains(text, page);
             }
@@ -135,13 +137,7 @@ namespace NorteNor.Modules.xBlog.Tests
             var admin = site.Open("admin", "admin123");
             admin.PostBack("Default.aspx?tabid=3&ctl=Settings&mid=12", "cmdUpdate12", new Dictionary<string, string> { { "ctr12$ddlModule", "1-1" } });
             Apply(admin, Dash + "Effect_List", "gvEffectList", "Articles");
-            string panel = "Effect_Options$ctl00$";
-            admin.PostBack(Dash + "Effect_Options", "Effect_Options$cmdUpdate", new Dictionary<string, string>
-            {
-                { "Effect_Options$ddlThemeName", "/DesktopModules/NorteNor_xBlog/Effects/Articles/Themes/Plain/image.jpg" },
-                { panel + "txtDisplaySize", "10" }, { panel + "lboxChooseCategories", category.ID.ToString() }, { panel + "txtChooseTags", "night" + key },
-                { panel + "rblSequence", "4" }, { panel + "rblOrder", "0" }, { panel + "rblFeature", "1" }, { panel + "rblHideOldArticles", "0" },
-            });
+            ArticleOptions(admin, category.ID.ToString(), "night" + key, "4", "0", "1");
             string page = admin.Get("Default.aspx?tabid=3");
             var shown = new List<string>();
             foreach (Match m in Regex.Matches(page, "\">(\\w+) " + key + "</a>")) shown.Add(m.Groups[1].Value);
@@ -151,6 +147,18 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.DoesNotContain("Error:", install);
             Assert.Contains(">Night</option>", admin.Get(Dash + "Effect_Options"));
             Assert.Contains("Error: Wrong Local header signature", Upload(Dash + "Effect_Install", "Effect_Install$cmdUpdate", "Effect_Install$fuThemeFile", "Notes.zip", System.Text.Encoding.ASCII.GetBytes("not a zip file")));
+        }
+
+        /// <summary>Saves the options of the Articles effect (the dashboard's current effect) through its option panel.</summary>
+        private static void ArticleOptions(Browser admin, string categories, string tags, string sequence, string order, string feature)
+        {
+            string panel = "Effect_Options$ctl00$";
+            admin.PostBack(Dash + "Effect_Options", "Effect_Options$cmdUpdate", new Dictionary<string, string>
+            {
+                { "Effect_Options$ddlThemeName", "/DesktopModules/NorteNor_xBlog/Effects/Articles/Themes/Plain/image.jpg" },
+                { panel + "txtDisplaySize", "10" }, { panel + "lboxChooseCategories", categories }, { panel + "txtChooseTags", tags },
+                { panel + "rblSequence", sequence }, { panel + "rblOrder", order }, { panel + "rblFeature", feature }, { panel + "rblHideOldArticles", "0" },
+            });
         }
 
         private static NorteNor_xBlog_Articles Article(string title, int user, string tags, int feature, int views)
