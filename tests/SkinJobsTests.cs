@@ -74,6 +74,7 @@ namespace NorteNor.Modules.xBlog.Tests
         {
             string key = Guid.NewGuid().ToString("N").Substring(0, 8);
             var a = Article("Alpha " + key, 3, "red" + key + ",blue" + key, 1, 5);
+            a.CommentCount = 2;
             var b = Article("Beta " + key, 3, "blue" + key, 0, 50);
             var c = Article("Gamma " + key, 1, "green" + key, 0, 1);
             var catA = Category("Cats " + key);
@@ -102,7 +103,7 @@ namespace NorteNor.Modules.xBlog.Tests
                 { "ArchiveYears", new[] { string.Format("ArchiveYear={0}\">{0}</a>", day.Year) } },
                 { "Calendar", new[] { string.Format("\">{0:yyyy-MM-dd}</a>", day), string.Format("\">{0}-{1}</a> (", day.Year, day.Month) } },
                 { "Tags", new[] { ">blue" + key + "</a> (2)", ">green" + key + "</a> (1)" } },
-                { "RankingList", new[] { "Beta " + key + "</a> 50 views, 0 comments" } },
+                { "RankingList", new[] { "Beta " + key + "</a> 50 views, 0 comments", "Alpha " + key + "</a> 5 views, 2 comments" } },
                 { "Authors", new[] { ">Blog Author</a> (", ">Host Account</a> (" } },
             };
             foreach (var effect in shows)
@@ -110,6 +111,8 @@ namespace NorteNor.Modules.xBlog.Tests
                 Apply(admin, Dash + "Effect_List", "gvEffectList", effect.Key);
                 string page = Regex.Replace(admin.Get("Default.aspx?tabid=3"), "\\s+", " ");
                 Assert.Contains("class=\"dash-" + effect.Key.ToLower() + "\"", page);
+                Assert.Contains("Trial edition", page);
+                Assert.Contains("Token=Effect_List&language=\">Effects</a>", page);
                 foreach (string text in effect.Value) Assert.Contains(text, page);
             }
 
