@@ -56,6 +56,7 @@ namespace NorteNor.Modules.xBlog.Tests
                 }
             });
             var admin = site.Open("admin", "admin123");
+            Apply(admin, Blog + "Skin_Skin", "gvSkinList", "Simple");
             Apply(admin, Blog + "Effect_List", "gvEffectList", "Gallery");
             Upload(Blog + "Effect_Install", "Effect_Install$cmdUpdate", "Effect_Install$fuThemeFile", "Dark.zip", Zip("Style.css", ".xblog-gallery { background: #000; }", "image.jpg", "-"));
             admin.PostBack(Blog + "Effect_Options", "Effect_Options$cmdUpdate", new Dictionary<string, string> { { "Effect_Options$ddlThemeName", "/DesktopModules/NorteNor_xBlog/SkinEffects/Gallery/Themes/Dark/image.jpg" }, { "CtlShowNames", "on" } });
@@ -180,6 +181,7 @@ namespace NorteNor.Modules.xBlog.Tests
             string list = admin.Get(url);
             string row = Regex.Match(list, "_" + grid + "_(ctl\\d+)_labName_\\d+\">" + name + "</span>").Groups[1].Value;
             string token = url.Substring(url.LastIndexOf('=') + 1);
+            if (Regex.IsMatch(list, "_" + grid + "_" + row + "_btnApply_\\d+\" class=\"aspNetDisabled")) return;
             admin.PostBack(url, "__dummy", new Dictionary<string, string> { { "__EVENTTARGET", token + "$" + grid + "$" + row + "$btnApply" } });
         }
 
