@@ -35,6 +35,7 @@ namespace NorteNor.Modules.xBlog.Tests
 
             string list = Upload(Blog + "Skin_Install", "Skin_Install$cmdUpdate", "Skin_Install$fuThemeFile", "Blue.zip", Zip("Blue/SkinDB.xml", "<NorteNor_xBlog><XmlDB><Name>Blue</Name><Version>1.0.0</Version></XmlDB></NorteNor_xBlog>", "Blue/view_article_list.html", "<div class=\"blue\"></div>"));
             Assert.Contains("id=\"Skin_Skin_gvSkinList\"", list);
+            Assert.Contains("Blue is installed.", list);
             Assert.Matches("labName_\\d\">Blue</span>", list);
         }
 
@@ -148,7 +149,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal(new[] { "Crow", "Owl" }, shown);
 
             string install = Upload(Dash + "Effect_Install", "Effect_Install$cmdUpdate", "Effect_Install$fuThemeFile", "Night.zip", Zip("Style.css", ".dash-articles { color: #fff; }"));
-            Assert.DoesNotContain("Error:", install);
+            Assert.Contains("Night is installed.", install);
             Assert.Contains(">Night</option>", admin.Get(Dash + "Effect_Options"));
             Assert.Contains("Error: Wrong Local header signature", Upload(Dash + "Effect_Install", "Effect_Install$cmdUpdate", "Effect_Install$fuThemeFile", "Notes.zip", System.Text.Encoding.ASCII.GetBytes("not a zip file")));
         }
