@@ -37,6 +37,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Contains("id=\"Skin_Skin_gvSkinList\"", list);
             Assert.Contains("Blue is installed.", list);
             Assert.Matches("labName_\\d\">Blue</span>", list);
+            Assert.StartsWith("PK", admin.PostBack(Blog + "Skin_Install", "Skin_Install$cmdExport", new Dictionary<string, string>()));
         }
 
         [Fact]
