@@ -24,6 +24,8 @@ cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.d
   -exec cp --parents {} "$module/" \;)
 
 conf=$(mktemp -d)
+# nginx runs its worker as nobody when started by root: it must reach the temp folders for large posts.
+chmod 755 "$conf"
 cat > "$conf/nginx.conf" <<CONF
 worker_processes 1;
 pid $conf/nginx.pid;
