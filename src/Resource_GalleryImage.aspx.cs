@@ -46,8 +46,10 @@ namespace NorteNor.Modules.xBlog
                 if (!string.IsNullOrEmpty(Orderfld)) marrurl.Add(string.Format("sort_f={0}", Orderfld));
                 if (OrderType > 0) marrurl.Add(string.Format("sort_t={0}", OrderType));
                 if (!string.IsNullOrEmpty(Search_Title)) marrurl.Add(string.Format("SearchText={0}", Search_Title));
+                // The picker is hosted by the featured image, gallery and attachments pages: back to the one in use.
+                if (!string.IsNullOrEmpty(Request.QueryString["Insert"])) marrurl.Add(string.Format("Insert={0}", HttpUtility.UrlEncode(Request.QueryString["Insert"])));
                 StringBuilder sb = new StringBuilder();
-                sb.AppendFormat("{0}?PortalId={1}&TabId={2}&ModuleId={3}&language={4}", "Resource_GalleryImage.aspx", PortalId, TabId, ModuleId, language);
+                sb.AppendFormat("{0}?PortalId={1}&TabId={2}&ModuleId={3}&language={4}", System.IO.Path.GetFileName(Request.FilePath), PortalId, TabId, ModuleId, language);
                 foreach (string param in marrurl) sb.AppendFormat("&{0}", param);
                 return sb.ToString();
             }

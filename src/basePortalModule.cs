@@ -630,9 +630,11 @@ namespace NorteNor.Modules.xBlog
 
         /// <summary>
         /// Binds one placeholder row so an empty grid keeps its header; the row shows EmptyDataText.
+        /// A grid that has rows is left as bound.
         /// </summary>
         public void BindGridViewEmpty<T>(GridView Grid, T EmptyItem)
         {
+            if (Grid.Rows.Count > 0) return;
             Grid.DataSource = new List<T> { EmptyItem };
             Grid.DataBind();
             if (Grid.Rows.Count == 0) return;
