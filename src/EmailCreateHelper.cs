@@ -37,15 +37,13 @@ namespace NorteNor.Modules.xBlog
 
             string WebSiteUrl = BaseModule.PortalAlias.HTTPAlias;
             string webSite = BaseModule.PortalSettings.PortalName;
-            // Absolute site root with a scheme chosen by SSL; used to make the thumbnail path a
-            // full URL.
-            string direct = string.Format("{1}://{0}", WebHelper.GetHomeUrl(), NetHelper.IIF(BaseModule.IsSSL,"https","http"));
+            // Already a full URL (TemplateFormat.ThumbnailUrl adds the site root).
             string ThumbnailUrl = TemplateFormat.ThumbnailUrl(__ArticleItem);
             // The picture tag is added only when the article has a picture; otherwise the token is
             // replaced with an empty string.
             if (__ArticleItem.AdditionalPicture > 0)
             {
-                ThumbnailUrl = string.Format("<img src=\"{0}{1}\"/>", direct, ThumbnailUrl);
+                ThumbnailUrl = string.Format("<img src=\"{0}\"/>", ThumbnailUrl);
             }
             else { ThumbnailUrl = string.Empty; }
 
