@@ -62,7 +62,8 @@ namespace NorteNor.Modules.xBlog
         public string Post(Control Owner)
         {
             var sb = new StringBuilder();
-            foreach (var m in Take(HttpContext.Current.Session != null ? Store(true) : null).Concat(Take(Store(false))))
+            // A response that redirects leaves the kept messages to the page it redirects to.
+            foreach (var m in Take(HttpContext.Current.Session != null && HttpContext.Current.Response.RedirectLocation == null ? Store(true) : null).Concat(Take(Store(false))))
             {
                 sb.AppendFormat("<div class=\"dnnFormMessage {0}\">{1}</div>", CssClass(m.Key), m.Value);
             }
