@@ -92,7 +92,9 @@ namespace NorteNor.Modules.xBlog
         {
             List<SearchParam> llSearch = new List<SearchParam>();
             llSearch.Add(new SearchParam("PortalId", PortalId, SearchType.Equal));
-            llSearch.Add(new SearchParam("FileExtension", "'jpg','jpeg','gif','png','bmp','webp','svg'", SearchType.In));
+            // Hosted by Resource_Attachments.aspx the picker lists every file; the image pickers only pictures.
+            if (!Request.FilePath.EndsWith("Resource_Attachments.aspx", StringComparison.OrdinalIgnoreCase))
+                llSearch.Add(new SearchParam("FileExtension", "'jpg','jpeg','gif','png','bmp','webp','svg'", SearchType.In));
             if (ArticleStatus >= 0) llSearch.Add(new SearchParam("Status", ArticleStatus, SearchType.Equal));
             if (!String.IsNullOrEmpty(Search_Title)) { txtSearch.Text = HttpUtility.UrlDecode(Search_Title); llSearch.Add(new SearchParam("Name", HttpUtility.UrlDecode(Search_Title), SearchType.Like)); }
             return llSearch;

@@ -4,7 +4,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using DotNetNuke.Entities.Modules;
 using Xunit;
@@ -152,18 +153,54 @@ namespace NorteNor.Modules.xBlog.Tests
         }
 
         [Fact]
-        public void MediaPickerListsTheImagesAndSearchesOnThePageThatHostsIt()
+        public void MediaPickersListTheirFilesAndSearchOnThePageThatHostsThem()
         {
-            int id = Media("picker-lighthouse", "png");
+            int id = Media("picker-lighthouse", "png"), manual = Media("picker-manual", "pdf");
             var author = site.Open("author", "author123");
             string url = Module + "Resource_FeaturedImage.aspx" + Query + "&Insert=true";
-            Assert.Contains("data-json='{\"ID\":\"" + id + "\",\"Name\":\"picker-lighthouse\"", author.Get(url));
+            string images = author.Get(url);
+            Assert.Contains("data-json='{\"ID\":\"" + id + "\",\"Name\":\"picker-lighthouse\"", images);
+            Assert.DoesNotContain("picker-manual", images);
+            Assert.Contains("data-json='{\"ID\":\"" + manual + "\",\"Name\":\"picker-manual\"", author.Get(Module + "Resource_Attachments.aspx" + Query));
 
             string found = author.PostBack(url, "Resource_GalleryImage$btnSearch", new Dictionary<string, string> { { "Resource_GalleryImage$txtSearch", "lighthouse" } });
             Assert.Contains("action=\"Resource_FeaturedImage.aspx?PortalId=0&amp;TabId=1&amp;ModuleId=1&amp;language=&amp;Status=1&amp;sort_t=1&amp;SearchText=lighthouse&amp;Insert=true\"", found);
             Assert.Contains("xBlogInsertImage", found);
             Assert.Contains("1 Items / 1 Pages", found);
             Assert.Contains("login", site.Open(null, null).Get(url).ToLowerInvariant());
+        }
+
+        /// <summary>A signed-in client that sends a referrer, as the older author pickers want.</summary>
+        private HttpClient Referred(string user, string password)
+        {
+            var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(site.BaseUrl) };
+            client.DefaultRequestHeaders.Referrer = new Uri(site.BaseUrl + "Default.aspx?tabid=1");
+            var form = Hidden(client.GetStringAsync("Login.aspx").Result);
+            form["txtUsername"] = user; form["txtPassword"] = password; form["cmdLogin"] = "x";
+            client.PostAsync("Login.aspx", new FormUrlEncodedContent(form)).Result.Dispose();
+            return client;
+        }
+
+        private static Dictionary<string, string> Hidden(string page)
+        {
+            return Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
+                .ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+        }
+
+        [Fact]
+        public void OlderAuthorPickersSearchUsersByUserNameAndDisplayName()
+        {
+            var admin = Referred("admin", "admin123");
+            string url = Module + "Resource_ArticleAuthors.aspx" + Query;
+            var form = Hidden(admin.GetStringAsync(url).Result);
+            form["Resource_ArticleAuthors$txtSearch"] = "Blog Au"; form["Resource_ArticleAuthors$ddlUserType"] = "1"; form["Resource_ArticleAuthors$btnSearch"] = "x";
+            string byDisplayName = admin.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("ReturnUser(&#39;Blog Author&#39;,3,", byDisplayName);
+            Assert.DoesNotContain("ReturnUser(&#39;Site Administrator&#39;", byDisplayName);
+
+            string byUserName = site.Open("admin", "admin123").PostBack(Module + "Resource_UserList.aspx" + Query, "lbSearch", new Dictionary<string, string> { { "txtTitle", "auth" } });
+            Assert.Contains("ReturnUser(&#39;Blog Author&#39;,3);", byUserName);
+            Assert.DoesNotContain("ReturnUser(&#39;Site Administrator&#39;", byUserName);
         }
 
         [Fact]
@@ -185,7 +222,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Contains("The checked items were set to \"Recycle Bin\".", applied);
             Assert.Equal(4, Article("Listed beta quokka").Status);
             string bin = Manager + "ArticleList&Status=4&SearchText=quokka";
-            string row = System.Text.RegularExpressions.Regex.Match(admin.Get(bin), "(ArticleList\\$gvArticleList\\$ctl\\d+\\$btnRemove)").Groups[1].Value;
+            string row = Regex.Match(admin.Get(bin), "(ArticleList\\$gvArticleList\\$ctl\\d+\\$btnRemove)").Groups[1].Value;
             admin.PostBack(bin, "x", new Dictionary<string, string> { { "__EVENTTARGET", row } });
             Assert.Contains("1 Items / 1 Pages", admin.Get(bin));
         }
