@@ -168,11 +168,11 @@ namespace NorteNor.Modules.xBlog
 
                 if (item.Delete() > 0)
                 {
-                    this.mTips.LoadMessage("DeleteArticleSuccess", EnumTips.success, this, item.ID.ToString());
+                    this.mTips.LoadMessage("DeleteSubscriptionSuccess", EnumTips.success, this, item.ID.ToString());
                 }
                 else
                 {
-                    this.mTips.LoadMessage("DeleteArticleError", EnumTips.success, this, item.ID.ToString());
+                    this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.success, this, item.ID.ToString());
                 }
 
                 Response.Redirect(this.xUrl("NewsletterList"), false);

@@ -645,7 +645,7 @@ namespace NorteNor.Modules.xBlog
             string Email = WebHelper.GetStringParam(Request, "Email", "", true);
             if (!Email.IsNullOrWhiteSpace())
             {
-                string newUrl = Globals.NavigateURL("", "Token=Unsubscribe", "Email=" + Email);
+                string newUrl = Globals.NavigateURL("", "Token=Unsubscribe", "Email=" + HttpUtility.UrlEncode(Email));
                 Response.Redirect(newUrl);
                 return;
             }

@@ -633,6 +633,7 @@ namespace NorteNor.Modules.xBlog
         /// </summary>
         public void BindGridViewEmpty<T>(GridView Grid, T EmptyItem)
         {
+            if (Grid.Rows.Count > 0) return;
             Grid.DataSource = new List<T> { EmptyItem };
             Grid.DataBind();
             if (Grid.Rows.Count == 0) return;
