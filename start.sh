@@ -24,6 +24,7 @@ cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.d
   -exec cp --parents {} "$module/" \;)
 
 conf=$(mktemp -d)
+chmod 755 "$conf"  # nginx workers (user nobody) write large request bodies under it
 cat > "$conf/nginx.conf" <<CONF
 worker_processes 1;
 pid $conf/nginx.pid;
