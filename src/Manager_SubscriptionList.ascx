@@ -29,12 +29,12 @@
     <Columns>
         <asp:BoundField DataField="SubscriptionEmail" HeaderText="E-mail" SortExpression="SubscriptionEmail" />
         <asp:BoundField DataField="SubscriptionName" HeaderText="Name" SortExpression="SubscriptionName" />
-        <asp:BoundField HeaderText="User" />
-        <asp:BoundField HeaderText="Role" />
-        <asp:BoundField HeaderText="Start" SortExpression="StartTime" />
-        <asp:BoundField HeaderText="End" SortExpression="EndTime" />
-        <asp:BoundField HeaderText="Type" SortExpression="SubscriptionType" />
-        <asp:BoundField HeaderText="Status" SortExpression="Status" />
+        <asp:TemplateField HeaderText="User" />
+        <asp:TemplateField HeaderText="Role" />
+        <asp:TemplateField HeaderText="Start" SortExpression="StartTime" />
+        <asp:TemplateField HeaderText="End" SortExpression="EndTime" />
+        <asp:TemplateField HeaderText="Type" SortExpression="SubscriptionType" />
+        <asp:TemplateField HeaderText="Status" SortExpression="Status" />
         <asp:TemplateField>
             <ItemTemplate>
                 <asp:HyperLink ID="hlEdit" runat="server" Text="Edit" />

@@ -61,6 +61,8 @@ namespace NorteNor.Modules.xBlog
 
         public string Post(Control Owner)
         {
+            // A page that goes on after Response.Redirect(url, false) leaves the messages for the next one.
+            if (!string.IsNullOrEmpty(HttpContext.Current.Response.RedirectLocation)) return "";
             var sb = new StringBuilder();
             foreach (var m in Take(HttpContext.Current.Session != null ? Store(true) : null).Concat(Take(Store(false))))
             {
