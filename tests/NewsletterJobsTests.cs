@@ -32,7 +32,7 @@ namespace NorteNor.Modules.xBlog.Tests
             admin.PostBack("Default.aspx?tabid=1&ctl=Settings&mid=7", "cmdUpdate7", new Dictionary<string, string> { { "ctr7$ddlModule", "1-1" } });
             var values = new Dictionary<string, string> { { "EmailSetting$txtSenderEmail", "news@example.com" }, { "EmailSetting$cbSubscribeEmail", "on" } };
             if (confirm) values["EmailSetting$cbSubscribeConfirm"] = "on";
-            Assert.Contains("The settings have been saved.", admin.PostBack(Manager + "EmailSetting", "EmailSetting$cmdUpdate", values));
+            Assert.Contains("The settings were saved.", admin.PostBack(Manager + "EmailSetting", "EmailSetting$cmdUpdate", values));
             return admin;
         }
 
