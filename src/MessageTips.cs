@@ -61,8 +61,6 @@ namespace NorteNor.Modules.xBlog
 
         public string Post(Control Owner)
         {
-            // A page that goes on after Response.Redirect(url, false) leaves the messages for the next one.
-            if (!string.IsNullOrEmpty(HttpContext.Current.Response.RedirectLocation)) return "";
             var sb = new StringBuilder();
             // A response that redirects leaves the messages for the page it redirects to.
             if (HttpContext.Current.Response.IsRequestBeingRedirected || HttpContext.Current.Response.StatusCode == 302) return sb.ToString();
