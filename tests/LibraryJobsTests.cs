@@ -122,7 +122,7 @@ namespace NorteNor.Modules.xBlog.Tests
             admin.PostBack(url, "Comments$btnApply", Form("Comments$ddlStatus", "1", "Checkbox", comments[0].ID + "," + comments[1].ID));
             admin.PostBack(url, "Comments$btnApply", Form("Comments$ddlStatus", "2", "Checkbox", comments[2].ID.ToString()));
             string list = admin.PostBack(url, "Comments$btnApply", Form("Comments$ddlStatus", "3", "Checkbox", comments[3].ID.ToString()));
-            Assert.Equal("The selected items were set to Deleted.", Message(list));
+            Assert.Equal("The status has been set to Deleted.", Message(list));
             Assert.Contains(">All (3)</a>", list);
             Assert.Contains(">Approved (2)</a>", list);
             Assert.Contains(">Spam (1)</a>", list);
@@ -141,12 +141,12 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Matches("<div class=\"manager-content\">\\s*</div>", admin.Get(Manager + "Comment&CommentID=" + comments[0].ID));
         }
 
-        /// <summary>Signs in with a client of this test's own, which can send the referrer and a multipart body.</summary>
+        /// <summary>Signs in as author with a client of this test's own, which can send the referrer and a multipart body.</summary>
         private HttpClient SignedIn()
         {
             var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(site.BaseUrl) };
             string login = client.GetStringAsync("Login.aspx").Result;
-            var form = new Dictionary<string, string> { { "txtUsername", "admin" }, { "txtPassword", "admin123" }, { "cmdLogin", "x" } };
+            var form = new Dictionary<string, string> { { "txtUsername", "author" }, { "txtPassword", "author123" }, { "cmdLogin", "x" } };
             foreach (Match m in Regex.Matches(login, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             client.PostAsync("Login.aspx", new FormUrlEncodedContent(form)).Wait();
@@ -188,6 +188,9 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Contains(">Images (1)</a>", library);
             Assert.Contains(">Archives (1)</a>", library);
             Assert.Equal(new[] { "reddot" }, Names(client.GetStringAsync(Manager + "Library&type=1").Result, "hlFileName"));
+            string pickers = "DesktopModules/NorteNor_xBlog/Resource_{0}.aspx?PortalId=0&TabId=1&ModuleId=1&language=";
+            Assert.Contains("reddot", client.GetStringAsync(string.Format(pickers, "GalleryImage")).Result);
+            Assert.Contains("pack", client.GetStringAsync(string.Format(pickers, "Attachments")).Result);
 
             var admin = site.Open("admin", "admin123");
             string list = ClickInRow(admin, Manager + "Library", "hlFileName", "pack", "btnRemove");

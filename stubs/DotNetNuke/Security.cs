@@ -178,7 +178,8 @@ namespace DotNetNuke.Security.Permissions
             {
                 case SecurityAccessLevel.Anonymous: return true;
                 case SecurityAccessLevel.View: return CanViewModule(moduleConfiguration);
-                case SecurityAccessLevel.Edit: return HasModulePermission(moduleConfiguration.ModulePermissions, string.IsNullOrEmpty(permissionKey) ? "CONTENT,EDIT" : permissionKey);
+                // With the standard permissions, module content (CONTENT) is what EDIT grants.
+                case SecurityAccessLevel.Edit: return HasModulePermission(moduleConfiguration.ModulePermissions, string.IsNullOrEmpty(permissionKey) || permissionKey == "CONTENT" ? "CONTENT,EDIT" : permissionKey);
                 case SecurityAccessLevel.Admin: return PortalSecurity.IsAdministrator(user);
                 default: return user.IsSuperUser;
             }
