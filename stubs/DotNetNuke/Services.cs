@@ -1,4 +1,4 @@
-// Stand-in for the DotNetNuke host API: exceptions log, files, localization, mail, search documents and the rich-text editor.
+// Stand-in for the DotNetNuke host API: exceptions log, files, localization, mail, search documents, the rich-text editor and the journal.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -329,6 +329,44 @@ namespace DotNetNuke.Services.UserProfile
             var file = user != null && int.TryParse(user.Profile.GetPropertyValue("Photo"), out fileId) ? FileSystem.FileManager.Instance.GetFile(fileId) : null;
             if (file == null) context.Response.StatusCode = 404;
             else context.Response.Redirect(settings.HomeDirectory + file.Folder + HttpUtility.UrlPathEncode(file.FileName), false);
+        }
+    }
+}
+
+namespace DotNetNuke.Services.Journal
+{
+    public class ItemData
+    {
+        public string Url { get; set; }
+    }
+
+    public class JournalItem
+    {
+        public int JournalId { get; set; }
+        public int PortalId { get; set; }
+        public int ProfileId { get; set; }
+        public int UserId { get; set; }
+        public int SocialGroupId { get; set; }
+        public string Title { get; set; }
+        public string Summary { get; set; }
+        public string SecuritySet { get; set; }
+        public ItemData ItemData { get; set; }
+    }
+
+    public interface IJournalController
+    {
+        void SaveJournalItem(JournalItem journalItem, ModuleInfo module);
+    }
+
+    /// <summary>The host's journal: each item is a row of the Journal table, listed on HostTools.aspx.</summary>
+    public class JournalController : Framework.ServiceLocator<IJournalController, JournalController>, IJournalController
+    {
+        protected override Func<IJournalController> GetFactory() { return () => new JournalController(); }
+
+        public void SaveJournalItem(JournalItem journalItem, ModuleInfo module)
+        {
+            journalItem.JournalId = HostDb.Insert("INSERT INTO {o}Journal (PortalId, ModuleId, ProfileId, UserId, SocialGroupId, Title, Summary, Url, SecuritySet, DateCreated) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)",
+                journalItem.PortalId, module.ModuleID, journalItem.ProfileId, journalItem.UserId, journalItem.SocialGroupId, journalItem.Title, journalItem.Summary, journalItem.ItemData?.Url, journalItem.SecuritySet, DateTime.Now);
         }
     }
 }

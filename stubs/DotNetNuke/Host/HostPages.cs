@@ -1,6 +1,6 @@
 // Stand-in host site: the application (first-start install, scheduler), the page that renders a
 // portal page with its module instances, a plain sign-in page, and the host tools page (module
-// export/import, search over the modules' search documents, "run now" for a schedule).
+// export/import, search over the modules' search documents, "run now" for a schedule, the journal).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,12 +149,12 @@ namespace DotNetNuke.HostSite
         }
     }
 
-    /// <summary>HostTools.aspx (administrators): export/import of a module instance, search, schedules with "run now".</summary>
+    /// <summary>HostTools.aspx (administrators): export/import of a module instance, search, schedules with "run now", the journal.</summary>
     public class HostToolsPage : Framework.PageBase
     {
         protected DropDownList ddlModules;
         protected TextBox txtContent, txtSearch;
-        protected Literal litResults, litSchedules;
+        protected Literal litResults, litSchedules, litJournal;
         protected Label lblMessage;
 
         protected override void OnInit(EventArgs e)
@@ -174,6 +174,11 @@ namespace DotNetNuke.HostSite
                 rows.AppendFormat("<tr><td>{1}</td><td>{2}</td><td>{3}</td><td>{4}</td><td><pre>{5}</pre></td><td><a href=\"?runnow={0}\">Run now</a></td></tr>",
                     s.Select(HttpUtility.HtmlEncode).ToArray());
             litSchedules.Text = rows.Append("</table>").ToString();
+            var journal = new StringBuilder("<table><tr><th>Date</th><th>User</th><th>Title</th><th>Summary</th><th>Group</th><th>Security</th></tr>");
+            foreach (var j in HostDb.Query("SELECT j.DateCreated, u.DisplayName, j.Url, j.Title, j.Summary, j.SocialGroupId, j.SecuritySet FROM {o}Journal j LEFT JOIN {o}Users u ON u.UserID = j.UserId WHERE j.PortalId = @p0 ORDER BY j.JournalId DESC",
+                r => new[] { HostDb.Str(r, "DateCreated"), HostDb.Str(r, "DisplayName"), HostDb.Str(r, "Url"), HostDb.Str(r, "Title"), HostDb.Str(r, "Summary"), HostDb.Str(r, "SocialGroupId"), HostDb.Str(r, "SecuritySet") }, PortalSettings.PortalId))
+                journal.AppendFormat("<tr><td>{0}</td><td>{1}</td><td><a href=\"{2}\">{3}</a></td><td>{4}</td><td>{5}</td><td>{6}</td></tr>", j.Select(HttpUtility.HtmlEncode).ToArray());
+            litJournal.Text = journal.Append("</table>").ToString();
         }
 
         protected override void OnLoad(EventArgs e)

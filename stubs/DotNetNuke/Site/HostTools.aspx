@@ -15,6 +15,8 @@
     <asp:Literal ID="litResults" runat="server" />
     <h2>Schedules</h2>
     <asp:Literal ID="litSchedules" runat="server" />
+    <h2>Journal</h2>
+    <asp:Literal ID="litJournal" runat="server" />
   </form>
 </body>
 </html>
