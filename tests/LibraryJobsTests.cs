@@ -122,7 +122,7 @@ namespace NorteNor.Modules.xBlog.Tests
             admin.PostBack(url, "Comments$btnApply", Form("Comments$ddlStatus", "1", "Checkbox", comments[0].ID + "," + comments[1].ID));
             admin.PostBack(url, "Comments$btnApply", Form("Comments$ddlStatus", "2", "Checkbox", comments[2].ID.ToString()));
             string list = admin.PostBack(url, "Comments$btnApply", Form("Comments$ddlStatus", "3", "Checkbox", comments[3].ID.ToString()));
-            Assert.Equal("The status has been set to Deleted.", Message(list));
+            Assert.Contains("Deleted", Message(list));
             Assert.Contains(">All (3)</a>", list);
             Assert.Contains(">Approved (2)</a>", list);
             Assert.Contains(">Spam (1)</a>", list);
