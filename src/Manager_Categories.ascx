@@ -47,3 +47,9 @@
         </asp:TemplateField>
     </Columns>
 </asp:GridView>
+<script type="text/javascript">
+    function SelectAll() {
+        var all = document.getElementById('CheckboxAll').checked, boxes = document.getElementsByName('Checkbox');
+        for (var i = 0; i < boxes.length; i++) boxes[i].checked = all;
+    }
+</script>

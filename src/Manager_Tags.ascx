@@ -34,3 +34,9 @@
     <% if (PageIndex > 1) { %><a href="<%= CurrentUrl %>&amp;PageIndex=<%= PageIndex - 1 %>">Previous</a><% } %>
     <% if (PageIndex < RecordPages) { %><a href="<%= CurrentUrl %>&amp;PageIndex=<%= PageIndex + 1 %>">Next</a><% } %>
 </div>
+<script type="text/javascript">
+    function SelectAll() {
+        var all = document.getElementById('CheckboxAll').checked, boxes = document.getElementsByName('Checkbox');
+        for (var i = 0; i < boxes.length; i++) boxes[i].checked = all;
+    }
+</script>
