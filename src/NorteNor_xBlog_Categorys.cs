@@ -559,7 +559,7 @@ namespace NorteNor.Modules.xBlog
                     if (tabIndex > 0)
                     {
                         NorteNor_xBlog_Categorys objParentTab = tabs[tabIndex - 1];
-                        SwapAdjacentTabs(objTab, objParentTab);
+                        SwapAdjacentTabs(tabs[tabIndex], objParentTab);
                     }
                     break;
                 case EnumMoveType.Down:
@@ -568,7 +568,7 @@ namespace NorteNor.Modules.xBlog
                     if (tabIndex < totalTabs - 1)
                     {
                         NorteNor_xBlog_Categorys objChildTab = tabs[tabIndex + 1];
-                        SwapAdjacentTabs(objChildTab, objTab);
+                        SwapAdjacentTabs(objChildTab, tabs[tabIndex]);
                     }
                     break;
             }

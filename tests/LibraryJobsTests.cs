@@ -63,9 +63,7 @@ namespace NorteNor.Modules.xBlog.Tests
 
             list = ClickInRow(admin, url, "hlCategorie", "Food", "lbSortUp");
             Assert.Equal("The category was moved up.", Message(list));
-            var order = new List<string>(Names(list, "hlCategorie"));
-            Assert.True(order.IndexOf("Food") < order.IndexOf("Travel"));
-            Assert.Equal(order.IndexOf("Travel") + 1, order.IndexOf("-Walks"));
+            Assert.Equal(new[] { "Uncategorized", "Food", "Travel", "-Walks" }, Names(list, "hlCategorie"));
 
             string walks = Regex.Match(list, ">-Walks</a>.*?CategoryID=(\\d+)", RegexOptions.Singleline).Groups[1].Value;
             list = admin.PostBack(url + "&CategoryID=" + walks, "Categories$cmdDelete", Form());
@@ -79,7 +77,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal("The category  was saved.", Message(list));
             string unnamed = Regex.Match(list, "CategoryID=(\\d+)\"></a>").Groups[1].Value;
             list = admin.PostBack(url, "Categories$btnApply", Form("Categories$ddlStatus", "1", "Checkbox", unnamed + "," + travel));
-            Assert.Equal(new[] { "Food", "Uncategorized" }, Names(list, "hlCategorie"));
+            Assert.Equal(new[] { "Uncategorized", "Food" }, Names(list, "hlCategorie"));
         }
 
         [Fact]
