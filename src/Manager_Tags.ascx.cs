@@ -60,9 +60,8 @@ namespace NorteNor.Modules.xBlog
                 List<string> _result = new List<string>();
                 if (ArticleStatus >= 0) { _result.Add(string.Format("Status={0}", ArticleStatus)); }
                 if (!string.IsNullOrEmpty(Orderfld)) { _result.Add(string.Format("sort_f={0}", Orderfld)); }
-                // sort_t=0 is dropped from the URL, so after the redirect OrderType falls back to
-                // its default of 1 rather than staying 0.
-                if (OrderType > 0) { _result.Add(string.Format("sort_t={0}", OrderType)); }
+                // sort_t is added only when it is 0, because 1 is what GetIntParam falls back to.
+                if (OrderType == 0) { _result.Add(string.Format("sort_t={0}", OrderType)); }
                 // Search_Title is already URL-encoded here (see btnSearch_Click and BindSearch),
                 // so it is appended as-is.
                 if (!string.IsNullOrEmpty(Search_Title)) { _result.Add(string.Format("SearchText={0}", Search_Title)); }

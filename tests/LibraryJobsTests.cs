@@ -90,6 +90,7 @@ namespace NorteNor.Modules.xBlog.Tests
             string list = admin.PostBack(url + "&ID=" + id, "Tags$cmdUpdate", Form("Tags$txtName", "sunshine", "Tags$txtContentText", "Bright days"));
             Assert.Equal(new[] { "sunshine" }, Names(list, "hlTagName"));
             Assert.Contains("SearchTag=sunshine", list);
+            Assert.Contains("sort_f=Name&amp;sort_t=0&amp;SearchText=sun", admin.PostBack(url + "&sort_f=Name&sort_t=0", "Tags$btnSearch", Form("__EVENTTARGET", "Tags$btnSearch", "Tags$txtSearch", "sun")));
 
             list = ClickInRow(admin, url, "hlTagName", "sunshine", "btnRemove");
             Assert.Equal("The tag sunshine was deleted.", Message(list));
