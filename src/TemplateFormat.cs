@@ -2155,5 +2155,22 @@ namespace NorteNor.Modules.xBlog
         {
             return Entity<NorteNor_xBlog_Categorys>.FindByKeyForEdit(CategoryID);
         }
+
+        /// <summary>
+        /// Whether a user is signed in (the article view's login-to-comment state).
+        /// </summary>
+        public bool IsLogin()
+        {
+            return baseModule != null && baseModule.UserId > 0;
+        }
+
+        /// <summary>
+        /// Approved replies under a comment of the article view (View_Article_Info.GetComments).
+        /// </summary>
+        public List<NorteNor_xBlog_Comments> GetComments(int ParentID)
+        {
+            View_Article_Info view = baseModule as View_Article_Info;
+            return view != null ? view.GetComments(ParentID) : new List<NorteNor_xBlog_Comments>();
+        }
     }
 }

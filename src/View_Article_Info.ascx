@@ -11,4 +11,9 @@
         var text = document.getElementById('CtlTextArea<%= Settings_ModuleID %>');
         if (text) { text.value = '@' + name + ' ' + text.value; text.focus(); }
     }
+    if (window.grecaptcha) grecaptcha.ready(function () {
+        grecaptcha.execute('<%= ViewSettingT("xBlog_Recaptcha_v3_SiteKey", "") %>', { action: 'comment' }).then(function (token) {
+            document.getElementById('<%= hfGoogleRecaptchaResponse.ClientID %>').value = token;
+        });
+    });
 </script>
