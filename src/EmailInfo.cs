@@ -51,6 +51,14 @@ namespace NorteNor.Modules.xBlog
             SMTPUsername = HostSettings.GetHostSetting("SMTPUsername");
             SMTPPassword = HostSettings.GetHostSetting("SMTPPassword");
         }
+
+        /// <summary>
+        /// A copy to queue, so a caller may fill this one again for its next mail.
+        /// </summary>
+        public EmailInfo Copy()
+        {
+            return (EmailInfo)MemberwiseClone();
+        }
     }
 
     public static class MailScheduler
@@ -60,11 +68,11 @@ namespace NorteNor.Modules.xBlog
         private static Thread worker;
 
         /// <summary>
-        /// Queue a mail for the sender thread; returns the number waiting.
+        /// Queue a copy of a mail for the sender thread; returns the number waiting.
         /// </summary>
         public static int AssignMessage(EmailInfo Mail)
         {
-            queue.Enqueue(Mail);
+            queue.Enqueue(Mail.Copy());
             Start();
             return queue.Count;
         }
