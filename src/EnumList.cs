@@ -304,8 +304,8 @@ namespace NorteNor.Modules.xBlog
     /// </summary>
     public enum EnumThemeList
     {
-        [TextAttribute("Index.html")] Index = 0,
-        [TextAttribute("Index.html")] View_Setting = Index,
+        [TextAttribute("view_index.html")] Index = 0,
+        [TextAttribute("view_index.html")] View_Setting = Index,
         [TextAttribute("View_Archive.html")] View_Archive = 1,
         [TextAttribute("View_Author.html")] View_Author = 2,
         [TextAttribute("View_RankingList.html")] View_RankingList = 3,

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="NorteNor.Modules.xBlog.View_Archive" %>
+<asp:Literal ID="liContent" runat="server" />
