@@ -642,7 +642,7 @@ namespace NorteNor.Modules.xBlog
             }
             string TagUrl = ViewSettingT<string>("SEOSettings.TagUrl", "SearchTag");
             string txtSearchTag = WebHelper.GetStringParam(HttpContext.Current.Request, TagUrl, "", true);
-            if (!string.IsNullOrEmpty(TagUrl))
+            if (!string.IsNullOrEmpty(txtSearchTag))
             {
                 urlParam.Add(string.Format("{0}={1}", TagUrl, txtSearchTag));
             }
@@ -732,12 +732,12 @@ namespace NorteNor.Modules.xBlog
 
         public String GoRssUrl()
         {
-            String Search_Text = WebHelper.GetStringParam(HttpContext.Current.Request, "Search", "", true);
-            String Search_Tag = WebHelper.GetStringParam(HttpContext.Current.Request, "Tag", "", true);
-            int Search_CategoryID = WebHelper.GetIntParam(HttpContext.Current.Request, "CategoryID", 0);
-            int Search_Author = WebHelper.GetIntParam(HttpContext.Current.Request, "Author", 0);
-            String Search_Calendar = WebHelper.GetStringParam(HttpContext.Current.Request, "Calendar", "", true);
-            String Search_Archive = WebHelper.GetStringParam(HttpContext.Current.Request, "Archive", "", true);
+            String Search_Text = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.SearchUrl", "Search"), "", true);
+            String Search_Tag = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.TagUrl", "SearchTag"), "", true);
+            int Search_CategoryID = WebHelper.GetIntParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.CategoryUrl", "CategoryID"), 0);
+            int Search_Author = WebHelper.GetIntParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.AuthorUrl", "Author"), 0);
+            String Search_Calendar = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.CalendarUrl", "Calendar"), "", true);
+            String Search_Archive = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.ArchiveUrl", "Archive"), "", true);
             return GoRssUrl(Search_Text, Search_Tag, Search_CategoryID, Search_Author, Search_Calendar, Search_Archive);
         }
 

@@ -33,7 +33,10 @@ namespace NorteNor.Modules.xBlog
         /// <summary>
         /// 当访问分类页面的时候，获得带过来的当前分类ID
         /// </summary>
-        public int CategoryID = WebHelper.GetIntParam(HttpContext.Current.Request, "Category", 0);
+        public int CategoryID
+        {
+            get { return WebHelper.GetIntParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.CategoryUrl", "CategoryID"), 0); }
+        }
 
         /// <summary>
         /// 默认分类LI的格式
@@ -169,7 +172,7 @@ namespace NorteNor.Modules.xBlog
                     // always removed. The link targets Settings_TabID with the category id as a
                     // query value.
                     strTemplate = Regex.Replace(strTemplate, "{ICON}", "", RegexOptions.IgnoreCase);
-                    strTemplate = Regex.Replace(strTemplate, "{Url}", Globals.NavigateURL(Settings_TabID, "", new string[]{"CategoryID=" + category.ID.ToString()}), RegexOptions.IgnoreCase);
+                    strTemplate = Regex.Replace(strTemplate, "{Url}", Globals.NavigateURL(Settings_TabID, "", new string[]{ViewSettingT<string>("SEOSettings.CategoryUrl", "CategoryID") + "=" + category.ID.ToString()}), RegexOptions.IgnoreCase);
                     strTemplate = Regex.Replace(strTemplate, "{ContentText}", category.ContentText, RegexOptions.IgnoreCase);
                     strTemplate = Regex.Replace(strTemplate, "{Name}", category.Name, RegexOptions.IgnoreCase);
                     strTemplate = Regex.Replace(strTemplate, "{Rss}", new TemplateFormat(this).GoRssUrl(category), RegexOptions.IgnoreCase); 
