@@ -23,7 +23,7 @@ cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.d
 (cd src && find . -type f ! -name '*.cs' ! -name '*.csproj' ! -path './bin/*' ! -path './obj/*' \
   -exec cp --parents {} "$module/" \;)
 
-conf=$(mktemp -d)
+conf=$(mktemp -d); chmod 755 "$conf"  # nginx workers write request bodies under it
 cat > "$conf/nginx.conf" <<CONF
 worker_processes 1;
 pid $conf/nginx.pid;
