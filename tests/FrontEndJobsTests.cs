@@ -294,3 +294,33 @@ namespace NorteNor.Modules.xBlog.Tests
         }
     }
 }
+
+namespace NorteNor.Modules.xBlog.Tests
+{
+    /// <summary>Links of the list that the widgets and the feed build from the request, in process.</summary>
+    public class FrontEndLinksTests : IClassFixture<HostDatabase>, IDisposable
+    {
+        public void Dispose() { System.Web.HttpContext.Current = null; }
+
+        static basePortalModule Module(string query)
+        {
+            System.Web.HttpContext.Current = WebHost.Context("http://localhost/Default.aspx?tabid=5&" + query, TextWriter.Null);
+            return new basePortalModule { ModuleConfiguration = new ModuleInfo { ModuleID = 700, TabID = 5, PortalID = 0, ModuleName = "NorteNor.xBlog" }, ModulePath = "/DesktopModules/NorteNor_xBlog/" };
+        }
+
+        [Fact]
+        public void FeedAndSortLinksReadTheListParametersByTheirSeoNames()
+        {
+            var module = Module("Tg=mono&Cat=4&Writer=3");
+            module.UpdateModuleSetting("SEOSettings.TagUrl", "Tg");
+            module.UpdateModuleSetting("SEOSettings.CategoryUrl", "Cat");
+            module.UpdateModuleSetting("SEOSettings.AuthorUrl", "Writer");
+            string rss = new TemplateFormat(module).GoRssUrl();
+            Assert.Contains("&Tag=mono&Category=4&Author=3", rss);
+
+            string sort = new TemplateFormat(Module("Cat=4")).GoSortUrl("Title");
+            Assert.Contains("Cat=4", sort);
+            Assert.DoesNotContain("Tg", sort);
+        }
+    }
+}
