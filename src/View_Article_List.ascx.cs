@@ -69,7 +69,7 @@ namespace NorteNor.Modules.xBlog
             get
             {
                 DateTime result = DateTime.MinValue;
-                String calendar = WebHelper.GetStringParam(HttpContext.Current.Request, "Calendar", "");
+                String calendar = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.CalendarUrl", "Calendar"), "");
                 if (!string.IsNullOrEmpty(calendar))
                 {
                     // Only the exact MM-dd-yyyy form in en-US culture is accepted; any other
