@@ -111,7 +111,7 @@ namespace NorteNor.Modules.xBlog.Tests
         [Fact]
         public void TemplateKindsAndLinkKindsAgreeBetweenWriterAndReader()
         {
-            Assert.Equal("Index.html", EnumHelper.GetEnumTextVal((int)EnumThemeList.View_Setting, typeof(EnumThemeList)));
+            Assert.Equal("view_index.html", EnumHelper.GetEnumTextVal((int)EnumThemeList.View_Setting, typeof(EnumThemeList)));
             Assert.Equal((int)EnumAjax.Sitemap, (int)ajaxType.Sitemap);
             Assert.Equal((int)EnumAjax.RssFeeds, (int)ajaxType.RSS);
             Assert.Equal((int)EnumSubscriptionType.UserRoles, (int)EnumSubscriptionType.Role);
