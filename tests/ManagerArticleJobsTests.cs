@@ -119,7 +119,7 @@ namespace NorteNor.Modules.xBlog.Tests
 
             Assert.Equal(2, Article("Waiting for review").Status);
             string mail = Eventually(() => string.Join("\n", Directory.GetFiles(Path.Combine(site.Site, "App_Data", "Mail")).Select(File.ReadAllText)), "Subject: Article to review: Waiting for review");
-            Assert.Contains("To: admin@localhost\r\nSubject: Article to review: Waiting for review", mail);
+            Assert.Contains("To: admin@example.com\r\nSubject: Article to review: Waiting for review", mail);
         }
 
         [Fact]
