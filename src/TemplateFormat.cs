@@ -642,7 +642,7 @@ namespace NorteNor.Modules.xBlog
             }
             string TagUrl = ViewSettingT<string>("SEOSettings.TagUrl", "SearchTag");
             string txtSearchTag = WebHelper.GetStringParam(HttpContext.Current.Request, TagUrl, "", true);
-            if (!string.IsNullOrEmpty(TagUrl))
+            if (!string.IsNullOrEmpty(txtSearchTag))
             {
                 urlParam.Add(string.Format("{0}={1}", TagUrl, txtSearchTag));
             }
@@ -732,12 +732,12 @@ namespace NorteNor.Modules.xBlog
 
         public String GoRssUrl()
         {
-            String Search_Text = WebHelper.GetStringParam(HttpContext.Current.Request, "Search", "", true);
-            String Search_Tag = WebHelper.GetStringParam(HttpContext.Current.Request, "Tag", "", true);
-            int Search_CategoryID = WebHelper.GetIntParam(HttpContext.Current.Request, "CategoryID", 0);
-            int Search_Author = WebHelper.GetIntParam(HttpContext.Current.Request, "Author", 0);
-            String Search_Calendar = WebHelper.GetStringParam(HttpContext.Current.Request, "Calendar", "", true);
-            String Search_Archive = WebHelper.GetStringParam(HttpContext.Current.Request, "Archive", "", true);
+            String Search_Text = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.SearchUrl", "Search"), "", true);
+            String Search_Tag = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.TagUrl", "SearchTag"), "", true);
+            int Search_CategoryID = WebHelper.GetIntParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.CategoryUrl", "CategoryID"), 0);
+            int Search_Author = WebHelper.GetIntParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.AuthorUrl", "Author"), 0);
+            String Search_Calendar = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.CalendarUrl", "Calendar"), "", true);
+            String Search_Archive = WebHelper.GetStringParam(HttpContext.Current.Request, ViewSettingT<string>("SEOSettings.ArchiveUrl", "Archive"), "", true);
             return GoRssUrl(Search_Text, Search_Tag, Search_CategoryID, Search_Author, Search_Calendar, Search_Archive);
         }
 
@@ -2154,6 +2154,23 @@ namespace NorteNor.Modules.xBlog
         public NorteNor_xBlog_Categorys FindCategoryByID(object CategoryID)
         {
             return Entity<NorteNor_xBlog_Categorys>.FindByKeyForEdit(CategoryID);
+        }
+
+        /// <summary>
+        /// Whether a user is signed in (the article view's login-to-comment state).
+        /// </summary>
+        public bool IsLogin()
+        {
+            return baseModule != null && baseModule.UserId > 0;
+        }
+
+        /// <summary>
+        /// Approved replies under a comment of the article view (View_Article_Info.GetComments).
+        /// </summary>
+        public List<NorteNor_xBlog_Comments> GetComments(int ParentID)
+        {
+            View_Article_Info view = baseModule as View_Article_Info;
+            return view != null ? view.GetComments(ParentID) : new List<NorteNor_xBlog_Comments>();
         }
     }
 }
