@@ -77,13 +77,27 @@ namespace NorteNor.Modules.xBlog.Tests
         /// <summary>Gets the page, then posts its form back with the hidden fields, the given values and the button.</summary>
         public string PostBack(string url, string button, Dictionary<string, string> values)
         {
+            var response = client.PostAsync(baseUrl + url.TrimStart('/'), new FormUrlEncodedContent(Fields(url, button, values))).Result;
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>As PostBack, sent as multipart with the file in its upload field.</summary>
+        public string PostFile(string url, string button, Dictionary<string, string> values, string field, string fileName, byte[] file)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var v in Fields(url, button, values)) form.Add(new StringContent(v.Value), v.Key);
+            form.Add(new ByteArrayContent(file), field, fileName);
+            return client.PostAsync(baseUrl + url.TrimStart('/'), form).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        private Dictionary<string, string> Fields(string url, string button, Dictionary<string, string> values)
+        {
             var form = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(Get(url), "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
             foreach (var v in values) form[v.Key] = v.Value;
             form[button] = "x";
-            var response = client.PostAsync(baseUrl + url.TrimStart('/'), new FormUrlEncodedContent(form)).Result;
-            return response.Content.ReadAsStringAsync().Result;
+            return form;
         }
     }
 }

@@ -198,26 +198,9 @@ namespace NorteNor.Modules.xBlog.Tests
             }
         }
 
-        /// <summary>Signs in as admin in a client of its own and posts the manager panel back with the file in its upload field.</summary>
         private string Upload(string url, string button, string field, string fileName, byte[] content)
         {
-            using (var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(site.BaseUrl), Timeout = TimeSpan.FromSeconds(100) })
-            {
-                Post(client, "Login.aspx", new Dictionary<string, string> { { "txtUsername", "admin" }, { "txtPassword", "admin123" }, { "cmdLogin", "x" } }, null);
-                var file = new ByteArrayContent(content);
-                file.Headers.Add("Content-Type", "application/zip");
-                return Post(client, url, new Dictionary<string, string> { { button, "x" } }, Tuple.Create(field, fileName, file));
-            }
-        }
-
-        private static string Post(HttpClient client, string url, Dictionary<string, string> values, Tuple<string, string, ByteArrayContent> file)
-        {
-            var form = new MultipartFormDataContent();
-            foreach (Match m in Regex.Matches(client.GetStringAsync(url).Result, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-                if (!values.ContainsKey(m.Groups[1].Value)) form.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
-            foreach (var v in values) form.Add(new StringContent(v.Value), v.Key);
-            if (file != null) form.Add(file.Item3, file.Item1, file.Item2);
-            return client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
+            return site.Open("admin", "admin123").PostFile(url, button, new Dictionary<string, string>(), field, fileName, content);
         }
     }
 }
