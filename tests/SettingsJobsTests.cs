@@ -95,6 +95,8 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Contains("id=\"socials-share" + article.ID + "\"", shown);
             Assert.Contains("data-style=\"2\"  data-size=\"32\"  data-sharein=\"False\"  data-shares=\"email,twitter\"", shown);
             Assert.Contains("Resource/plugins/jssocials/jssocials.min.js", shown);
+            Assert.Contains("Resource/js/view.js", shown);
+            Assert.Contains("jsSocials", site.Open(null, null).Get("DesktopModules/NorteNor_xBlog/Resource/plugins/jssocials/jssocials.min.js"));
 
             Save(admin, "AddThis", new Dictionary<string, string>());
             Assert.Contains("name=\"AddThis$cbSharingToolEnable\" />", admin.Get(Manager + "AddThis"));
