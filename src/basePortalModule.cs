@@ -438,12 +438,15 @@ namespace NorteNor.Modules.xBlog
 
         public string ViewNoSettingBind()
         {
-            return ViewNoSettingBind(ViewResourceText("NoSettingBind", "This module is not bound to a blog module yet: open its Settings and choose one."));
+            return ViewNoSettingBind("NoSettingBind");
         }
 
-        public string ViewNoSettingBind(string Text)
+        /// <summary>
+        /// The notice that the module is not bound to a blog; the key names its text in the control's resources.
+        /// </summary>
+        public string ViewNoSettingBind(string Key)
         {
-            return string.Format("<div class=\"alert alert-info\">{0}</div>", Text);
+            return string.Format("<div class=\"alert alert-info\">{0}</div>", ViewResourceText(Key, "This module is not bound to a blog module yet: open its Settings and choose one."));
         }
 
         /// <summary>
