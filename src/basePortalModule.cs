@@ -653,12 +653,12 @@ namespace NorteNor.Modules.xBlog
         private static readonly string[] ImageExtensions = { "jpg", "jpeg", "png", "gif", "bmp", "webp" };
 
         /// <summary>
-        /// Pictures show themselves; other files an icon per extension.
+        /// Pictures show themselves; other files the placeholder image.
         /// </summary>
         public string GetPhotoExtension(string FileExtension, string FilePath)
         {
             string ext = (FileExtension ?? "").TrimStart('.').ToLowerInvariant();
-            return ImageExtensions.Contains(ext) ? GetPhotoPath(FilePath) : string.Format("{0}Resource/images/icons/{1}.png", ModulePath, string.IsNullOrEmpty(ext) ? "file" : ext);
+            return ImageExtensions.Contains(ext) ? GetPhotoPath(FilePath) : ModulePath + "Resource/images/no_image.png";
         }
 
         #endregion
