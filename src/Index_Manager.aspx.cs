@@ -320,6 +320,8 @@ namespace NorteNor.Modules.xBlog
             base.Page_Init(sender, e);
             try
             {
+                // Only those who may edit the module's articles reach the manager.
+                VerificationAuthor();
                 // Header labels keep their values through view state, so they are filled only on
                 // the first request.
                 if (!(Page.IsPostBack))

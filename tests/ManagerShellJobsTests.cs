@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -30,6 +31,17 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Contains("<span class=\"title\"> Write an article </span>", authorShell);
             Assert.DoesNotContain("Token=EmailSetting", authorShell);
             Assert.Contains("You are not permitted to access this page.", author.Get(ManagerLink(author.Get("Default.aspx?tabid=1")) + "&Token=Setting"));
+        }
+
+        [Fact]
+        public void ThoseWhoMayNotEditAreSentToSignInAndBackToTheShell()
+        {
+            string shell = "DesktopModules/NorteNor_xBlog/Index_Manager.aspx?PortalId=0&TabId=1&ModuleId=1&Token=Tags";
+            Assert.Contains("name=\"txtPassword\"", site.Open("user", "user123").Get(shell));
+            var visitor = site.Open(null, null);
+            string login = WebUtility.HtmlDecode(Regex.Match(visitor.Get(shell), "<form method=\"post\" action=\"(Login.aspx\\?returnurl=[^\"]+)\"").Groups[1].Value);
+            string back = visitor.PostBack(login, "cmdLogin", new Dictionary<string, string> { { "txtUsername", "author" }, { "txtPassword", "author123" } });
+            Assert.Contains("Tags - xBlog - Blog", back);
         }
 
         [Fact]

@@ -47,9 +47,10 @@ namespace DotNetNuke.Common
             return Link.StartsWith("~/") || Link.StartsWith("/") ? ResolveUrl(Link) : AddHTTP(Link);
         }
 
+        /// <summary>The sign-in page, which goes back to returnUrl (given URL-encoded, as callers pass it).</summary>
         public static string LoginURL(string returnUrl, bool overrideSetting)
         {
-            return ResolveUrl("~/" + System.Web.Security.FormsAuthentication.LoginUrl.TrimStart('~', '/')) + "?returnurl=" + HttpUtility.UrlEncode(returnUrl);
+            return ResolveUrl("~/" + System.Web.Security.FormsAuthentication.LoginUrl.TrimStart('~', '/')) + "?returnurl=" + returnUrl;
         }
 
         public static string NavigateURL() { return NavigateURL(CurrentTabId, ""); }

@@ -48,7 +48,7 @@ namespace DotNetNuke.HostSite
             var menu = new StringBuilder();
             foreach (TabInfo t in new TabController().GetTabsByPortal(PortalSettings.PortalId).Values.Where(t => !t.IsDeleted))
                 menu.AppendFormat("<a href=\"{0}\"{1}>{2}</a> ", Globals.NavigateURL(t.TabID), t.TabID == tab.TabID ? " class=\"current\"" : "", HttpUtility.HtmlEncode(t.TabName));
-            if (user.UserID < 0) menu.AppendFormat("| <a href=\"{0}\">Sign in</a>", Globals.LoginURL(Request.RawUrl, false));
+            if (user.UserID < 0) menu.AppendFormat("| <a href=\"{0}\">Sign in</a>", Globals.LoginURL(HttpUtility.UrlEncode(Request.RawUrl), false));
             else
             {
                 menu.AppendFormat("| {0} <a href=\"{1}?logoff=1\">Sign out</a>", HttpUtility.HtmlEncode(user.DisplayName), ResolveUrl("~/Login.aspx"));
@@ -78,7 +78,7 @@ namespace DotNetNuke.HostSite
             if (control == null) { container.Controls.Add(new LiteralControl("<p>No control for this key.</p>")); return; }
             if (control.Type != SecurityAccessLevel.View && !ModulePermissionController.HasModuleAccess(control.Type, "CONTENT,EDIT", module))
             {
-                if (UserController.GetCurrentUserInfo().UserID < 0) Response.Redirect(Globals.LoginURL(Request.RawUrl, false), true);
+                if (UserController.GetCurrentUserInfo().UserID < 0) Response.Redirect(Globals.LoginURL(HttpUtility.UrlEncode(Request.RawUrl), false), true);
                 container.Controls.Add(new LiteralControl("<p>Access denied.</p>"));
                 return;
             }
@@ -160,7 +160,7 @@ namespace DotNetNuke.HostSite
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            if (!PortalSecurity.IsAdministrator(UserController.GetCurrentUserInfo())) Response.Redirect(Globals.LoginURL(Request.RawUrl, false), true);
+            if (!PortalSecurity.IsAdministrator(UserController.GetCurrentUserInfo())) Response.Redirect(Globals.LoginURL(HttpUtility.UrlEncode(Request.RawUrl), false), true);
             foreach (var m in Instances())
                 ddlModules.Items.Add(new ListItem(m.Title + " (module " + m.ModuleID + ", " + m.ModuleName + ")", m.ModuleID.ToString()));
         }
