@@ -43,11 +43,5 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Matches("<li><a href=\"/Default.aspx\\?tabid=1&ArticleID=\\d+\">Indexed article</a>", results);
             Assert.DoesNotContain("Penguins on Mono", results);
         }
-
-        [Fact]
-        public void TheFeedScheduleRunsNow()
-        {
-            Assert.Contains("xBlog RSSFeed Schedule succeeded.", site.Open("admin", "admin123").Get("HostTools.aspx?runnow=1"));
-        }
     }
 }

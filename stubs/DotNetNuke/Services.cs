@@ -131,7 +131,7 @@ namespace DotNetNuke.Services.Localization
 
         public static string GetString(string key) { return GetString(key, null); }
 
-        /// <summary>The key's text (".Text" added to a key without a dot, tried with and without it) from the current culture's .resx, then the neutral one; null when not found.</summary>
+        /// <summary>The key's text (".Text" added to a key without a dot) from the current culture's .resx, then the neutral one; null when not found.</summary>
         public static string GetString(string key, string resourceFileRoot)
         {
             if (string.IsNullOrEmpty(key)) return null;
@@ -139,7 +139,7 @@ namespace DotNetNuke.Services.Localization
             var roots = string.IsNullOrEmpty(resourceFileRoot) ? new[] { SharedResourceFile, GlobalResourceFile } : new[] { resourceFileRoot };
             foreach (string root in roots)
             {
-                string value = Lookup(root, key) ?? (key.EndsWith(".Text") ? Lookup(root, key.Substring(0, key.Length - 5)) : null);
+                string value = Lookup(root, key);
                 if (value != null) return value;
             }
             return null;

@@ -1,5 +1,6 @@
-// Stand-in for the SQL Server ADO.NET provider (System.Data.SqlClient): registered under that
-// invariant name, it hands every command to SQLite through Mono.Data.Sqlite.
+// Stand-in for the SQL Server ADO.NET provider: registered under the invariant name
+// SqlServer.StandIn (web.config, tests/app.config), it hands every command to SQLite through
+// Mono.Data.Sqlite.
 using System.Data.Common;
 using Mono.Data.Sqlite;
 
