@@ -22,12 +22,13 @@ cp src/bin/Debug/net48/*.dll stubs/SqlServer/bin/Debug/net48/SqlServer.StandIn.d
 # The module's markup and resource files: everything in src/ but code, build files and outputs.
 (cd src && find . -type f ! -name '*.cs' ! -name '*.csproj' ! -path './bin/*' ! -path './obj/*' \
   -exec cp --parents {} "$module/" \;)
-# jQuery and the jsSocials share bar come from npm, fetched once into node_modules/.
-flock "${TMPDIR:-/tmp}/xblog-npm.lock" bash -c '[ -f node_modules/jssocials/dist/jssocials.min.js ] ||
-  npm install --prefix . --no-save --no-package-lock --silent jquery@3.7.1 jssocials@1.5.0 >/dev/null'
-mkdir -p "$module/Resource/js" "$module/Resource/plugins/jssocials"
+# jQuery, the jsSocials share bar and the jQuery Bar Rating widget come from npm, fetched once into node_modules/.
+flock "${TMPDIR:-/tmp}/xblog-npm.lock" bash -c '[ -f node_modules/jquery-bar-rating/dist/jquery.barrating.min.js ] ||
+  npm install --prefix . --no-save --no-package-lock --silent jquery@3.7.1 jssocials@1.5.0 jquery-bar-rating@1.2.2 >/dev/null'
+mkdir -p "$module/Resource/js" "$module/Resource/plugins/jssocials" "$module/Resource/plugins/jquery-bar-rating"
 cp node_modules/jquery/dist/jquery.min.js "$module/Resource/js/"
 cp node_modules/jssocials/dist/jssocials.min.js node_modules/jssocials/dist/*.css "$module/Resource/plugins/jssocials/"
+cp node_modules/jquery-bar-rating/dist/jquery.barrating.min.js node_modules/jquery-bar-rating/dist/themes/css-stars.css "$module/Resource/plugins/jquery-bar-rating/"
 
 conf=$(mktemp -d)
 chmod 755 "$conf"  # the nginx worker (not root) keeps large request bodies (uploads) under it

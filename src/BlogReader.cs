@@ -17,6 +17,8 @@ namespace NorteNor.Modules.xBlog
 
         public string XmlData { get; set; }
 
+        public int ImportRecordCount { get; private set; }
+
         public override bool Import()
         {
             BlogMLBlog blog = BlogMLSerializer.Deserialize(new StringReader(XmlData));
@@ -50,6 +52,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 if (int.Parse(importer.AddPost(extPost)) > 0) count++;
             }
+            ImportRecordCount = count;
             Message = string.Format("{0} post(s) imported.", count);
             return true;
         }

@@ -11,7 +11,6 @@
     <meta id="MetaAuthor" runat="server" name="author" />
     <meta id="MetaRobots" runat="server" name="robots" content="noindex, nofollow" />
     <style id="StylePlaceholder" runat="server" visible="false"></style>
-    <link rel="stylesheet" href="<%# ModulePath %>Resource/css/manager.css" />
     <asp:PlaceHolder ID="CSS" runat="server" />
 </head>
 <body id="Body" runat="server">

@@ -61,3 +61,7 @@
         <asp:TemplateField HeaderText="Status" SortExpression="Status"><ItemTemplate></ItemTemplate></asp:TemplateField>
     </Columns>
 </asp:GridView>
+<div>
+    <% if (PageIndex > 1) { %><a href="<%= CurrentUrl %>&amp;PageIndex=<%= PageIndex - 1 %>">Previous</a><% } %>
+    <% if (PageIndex < RecordPages) { %><a href="<%= CurrentUrl %>&amp;PageIndex=<%= PageIndex + 1 %>">Next</a><% } %>
+</div>

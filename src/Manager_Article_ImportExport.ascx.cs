@@ -292,9 +292,9 @@ namespace NorteNor.Modules.xBlog
             BlogReader ieh = new BlogReader();
             ieh.BaseModule = this;
             ieh.XmlData = DataXmlString;
-            // ImportRecordCount stays 0 here, so the success message for BlogML reports 0 whatever
-            // was imported.
-            return ieh.Import();
+            bool result = ieh.Import();
+            ImportRecordCount = ieh.ImportRecordCount;
+            return result;
 
         }
         /// <summary>

@@ -223,6 +223,7 @@ namespace NorteNor.Modules.xBlog
                 post.ContentText = HttpUtility.HtmlEncode(sentPost.description);
                 post.Status = status;
                 post.Summary = sentPost.excerpt;
+                post.Tags = Common.GetStringByList(sentPost.tags);
 
                 if (sentPost.postDate != DateTime.MinValue)
                     post.PublishTime = sentPost.postDate;

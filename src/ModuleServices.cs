@@ -54,7 +54,9 @@ namespace NorteNor.Modules.xBlog
     }
 
     /// <summary>
-    /// Star rating of an article (jRating plug-in); votes go to Resource_Service.aspx?Token=ArticleRating.
+    /// Star rating of an article (jQuery Bar Rating plug-in, npm jquery-bar-rating, laid into
+    /// Resource/plugins/jquery-bar-rating by start.sh); a vote of 1-5 is posted as idBox and rate to
+    /// Resource_Service.aspx?Token=ArticleRating.
     /// </summary>
     public class jRatingHelper
     {
@@ -67,21 +69,25 @@ namespace NorteNor.Modules.xBlog
 
         public void LoadScript()
         {
-            _Module.BindStyleFile("jRating.jquery.css", _Module.ModulePath + "Resource/plugins/jRating/jRating.jquery.css");
-            _Module.BindJavaScriptFile("jRating.jquery.js", _Module.ModulePath + "Resource/plugins/jRating/jRating.jquery.js");
+            _Module.BindStyleFile("jquery.barrating.css", _Module.ModulePath + "Resource/plugins/jquery-bar-rating/css-stars.css");
+            _Module.BindJavaScriptFile("jquery.barrating.js", _Module.ModulePath + "Resource/plugins/jquery-bar-rating/jquery.barrating.min.js");
         }
 
         /// <summary>
-        /// The widget with the average of the votes kept in the article's Options (0-20).
+        /// The widget with the average of the votes kept in the article's Options (sum of the
+        /// votes of 1-5 in RatingScore, their number in RatingRequest) selected.
         /// </summary>
         public string ViewScript(NorteNor_xBlog_Articles Article)
         {
             int score = Utilities.NullToInteger(TemplateFormat.ViewItemSettingByStatic(Article, "RatingScore", 0));
             int votes = Utilities.NullToInteger(TemplateFormat.ViewItemSettingByStatic(Article, "RatingRequest", 0));
+            int average = votes > 0 ? score / votes : 0;
             string service = string.Format("{0}Resource_Service.aspx?Token=ArticleRating&ModuleId={1}&TabId={2}&PortalId={3}", _Module.ModulePath, _Module.Settings_ModuleID, _Module.TabId, _Module.PortalId);
-            return string.Format("<div class=\"xblog-rating\" id=\"xblog-rating-{0}\" data-average=\"{1}\" data-id=\"{0}\"></div>"
-                + "<script type=\"text/javascript\">jQuery(function($){{$('#xblog-rating-{0}').jRating({{phpPath:'{2}',bigStarsPath:'{3}Resource/plugins/jRating/icons/stars.png',smallStarsPath:'{3}Resource/plugins/jRating/icons/small.png',length:5,rateMax:20,step:true}});}});</script>",
-                Article.ID, votes > 0 ? score / votes : 0, service, _Module.ModulePath);
+            string options = "<option value=\"\"></option>";
+            for (int i = 1; i <= 5; i++) options += string.Format("<option value=\"{0}\"{1}>{0}</option>", i, i == average ? " selected=\"selected\"" : "");
+            return string.Format("<select class=\"xblog-rating\" id=\"xblog-rating-{0}\">{1}</select>"
+                + "<script type=\"text/javascript\">jQuery(function($){{$('#xblog-rating-{0}').barrating({{theme:'css-stars',onSelect:function(value){{if(value)$.post('{2}',{{idBox:{0},rate:value}});}}}});}});</script>",
+                Article.ID, options, service);
         }
     }
 

@@ -539,9 +539,7 @@ namespace NorteNor.Modules.xBlog
         /// </summary>
         public static void MoveField(NorteNor_xBlog_Categorys objTab, EnumMoveType type, object ModuleID)
         {
-            // ParentID is passed on as is. FindAllByModuleID only filters on values above 0, so
-            // for a top-level category (ParentID 0) the list holds every category of the module.
-            List<NorteNor_xBlog_Categorys> tabs = FindAllByModuleID(ModuleID, objTab.ParentID);
+            List<NorteNor_xBlog_Categorys> tabs = objTab.ParentID > 0 ? FindAllByModuleID(ModuleID, objTab.ParentID) : FindAllByTop(ModuleID);
             int totalTabs = tabs.Count;
 
             int tabIndex = 0;

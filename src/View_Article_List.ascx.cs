@@ -372,7 +372,7 @@ namespace NorteNor.Modules.xBlog
                 Navigation.Content = Search_Calendar.ToShortDateString();
                 Navigation.Mode = "Calendar";
                 Navigation.Title = Localization.GetString("Calendar.Navigation", this.LocalResourceFile);
-                Context.Items.Set("xBlog.SeoCanonical", tf.GoCalendarUrl(Search_Calendar.ToString("yyyy-MM-dd")));
+                Context.Items.Set("xBlog.SeoCanonical", tf.GoCalendarUrl(Search_Calendar.ToString("MM-dd-yyyy")));
             }
             //Archive 优先级大于 年
             if (!string.IsNullOrEmpty(Search_Archive))

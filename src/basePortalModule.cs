@@ -197,7 +197,7 @@ namespace NorteNor.Modules.xBlog
         public string Settings_EffectThemeName { get { return ViewSettingT("xBlog_EffectThemeName", ""); } }
         public bool Settings_EnablePublishTime { get { return ViewSettingT("xBlog_EnablePublishTime", true); } }
         public string Settings_Seo_UrlParameterName { get { return ViewSettingT("SEOSettings.ArticleUrl", ViewSettingT("xBlog_Seo_UrlParameterName", "ArticleID")); } }
-        public string xBlog_ManagerModuleAdmin { get { return ViewSettingT("xBlog_ManagerModuleAdmin", ""); } }
+        public string xBlog_ManagerModuleAdmin { get { return ViewSettingT("xBlog_ManagerModule", ""); } }
 
         public void UpdateModuleSetting(string Name, string Value)
         {
@@ -330,7 +330,7 @@ namespace NorteNor.Modules.xBlog
         }
 
         /// <summary>
-        /// Module manager: listed in xBlog_ManagerModuleAdmin as ",user:{id}" or ",role:{name}".
+        /// Module manager: listed in the setting xBlog_ManagerModule as ",user:{id}" or ",role:{name}".
         /// </summary>
         public bool IsAdmin
         {
@@ -542,16 +542,22 @@ namespace NorteNor.Modules.xBlog
         }
 
         /// <summary>
-        /// Canonical link of the article on show.
+        /// Canonical link and noindex of the page on show, as the views leave them in
+        /// Context.Items (xBlog.SeoCanonical, xBlog.SeoNoIndex).
         /// </summary>
         public void SetPageSeoMetas()
         {
-            var item = ArticleItem;
             Page page = CurrentPage;
-            if (item == null || item.ID <= 0 || page == null || page.Header == null || !Once("Canonical")) return;
-            var link = new HtmlLink { Href = FullPortalUrl(CommonFriendlyUrls.ArticleFriendlyUrl(item, this)) };
-            link.Attributes["rel"] = "canonical";
-            page.Header.Controls.Add(link);
+            if (page == null || page.Header == null || !Once("Canonical")) return;
+            string canonical = Convert.ToString(Context.Items["xBlog.SeoCanonical"]);
+            if (!string.IsNullOrEmpty(canonical))
+            {
+                var link = new HtmlLink { Href = FullPortalUrl(canonical) };
+                link.Attributes["rel"] = "canonical";
+                page.Header.Controls.Add(link);
+            }
+            if (Context.Items["xBlog.SeoNoIndex"] is bool && (bool)Context.Items["xBlog.SeoNoIndex"])
+                page.Header.Controls.Add(new HtmlMeta { Name = "robots", Content = "noindex" });
         }
 
         public string ViewUserPic(UserInfo User)
@@ -566,7 +572,6 @@ namespace NorteNor.Modules.xBlog
         public void LoadViewScript()
         {
             LoadSystemJQueryScript();
-            BindStyleFile("xBlog_View", ModulePath + "Resource/css/view.css");
             BindJavaScriptFile("xBlog_View", ModulePath + "Resource/js/view.js");
         }
 
@@ -580,8 +585,6 @@ namespace NorteNor.Modules.xBlog
         public void LoadManagerScript()
         {
             LoadSystemJQueryScript();
-            BindStyleFile("xBlog_Manager", ModulePath + "Resource/css/manager.css");
-            BindJavaScriptFile("xBlog_Manager", ModulePath + "Resource/js/manager.js");
         }
 
         public void LoadSystemJQueryScript()

@@ -277,7 +277,9 @@ namespace NorteNor.Modules.xBlog.Tests
             string day = DateTime.Now.ToString("MM-dd-yyyy");
             string calendar = Section(site.Open(null, null).Get("Default.aspx?tabid=1"), "xblog-calendar", "</table>\n");
             Assert.Contains("&Calendar=" + day + "\">" + DateTime.Now.Day + "</a>", calendar);
-            Assert.Contains(">Growing tomatoes</a>", Section(site.Open(null, null).Get("Default.aspx?tabid=1&Calendar=" + day), "class=\"xblog-list\"", "xblog-license"));
+            string list = site.Open(null, null).Get("Default.aspx?tabid=1&Calendar=" + day);
+            Assert.Contains(">Growing tomatoes</a>", Section(list, "class=\"xblog-list\"", "xblog-license"));
+            Assert.Contains("&amp;Calendar=" + day + "\" rel=\"canonical\" />", list);
         }
 
         [Fact]

@@ -112,10 +112,13 @@ namespace NorteNor.Modules.xBlog.Tests
             Func<string, Dictionary<string, object>> post = title => new Dictionary<string, object> { { "title", title }, { "description", "<p><img src=\"" + image + "\" /></p>" }, { "categories", new[] { "Uncategorized" } }, { "mt_keywords", "rpc" } };
             string first = Regex.Match(Rpc("metaWeblog.newPost", "0", "author", "author123", post("RPC one"), true), "<string>(\\d+)</string>").Groups[1].Value;
             string second = Regex.Match(Rpc("metaWeblog.newPost", "0", "author", "author123", post("RPC two"), true), "<string>(\\d+)</string>").Groups[1].Value;
-            Assert.Contains("<boolean>1</boolean>", Rpc("metaWeblog.editPost", first, "author", "author123", post("RPC one edited"), true));
+            var edited = post("RPC one edited");
+            edited["mt_keywords"] = "rpc,edited";
+            Assert.Contains("<boolean>1</boolean>", Rpc("metaWeblog.editPost", first, "author", "author123", edited, true));
 
             string read = Rpc("metaWeblog.getPost", first, "author", "author123");
             Assert.Equal("RPC one edited", Member(read, "title"));
+            Assert.Equal("rpc,edited", Member(read, "mt_keywords"));
             Assert.Contains(image, Member(read, "description"));
             Assert.Contains("<name>categories</name><value><array><data><value><string>Uncategorized</string>", read);
             // Review is on by default: the author's published post waits for approval.
@@ -179,9 +182,12 @@ namespace NorteNor.Modules.xBlog.Tests
 
             Assert.Contains("\"FileUrl\":\"/Portals/0/" + picture.FilePath + "\"", Get("Resource_Service.aspx", "&Token=PictureList"));
             Assert.Contains("\"ThumbnailUrl\":\"/Portals/0/" + picture.FilePath + "\"", Get("Resource_Service.aspx", "&Token=PictureItem&MediaID=" + picture.ID));
-            Get("Resource_Service.aspx", "&Token=ArticleRating&idBox=" + article.ID + "&rate=4");
-            Assert.Contains("\"server\":\"ok!\"", Get("Resource_Service.aspx", "&Token=ArticleRating&idBox=" + article.ID + "&rate=2"));
+            // As the rating widget posts a vote.
+            Func<int, string> vote = rate => client.PostAsync(site.BaseUrl + Module + "Resource_Service.aspx" + Query + "&Token=ArticleRating", new FormUrlEncodedContent(new Dictionary<string, string> { { "idBox", article.ID.ToString() }, { "rate", rate.ToString() } })).Result.Content.ReadAsStringAsync().Result;
+            vote(4);
+            Assert.Contains("\"server\":\"ok!\"", vote(2));
             site.InDatabase(() => Assert.Equal("[{\"Key\":\"RatingScore\",\"Value\":6},{\"Key\":\"RatingRequest\",\"Value\":2}]", NorteNor_xBlog_Articles.FindByKeyForEdit(article.ID).Options));
+            Assert.Contains("<option value=\"3\" selected=\"selected\">3</option>", client.GetStringAsync(site.BaseUrl + "Default.aspx?tabid=1&ArticleID=" + article.ID).Result);
             string page = Get("Resource_Service.aspx", "&Token=AjaxArticles&PageIndex=1&LoadDisplay=50&jsoncallback=show");
             Assert.StartsWith("show(", page);
             Assert.Contains("\"Title\":\"" + article.Title + "\"", page);

@@ -85,7 +85,7 @@ namespace NorteNor.Modules.xBlog.Tests
             using (var fresh = new SiteFixture())
             {
                 var other = fresh.Open("admin", "admin123");
-                Import(other, "1", "blog.xml", blogml);
+                Assert.Contains(Regex.Matches(blogml, "<post ").Count + " article(s) imported.", Import(other, "1", "blog.xml", blogml));
                 Assert.Equal(expected, Articles(other).Where(a => a.StartsWith("Export ")));
                 Assert.DoesNotContain("dnnFormWarning", Import(other, "0", "export.xml", xml));
                 Assert.Equal(expected.Concat(expected).OrderBy(s => s), Articles(other).Where(a => a.StartsWith("Export ")));

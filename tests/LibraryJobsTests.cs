@@ -53,9 +53,9 @@ namespace NorteNor.Modules.xBlog.Tests
             string url = Manager + "Categories";
             Assert.Contains("name=\"CtlSEOTitle\"", admin.Get(url));
             Assert.Equal("The category Travel was saved.", Message(admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", "Travel", "Categories$ddlParent", "0", "CtlSEOTitle", "Travel notes"))));
-            admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", "Food", "Categories$ddlParent", "0"));
             string travel = Regex.Match(admin.Get(url), "<option value=\"(\\d+)\">[^<]*Travel</option>").Groups[1].Value;
-            string list = admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", "Walks", "Categories$ddlParent", travel));
+            admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", "Walks", "Categories$ddlParent", travel));
+            string list = admin.PostBack(url, "Categories$cmdUpdate", Form("Categories$txtName", "Food", "Categories$ddlParent", "0"));
             Assert.Equal(new[] { "Uncategorized", "Travel", "-Walks", "Food" }, Names(list, "hlCategorie"));
             var article = new NorteNor_xBlog_Articles { Title = "Across the hills", ModuleId = 1, Status = 1, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
             site.InDatabase(() => new NorteNor_xBlog_Category_Relationships { ArticleID = article.Insert(), CategoryID = int.Parse(travel) }.Insert());

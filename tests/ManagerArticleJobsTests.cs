@@ -114,7 +114,7 @@ namespace NorteNor.Modules.xBlog.Tests
         {
             Setting("xBlog_ArticleCheck", "True");
             Setting("xBlog_ReviewNotification", "True");
-            Setting("xBlog_ManagerModuleAdmin", ",user:2");
+            Setting("xBlog_ManagerModule", ",role:Administrators");
             Write(site.Open("author", "author123"), "Waiting for review", "Article$cmdPublish");
 
             Assert.Equal(2, Article("Waiting for review").Status);
@@ -225,6 +225,11 @@ namespace NorteNor.Modules.xBlog.Tests
             string row = Regex.Match(admin.Get(bin), "(ArticleList\\$gvArticleList\\$ctl\\d+\\$btnRemove)").Groups[1].Value;
             admin.PostBack(bin, "x", new Dictionary<string, string> { { "__EVENTTARGET", row } });
             Assert.Contains("1 Items / 1 Pages", admin.Get(bin));
+
+            for (int i = 0; i < 11; i++) Insert("Paged walrus " + i, 0, 2);
+            string paged = admin.Get(list + "&SearchText=walrus");
+            Assert.Contains("11 Items / 2 Pages", paged);
+            Assert.Single(Regex.Matches(admin.Get(WebUtility.HtmlDecode(Regex.Match(paged, "<a href=\"([^\"]+)\">Next</a>").Groups[1].Value)), ">Paged walrus"));
         }
 
         [Fact]

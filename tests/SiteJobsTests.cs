@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
@@ -21,7 +23,21 @@ namespace NorteNor.Modules.xBlog.Tests
             string list = site.Open(null, null).Get("Default.aspx?tabid=1");
             Assert.Contains("ArticleID=" + article.ID + "\">" + article.Title + "</a>", list);
             Assert.Contains("Trial edition", list);
+            Assert.Contains("<link href=\"" + site.BaseUrl + "Default.aspx?tabid=1\" rel=\"canonical\" />", list);
+            Assert.Contains("<title>" + article.Title + "</title>", site.Open(null, null).Get(WebUtility.HtmlDecode(Regex.Match(list, "<a class=\"xblog-rss\" href=\"([^\"]+)\"").Groups[1].Value)));
+            Assert.Contains("<meta name=\"robots\" content=\"noindex\"", site.Open(null, null).Get("Default.aspx?tabid=1&SearchTag=none" + article.ID));
             Assert.Contains("<h1 class=\"xblog-title\">" + article.Title + "</h1>", site.Open(null, null).Get("Default.aspx?tabid=1&ArticleID=" + article.ID));
+        }
+
+        [Fact]
+        public void UnpublishedArticleSendsToTheNoticePage()
+        {
+            var draft = new NorteNor_xBlog_Articles { Title = "Draft " + Guid.NewGuid().ToString("N"), ModuleId = 1, Status = 0, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
+            site.InDatabase(() => draft.Insert());
+
+            string notice = site.Open(null, null).Get("Default.aspx?tabid=1&ArticleID=" + draft.ID);
+            Assert.Contains("<div class=\"dnnFormMessage dnnFormWarning\">This article is not published.</div>", notice);
+            Assert.Contains("<meta name=\"robots\" content=\"noindex\"", notice);
         }
 
         [Fact]
