@@ -171,7 +171,7 @@ namespace NorteNor.Modules.xBlog
                 sb.AppendFormat("<input type=\"text\" name=\"{0}\" id=\"{1}\"", ControlName, ControlID);
                 sb.AppendFormat(" class=\"form-control  input_text {0}\"", ViewVerification(FieldItem));
                 sb.AppendFormat(" style=\"width:{0}px;\"", FieldItem.Width);
-                if (!string.IsNullOrEmpty(FieldItem.DefaultValue)) sb.AppendFormat(" value=\"{0}\"", FieldItem.DefaultValue);
+                if (!string.IsNullOrEmpty(FieldItem.DefaultValue)) sb.AppendFormat(" value=\"{0}\"", HttpUtility.HtmlAttributeEncode(FieldItem.DefaultValue));
                 sb.Append(" />");
             }
 
@@ -385,11 +385,9 @@ namespace NorteNor.Modules.xBlog
                         }
 
                         string color_box = string.Format("<div class=\"color_item\" title=\"{0}\" style=\"background-color:{1}\">&nbsp</div>", optionText, optionValue);
-                        // Substring match, case-insensitive: the radio is checked when its value
-                        // appears anywhere in DefaultValue, so with values "#fff" and "#ffffff"
-                        // and a default of "#ffffff" both are checked and the browser keeps the
-                        // last one. A null DefaultValue throws here.
-                        string isChecked = FieldItem.DefaultValue.IndexOf(optionValue, StringComparison.CurrentCultureIgnoreCase) >= 0 ? "checked=\"checked\"" : "";
+                        // Case-insensitive whole-value match: with values "#fff" and "#ffffff" and
+                        // a default of "#ffffff" only the second is checked.
+                        string isChecked = string.Equals(FieldItem.DefaultValue, optionValue, StringComparison.CurrentCultureIgnoreCase) ? "checked=\"checked\"" : "";
 
                         sb.AppendFormat("<label  class=\"radio-inline\" for=\"{1}_{2}\" ><input id=\"{1}_{2}\"  type=\"radio\" name=\"{0}\" value=\"{3}\" {4} /> {5}</label>", ControlName, ControlID, i, optionValue, isChecked, color_box);
 
@@ -453,11 +451,10 @@ namespace NorteNor.Modules.xBlog
             foreach (OptionItem item in opList)
             {
                 string column3 = string.IsNullOrEmpty(item.Value) ? "disabled=\"disabled\"" : "";
-                // Same substring rule as the other lists: an option is selected whenever its value
-                // occurs inside DefaultValue, so a short value like "fa" can match a longer
-                // default. Options with an empty value are never selected and are rendered
-                // disabled.
-                string column2 = !string.IsNullOrEmpty(item.Value) && FieldItem.DefaultValue.IndexOf(item.Value, StringComparison.CurrentCultureIgnoreCase) >= 0 ? "selected=\"selected\"" : "";
+                // Same whole-value rule as the other lists, so a short value like "fa" does not
+                // match a longer default. Options with an empty value are never selected and are
+                // rendered disabled.
+                string column2 = !string.IsNullOrEmpty(item.Value) && string.Equals(FieldItem.DefaultValue, item.Value, StringComparison.CurrentCultureIgnoreCase) ? "selected=\"selected\"" : "";
 
                 sb.AppendFormat("<option value=\"{0}\" {2} {3}> {1}</option>", item.Value, item.Text, column2, column3).AppendLine();
             }
@@ -498,11 +495,9 @@ namespace NorteNor.Modules.xBlog
                         }
 
 
-                        // Selection is by case-insensitive substring of DefaultValue, not by
-                        // equality, so with a single-select list more than one option may carry
-                        // selected="selected" and the browser shows the last. A null DefaultValue
-                        // throws.
-                        string isChecked = FieldItem.DefaultValue.IndexOf(optionValue, StringComparison.CurrentCultureIgnoreCase) >= 0 ? "selected=\"selected\"" : "";
+                        // Selection is by case-insensitive equality with DefaultValue, so only the
+                        // option whose value matches it whole carries selected="selected".
+                        string isChecked = string.Equals(FieldItem.DefaultValue, optionValue, StringComparison.CurrentCultureIgnoreCase) ? "selected=\"selected\"" : "";
 
 
                         sb.AppendFormat("<option {0} value=\"{1}\">{2}</option>", isChecked, optionValue, optionText);
@@ -688,9 +683,9 @@ namespace NorteNor.Modules.xBlog
                             optionText = FormatIcon(optionText);
                         }
 
-                        // Substring match against DefaultValue, as in the colour list; an option
-                        // whose value is contained in another option's value is also checked.
-                        string isChecked = FieldItem.DefaultValue.IndexOf(optionValue, StringComparison.CurrentCultureIgnoreCase) >= 0 ? "checked=\"checked\"" : "";
+                        // Case-insensitive whole-value match against DefaultValue; only the option
+                        // equal to it is checked.
+                        string isChecked = string.Equals(FieldItem.DefaultValue, optionValue, StringComparison.CurrentCultureIgnoreCase) ? "checked=\"checked\"" : "";
 
                         sb.AppendFormat("<label  class=\"radio-inline\" for=\"{1}_{2}\" ><input id=\"{1}_{2}\"  type=\"radio\" name=\"{0}\" value=\"{3}\" {4} /> {5}</label>", ControlName, ControlID, i, optionValue, isChecked, optionText);
 
