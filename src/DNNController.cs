@@ -198,9 +198,9 @@ namespace NorteNor.Modules.xBlog
         /// <returns>匹配的用户</returns>
         public static ArrayList GetUsers(int portalId, int pageIndex, int pageSize, ref int totalRecords, string Sort, bool SortAscending)
         {
-            // The effective portal ID is taken here and again in the overload; the overload also
-            // uses it as the fallback portal for users.
-            return GetUsers(PortalController.GetEffectivePortalId(portalId), pageIndex, pageSize, ref totalRecords, Sort, SortAscending, false, false);
+            // The overload takes the effective portal ID; the portalId given here stays the
+            // fallback portal for users.
+            return GetUsers(portalId, pageIndex, pageSize, ref totalRecords, Sort, SortAscending, false, false);
         }
 
         /// <summary>
