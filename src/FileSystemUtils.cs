@@ -90,6 +90,7 @@ namespace NorteNor.Modules.xBlog
             Response.AppendHeader("content-disposition", "attachment; filename=\"" + HttpUtility.UrlEncode(FileName) + "\"");
             Response.AppendHeader("Content-Length", FileStream.Length.ToString());
             Response.ContentType = GetContentType(Path.GetExtension(FileName).Replace(".", ""));
+            FileStream.Position = 0;
             WriteStream(FileStream);
             Response.Flush();
             Response.End();
@@ -135,6 +136,8 @@ namespace NorteNor.Modules.xBlog
                     if (objResponse.IsClientConnected)
                     {
                         int len = objStream.Read(aryBytes, 0, 10000);
+                        if (len <= 0)
+                            break;
                         objResponse.OutputStream.Write(aryBytes, 0, len);
                         objResponse.Flush();
                         lngRemaining = lngRemaining - len;
@@ -192,7 +195,7 @@ namespace NorteNor.Modules.xBlog
                 {
                     fi.Directory.Create();
                 }
-                File.CreateText(FullFileName);
+                File.CreateText(FullFileName).Dispose();
                 return;
             }
             return;
