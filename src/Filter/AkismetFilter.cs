@@ -53,12 +53,18 @@ namespace NorteNor.Modules.xBlog.Filter
             {
                 Akismet api = null;
                 // Returns null when no client has been cached for this ModuleID yet.
-                blogsApi.TryGetValue(ModuleID, out api);
+                lock (syncRoot)
+                {
+                    blogsApi.TryGetValue(ModuleID, out api);
+                }
                 return api;
             }
             set
             {
-                blogsApi[ModuleID] = value;
+                lock (syncRoot)
+                {
+                    blogsApi[ModuleID] = value;
+                }
             }
         }
 
