@@ -84,7 +84,11 @@ namespace NorteNor.Modules.xBlog
                     else
                     {
                         //只取指定菜单
-                        _InitMenuTabCollection.Add(items.Find(r => r.Token == OnlyMenu));
+                        var onlyItem = items.Find(r => r.Token == OnlyMenu);
+                        if (onlyItem != null)
+                        {
+                            _InitMenuTabCollection.Add(onlyItem);
+                        }
                     } 
                 }
                 return _InitMenuTabCollection;
