@@ -204,7 +204,7 @@ namespace NorteNor.Modules.xBlog
                 else
                 {
                     mTips.IsPostBack = false;
-                    mTips.LoadMessage("SaveArticleError", EnumTips.Success, this, Article.Title);
+                    mTips.LoadMessage("SaveArticleError", EnumTips.Errored, this, Article.Title);
                 }
             }
             catch (Exception exc)
@@ -240,7 +240,7 @@ namespace NorteNor.Modules.xBlog
                 else
                 {
                     mTips.IsPostBack = false;
-                    mTips.LoadMessage("SaveArticleError", EnumTips.Success, this, Article.Title);
+                    mTips.LoadMessage("SaveArticleError", EnumTips.Errored, this, Article.Title);
                 }
             }
             catch (Exception exc)
@@ -259,8 +259,9 @@ namespace NorteNor.Modules.xBlog
             try
             {
                 NorteNor_xBlog_Articles Article = Entity<NorteNor_xBlog_Articles>.FindByKeyForEdit(this.ArticleID);
-                Article.Status = 4;
-                if (Article != null && Article.ID > 0 && Article.Update() > 0)
+                bool CanDelete = Article != null && Article.ID > 0 && (IsAdministrator || IsAdmin || Article.CreateUser == UserId);
+                if (CanDelete) Article.Status = 4;
+                if (CanDelete && Article.Update() > 0)
                 {
                     mTips.LoadMessage("DeleteArticleSuccess", EnumTips.Success, this, Article.Title);
                     Response.Redirect(xUrl("ArticleList"), false);
@@ -268,7 +269,7 @@ namespace NorteNor.Modules.xBlog
                 else
                 {
                     mTips.IsPostBack = false;
-                    mTips.LoadMessage("DeleteArticleError", EnumTips.Success, this, Article.Title);
+                    mTips.LoadMessage("DeleteArticleError", EnumTips.Errored, this, Article != null ? Article.Title : "");
                 }
             }
             catch (Exception exc)
@@ -329,14 +330,14 @@ namespace NorteNor.Modules.xBlog
         {
             if (ArticleID > 0)
             {
-                cmdDelete.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                cmdDelete.Attributes.Add("onClick", "javascript:return confirm('" + System.Web.HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
                 cmdDelete.Visible = true;
                 hlPreview.NavigateUrl = DotNetNuke.Common.Globals.NavigateURL(this.TabId, "", new string[] { string.Format("Preview=true&{0}={1}", Settings_Seo_UrlParameterName, this.ArticleID) });
                 hlPreview.Visible = true;
             }
 
             hlAddCategory.NavigateUrl = xUrl("Categories");
-            hlAddCategory.Attributes.Add("onclick", string.Format("return confirm('{0}');", Localization.GetString("hlAddCategory.Confirm", this.LocalResourceFile)));
+            hlAddCategory.Attributes.Add("onclick", string.Format("return confirm('{0}');", System.Web.HttpUtility.JavaScriptStringEncode(Localization.GetString("hlAddCategory.Confirm", this.LocalResourceFile))));
 
             hlAdditionalPicture.Attributes.Add("data-href", string.Format("{0}Resource_FeaturedImage.aspx?PortalId={1}&TabId={2}&ModuleId={3}&language={4}", ModulePath, PortalId, TabId, ModuleId, language));
 
@@ -492,6 +493,9 @@ namespace NorteNor.Modules.xBlog
 
             Article = this.ArticleItem;
 
+            if (Article.ID > 0 && !IsAdministrator && !IsAdmin && Article.CreateUser != UserId)
+                return false;
+
             Article.Title = Common.ReplaceEscape(txtTitle.Text);
             Article.Summary = Common.ReplaceEscape(txtSummary.Text);
             Article.ContentText = Server.HtmlEncode(txtContentText.Text);
@@ -503,8 +507,11 @@ namespace NorteNor.Modules.xBlog
             Article.Tags = txtTags.Text;
             Article.AdditionalPicture = Convert.ToInt32(hfAdditionalPicture.Value);
 
-            Article.Feature = WebHelper.GetIntParam(Request, ddlFeature.UniqueID, 0);
-            Article.TopStatus = WebHelper.GetIntParam(Request, ddlTopStatus.UniqueID, 0);
+            if (IsAdministrator || IsAdmin)
+            {
+                Article.Feature = WebHelper.GetIntParam(Request, ddlFeature.UniqueID, 0);
+                Article.TopStatus = WebHelper.GetIntParam(Request, ddlTopStatus.UniqueID, 0);
+            }
             Article.Per_AllUsers = cbPermissionsAllUsers.Checked ? 0 : 1;
             string AllText, AllValue;
             WebHelper.GetSelected(cblPermissionsRoles, out AllText, out AllValue);
@@ -559,7 +566,7 @@ namespace NorteNor.Modules.xBlog
             }
             #endregion
             #region ArticleAuthor
-            Article.CreateUser = WebHelper.GetIntParam(Request, hfArticleAuthor.UniqueID, UserId);
+            Article.CreateUser = (IsAdministrator || IsAdmin) ? WebHelper.GetIntParam(Request, hfArticleAuthor.UniqueID, UserId) : UserId;
             #endregion
 
             if (string.IsNullOrEmpty(Article.FriendlyUrl))
@@ -818,6 +825,7 @@ namespace NorteNor.Modules.xBlog
             List<GroupEntity> _ItemGroupDB = Setting_ItemGroupDB;
             if (_ItemGroupDB == null || _ItemGroupDB.Count <= 0)
             {
+                if (_ItemGroupDB == null) _ItemGroupDB = new List<GroupEntity>();
                 foreach (SettingEntity ItemSetting in Setting_ItemSettingDB)
                 {
                     if (!_ItemGroupDB.Exists(r1 => r1.Name == ItemSetting.Group))
