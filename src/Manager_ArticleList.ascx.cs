@@ -62,7 +62,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 if (!string.IsNullOrEmpty(Search_Title))
                 {
-                    _param.Add(string.Format("SearchText={0}", Search_Title));
+                    _param.Add(string.Format("SearchText={0}", HttpUtility.UrlEncode(Search_Title)));
                 }
                 return xUrl("", "", "ArticleList", _param.ToArray());
             }
@@ -192,12 +192,12 @@ namespace NorteNor.Modules.xBlog
             {
                 _searchList.Add(new SearchParam(NorteNor_xBlog_Articles.Columns.Status, ArticleStatus, SearchType.Equal));
             }
-            // Search_Title was URL-encoded by btnSearch_Click, so it is decoded here both for the
+            // Search_Title is already decoded by the request, so it is used as is both for the
             // text box and for the Like filter.
             if (!string.IsNullOrEmpty(Search_Title))
             {
-                txtSearch.Text = HttpUtility.UrlDecode(Search_Title);
-                _searchList.Add(new SearchParam(NorteNor_xBlog_Articles.Columns.Title, HttpUtility.UrlDecode(Search_Title), SearchType.Like));
+                txtSearch.Text = Search_Title;
+                _searchList.Add(new SearchParam(NorteNor_xBlog_Articles.Columns.Title, Search_Title, SearchType.Like));
             }
             return _searchList;
         }
@@ -301,18 +301,18 @@ namespace NorteNor.Modules.xBlog
                     // moved to the bin.
                     if (_item.Status == (int)EnumArticleStatus.Deleted)
                     {
-                        _btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
-                        _btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                        _btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
+                        _btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
                     }
                     else
                     {
-                        _btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + ViewResourceText("DeleteRecycleItem", "Are you sure to move it to recycle bin?") + "');");
-                        _btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + ViewResourceText("DeleteRecycleItem", "Are you sure to move it to recycle bin?") + "');");
+                        _btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(ViewResourceText("DeleteRecycleItem", "Are you sure to move it to recycle bin?")) + "');");
+                        _btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(ViewResourceText("DeleteRecycleItem", "Are you sure to move it to recycle bin?")) + "');");
                     }
                     _hlEdit.NavigateUrl = _hlMobileEdit.NavigateUrl = xUrl("ArticleID", _item.ID.ToString(),"Article");
                     _hlNewsletter.Attributes.Add("data-href", string.Format("{0}Resource_Newsletter.aspx?PortalId={1}&TabId={2}&ModuleId={3}&language={4}&ArticleID={5}", ModulePath, PortalId, TabId, ModuleId, language, _item.ID));
                     _liNewsletterClientID.Text = _hlNewsletter.ClientID;
-                    _HLArticleTitle.Text = _item.Title;
+                    _HLArticleTitle.Text = HttpUtility.HtmlEncode(Common.RestoreEscape(_item.Title));
                     _HLArticleTitle.NavigateUrl = CommonFriendlyUrls.ArticleFriendlyUrl(_item, this);
                     //作者
                     var _user = new UserController().GetUser(PortalId, _item.CreateUser);
@@ -378,7 +378,7 @@ namespace NorteNor.Modules.xBlog
                             }
                             else
                             {
-                                mTips.LoadMessage("DeleteArticleError", EnumTips.Success, this, _article.Title);
+                                mTips.LoadMessage("DeleteArticleError", EnumTips.Error, this, _article.Title);
                             }
                         }
                         else
@@ -391,7 +391,7 @@ namespace NorteNor.Modules.xBlog
                             }
                             else
                             {
-                                mTips.LoadMessage("DeleteArticleError", EnumTips.Success, this, _article.Title);
+                                mTips.LoadMessage("DeleteArticleError", EnumTips.Error, this, _article.Title);
                             }
                         }
                         BindDataList();
@@ -409,9 +409,9 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                // The text is URL-encoded before it goes into CurrentUrl, because CurrentUrl
-                // formats SearchText without escaping it. BindSearch decodes it again.
-                Search_Title = HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                // The text is stored as typed, because CurrentUrl URL-encodes SearchText when it
+                // builds the URL.
+                Search_Title = txtSearch.Text.Trim();
                 // Passing false lets the request finish instead of aborting the thread. This keeps
                 // the ThreadAbortException that Response.Redirect(url) would raise from reaching
                 // this catch block.

@@ -230,6 +230,9 @@ namespace NorteNor.Modules.xBlog.Tests
             string paged = admin.Get(list + "&SearchText=walrus");
             Assert.Contains("11 Items / 2 Pages", paged);
             Assert.Single(Regex.Matches(admin.Get(WebUtility.HtmlDecode(Regex.Match(paged, "<a href=\"([^\"]+)\">Next</a>").Groups[1].Value)), ">Paged walrus"));
+
+            Insert("Listed notes on C++", 1, 2);
+            Assert.Contains("1 Items / 1 Pages", admin.PostBack(list, "ArticleList$btnSearch", new Dictionary<string, string> { { "ArticleList$txtSearch", "C++" } }));
         }
 
         [Fact]
