@@ -34,7 +34,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 if (!string.IsNullOrEmpty(Search_Title))
                 {
-                    strList.Add(string.Format("SearchText={0}", Search_Title));
+                    strList.Add(string.Format("SearchText={0}", System.Web.HttpUtility.UrlEncode(Search_Title)));
                 }
                 return this.xUrl("", "", EnumPageItem.Comments.ToString(), strList.ToArray());
             }
@@ -139,8 +139,8 @@ namespace NorteNor.Modules.xBlog
 
             if (!string.IsNullOrEmpty(Search_Title))
             {
-                txtSearch.Text = System.Web.HttpUtility.UrlDecode(Search_Title);
-                queryParamList.Add(new SearchParam("ContentText", System.Web.HttpUtility.UrlDecode(Search_Title), SearchType.Like));
+                txtSearch.Text = Search_Title;
+                queryParamList.Add(new SearchParam("ContentText", Search_Title, SearchType.Like));
             }
 
             return queryParamList;
@@ -224,7 +224,10 @@ namespace NorteNor.Modules.xBlog
             }
             else
             {
-                ID = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
+                if (e.Row.DataItem != null)
+                {
+                    ID = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
+                }
                 TableCell tc = new TableCell();
                 tc.Width = Unit.Pixel(5);
                 tc.Text = string.Format("<label> <input name='Checkbox' id='Checkbox' value='{0}' type='checkbox' type-item=\"true\" class=\"input_text\" /></label>", ID);
@@ -246,8 +249,8 @@ namespace NorteNor.Modules.xBlog
                     LinkButton btnMobileRemove = e.Row.FindControl("btnMobileRemove") as LinkButton;
 
                     btnRemove.CommandArgument = btnMobileRemove.CommandArgument = oItem.ID.ToString();
-                    btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + DotNetNuke.Services.Localization.Localization.GetString("DeleteItem") + "');");
-                    btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + DotNetNuke.Services.Localization.Localization.GetString("DeleteItem") + "');");
+                    btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + System.Web.HttpUtility.JavaScriptStringEncode(DotNetNuke.Services.Localization.Localization.GetString("DeleteItem")) + "');");
+                    btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + System.Web.HttpUtility.JavaScriptStringEncode(DotNetNuke.Services.Localization.Localization.GetString("DeleteItem")) + "');");
                     //编辑
                     hlMobileEdit.NavigateUrl = hlEdit.NavigateUrl = this.xUrl("CommentID", oItem.ID.ToString(), EnumPageItem.Comment.ToString());
 
@@ -261,7 +264,7 @@ namespace NorteNor.Modules.xBlog
 
                     // 文章标题
                     HyperLink hlArticleTitle = e.Row.FindControl("HLCommentTitle") as HyperLink;
-                    hlArticleTitle.Text = oItem.Title;
+                    hlArticleTitle.Text = System.Web.HttpUtility.HtmlEncode(Common.RestoreEscape(oItem.Title));
                     hlArticleTitle.NavigateUrl = this.xUrl("ArticleID", oItem.ArticleID.ToString(), EnumPageItem.Article.ToString());
                 }
             }
@@ -314,7 +317,7 @@ namespace NorteNor.Modules.xBlog
                         }
                         else
                         {
-                            mTips.LoadMessage("DeleteCommentError", EnumTips.Success, this, eItem.Title);
+                            mTips.LoadMessage("DeleteCommentError", EnumTips.Error, this, eItem.Title);
                         }
                         BindDataList();
                     }
@@ -335,7 +338,7 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                Search_Title = System.Web.HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                Search_Title = txtSearch.Text.Trim();
                 Response.Redirect(CurrentUrl, false);
             }
             catch (System.Exception exc)
