@@ -91,11 +91,10 @@ namespace NorteNor.Modules.xBlog
                     // in the module's no_image.png.
                     imgThemeThumbnails.Attributes.Add("onError", string.Format("this.src='{0}Resource/images/no_image.png'", ModulePath));
                     imgThemeThumbnails.ToolTip = Settings_EffectThemeName;
-                    // Picks the first theme whose folder name contains the saved name, ignoring
-                    // case. For example, a saved name "blue" matches "Blue" or "DarkBlue",
-                    // whichever comes first in folder order. When nothing matches, ImageUrl stays
-                    // empty and the onError placeholder shows.
-                    var imgItem = kList.Find(r1 => r1.Key.IndexOf(Settings_EffectThemeName, StringComparison.CurrentCultureIgnoreCase) >= 0);
+                    // Picks the theme whose folder name equals the saved name, ignoring case. For
+                    // example, a saved name "blue" matches "Blue" but not "DarkBlue". When nothing
+                    // matches, ImageUrl stays empty and the onError placeholder shows.
+                    var imgItem = kList.Find(r1 => string.Equals(r1.Key, Settings_EffectThemeName, StringComparison.CurrentCultureIgnoreCase));
                     imgThemeThumbnails.ImageUrl = imgItem != null ? imgItem.Value.ToString() : string.Empty;
                     imgThemeThumbnails.Visible = true;
                 }
@@ -120,7 +119,8 @@ namespace NorteNor.Modules.xBlog
         private void SetDataItem()
         {
             SetThemeSettings();
-            UpdateModuleSetting("xBlog_EffectThemeName", this.ddlThemeName.Items[this.ddlThemeName.SelectedIndex].Text);
+            if (this.ddlThemeName.SelectedIndex >= 0)
+                UpdateModuleSetting("xBlog_EffectThemeName", this.ddlThemeName.Items[this.ddlThemeName.SelectedIndex].Text);
         }
 
         /// <summary>
@@ -311,6 +311,7 @@ namespace NorteNor.Modules.xBlog
 
             if (gDB == null || gDB.Count <= 0)
             {
+                if (gDB == null) gDB = new List<GroupEntity>();
                 foreach (SettingEntity ItemSetting in this.Setting_EffectSettingDB)
                 {
                     if (!gDB.Exists(r1 => r1.Name == ItemSetting.Group))
