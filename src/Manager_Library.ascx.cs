@@ -63,9 +63,9 @@ namespace NorteNor.Modules.xBlog
                 }
                 if (!string.IsNullOrEmpty(Search_Title))
                 {
-                    // Search_Title is expected to be URL-encoded already, as btnSearch_Click
-                    // stores it encoded and BindSearch decodes it.
-                    paramList.Add(string.Format("SearchText={0}", Search_Title));
+                    // Search_Title holds plain text and is URL-encoded here; reading the query
+                    // string decodes it.
+                    paramList.Add(string.Format("SearchText={0}", HttpUtility.UrlEncode(Search_Title)));
                 }
                 return xUrl("", "", "Library", paramList.ToArray());
             }
@@ -166,10 +166,10 @@ namespace NorteNor.Modules.xBlog
             }
             if (!string.IsNullOrEmpty(Search_Title))
             {
-                // The encoded URL value is decoded both for the search box and for the Like match,
-                // so the box shows what the user typed.
-                txtSearch.Text = HttpUtility.UrlDecode(Search_Title);
-                where.Add(new SearchParam("Name", HttpUtility.UrlDecode(Search_Title), SearchType.Like));
+                // The value read from the query string is already decoded and is used as is for the
+                // search box and for the Like match, so the box shows what the user typed.
+                txtSearch.Text = Search_Title;
+                where.Add(new SearchParam("Name", Search_Title, SearchType.Like));
             }
 
             return where;
@@ -235,9 +235,10 @@ namespace NorteNor.Modules.xBlog
             }
             else
             {
-                // Non-header rows include the footer and empty rows; Eval of ID assumes a data
+                // Non-header rows include the footer and empty rows; ID is read only when a data
                 // item is present there.
-                id = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
+                if (e.Row.DataItem != null)
+                    id = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
                 TableCell tcBox = new TableCell();
                 tcBox.Width = Unit.Pixel(5);
                 tcBox.Text = string.Format(@"<label> <input name='Checkbox' id='Checkbox' value='{0}' type='checkbox' type-item=""true"" class=""input_text"" /></label>", id);
@@ -259,8 +260,8 @@ namespace NorteNor.Modules.xBlog
                     LinkButton btnRemove = e.Row.FindControl("btnRemove") as LinkButton;
                     LinkButton btnMobileRemove = e.Row.FindControl("btnMobileRemove") as LinkButton;
                     btnRemove.CommandArgument = btnMobileRemove.CommandArgument = item.ID.ToString();
-                    btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
-                    btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                    btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
+                    btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
 
                     hlMobileEdit.NavigateUrl = hlEdit.NavigateUrl = xUrl("ID", item.ID.ToString(), "AddMedia");
                     // Cell indexes 3 to 5 are shifted by the checkbox cell added in RowCreated.
@@ -269,7 +270,7 @@ namespace NorteNor.Modules.xBlog
                     {
                         UserInfo ui = UserController.GetUserById(PortalId, item.LastUser);
                         if (ui != null && ui.UserID > 0)
-                            e.Row.Cells[3].Text = string.Format("{0}<br />{1}", ui.Username, ui.DisplayName);
+                            e.Row.Cells[3].Text = string.Format("{0}<br />{1}", HttpUtility.HtmlEncode(ui.Username), HttpUtility.HtmlEncode(ui.DisplayName));
                     }
                     e.Row.Cells[4].Text = item.LastTime.ToShortDateString();
                     e.Row.Cells[5].Text = EnumHelper.GetEnumTextVal(item.Status, typeof(EnumFileStatus));
@@ -354,7 +355,7 @@ namespace NorteNor.Modules.xBlog
                         }
                         else
                         {
-                            this.mTips.LoadMessage("DeleteMediaLibraryError", EnumTips.Success, this, item.FileName);
+                            this.mTips.LoadMessage("DeleteMediaLibraryError", EnumTips.Error, this, item.FileName);
                         }
 
                         this.BindDataList();
@@ -374,9 +375,8 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                // Stored encoded so CurrentUrl can put it into the query string; BindSearch
-                // decodes it.
-                Search_Title = HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                // Stored as typed; CurrentUrl encodes it for the query string.
+                Search_Title = txtSearch.Text.Trim();
                 Response.Redirect(CurrentUrl, false);
             }
             catch (Exception exc)
@@ -424,7 +424,7 @@ namespace NorteNor.Modules.xBlog
                                 }
                                 else
                                 {
-                                    this.mTips.LoadMessage("DeleteMediaLibraryError", EnumTips.Success, this, item.FileName);
+                                    this.mTips.LoadMessage("DeleteMediaLibraryError", EnumTips.Error, this, item.FileName);
                                 }
                             }
                         }
