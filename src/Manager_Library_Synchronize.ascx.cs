@@ -60,8 +60,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    // The zero-result message is still sent with the Success tip type.
-                    mTips.LoadMessage("SynchronizeFilesError", EnumTips.Success, this);
+                    mTips.LoadMessage("SynchronizeFilesError", EnumTips.Error, this);
                     Response.Redirect(xUrl("Synchronize"), false);
                 }
             }
@@ -91,9 +90,9 @@ namespace NorteNor.Modules.xBlog
             BindFileList(dirInfo);
             labShowWebFolderPath.Text = string.Format("WebSite Root: {0}", webFolder);
             labShowFolderPath.Text = string.Format("Server Path: {0}", serverFolder);
-            // The confirm text is put straight into a single-quoted script string, so a localized
-            // text holding an apostrophe would end that string early.
-            cmdSynchronizeFiles.Attributes.Add("onClick", "javascript:return confirm('" + ViewResourceText("cmdSynchronizeFilesConfirm", "Are you sure you want to synchronize all files?") + "');");
+            // The confirm text is encoded for a single-quoted script string, so a localized
+            // text holding an apostrophe cannot end that string early.
+            cmdSynchronizeFiles.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(ViewResourceText("cmdSynchronizeFilesConfirm", "Are you sure you want to synchronize all files?")) + "');");
             hlReturnLibrary.NavigateUrl = xUrl("Library");
         }
 
@@ -139,7 +138,7 @@ namespace NorteNor.Modules.xBlog
 
         #region Synchronize
         /// <summary>
-        /// Imports every file in the folder; unlike the preview list this does not skip Thumbs.db.
+        /// Imports every file in the folder; like the preview list this skips Thumbs.db.
         /// </summary>
         public int SynchronizeAllFiles()
         {
@@ -153,6 +152,7 @@ namespace NorteNor.Modules.xBlog
             }
 
             var list = Common.Split(dirInfo.GetFiles(), 1, int.MaxValue);
+            list.RemoveAll(r => r.Name.IndexOf("Thumbs.db", StringComparison.CurrentCultureIgnoreCase) >= 0);
             foreach (var fileInfo in list)
             {
                 // Each file adds 0 or 1, so the total equals the rows inserted.
@@ -175,7 +175,7 @@ namespace NorteNor.Modules.xBlog
             media.FileExtension = Path.GetExtension(media.FileName).Replace(".", "");
             // Replace removes every occurrence of the extension text, not only the suffix:
             // "a.jpg.jpg" becomes "a".
-            media.Name = Path.GetFileName(media.FileName).Replace(Path.GetExtension(media.FileName), "");
+            media.Name = string.IsNullOrEmpty(Path.GetExtension(media.FileName)) ? Path.GetFileName(media.FileName) : Path.GetFileName(media.FileName).Replace(Path.GetExtension(media.FileName), "");
             media.Status = 1;
 
             try
@@ -183,7 +183,7 @@ namespace NorteNor.Modules.xBlog
                 // This is a substring test, not a list lookup, so "jp", "png,gif" or an empty
                 // extension also pass; any image that fails to load is caught below and left
                 // without size or EXIF data.
-                if ("png,gif,jpg,jpeg,bmp,webp".IndexOf(media.FileExtension) >= 0)
+                if ("png,gif,jpg,jpeg,bmp,webp".IndexOf(media.FileExtension, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     // The using block releases the file handle so the later move is not blocked by
                     // the open image.

@@ -214,6 +214,9 @@ namespace NorteNor.Modules.xBlog.Tests
             for (int i = 0; i < 50 && Directory.GetFiles(folder).Length > 0; i++) System.Threading.Thread.Sleep(100);
             Assert.Empty(Directory.GetFiles(folder));
             Assert.Contains("There are no files in this folder to import.", admin.Get(url));
+
+            File.WriteAllText(Path.Combine(folder, "README"), "read me");
+            Assert.Equal("1 files were imported into the library.", Message(admin.PostBack(url, "Synchronize$cmdSynchronizeFiles", Form())));
         }
     }
 }
