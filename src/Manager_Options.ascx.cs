@@ -129,9 +129,9 @@ namespace NorteNor.Modules.xBlog
                 for (int i = 0; i < cblManagerModule.Items.Count; i++)
                 {
                     // Stored as a comma-led list such as ",role:Editors,user:12", so a match is
-                    // looked up with a leading comma. The match is a substring test with no
-                    // trailing delimiter, so "user:1" also matches inside ",user:12".
-                    if (manageModuleString.IndexOf(string.Format(",{0}", cblManagerModule.Items[i].Value)) >= 0) cblManagerModule.Items[i].Selected = true;
+                    // looked up with a leading comma. A trailing comma is added to both sides so
+                    // "user:1" does not match inside ",user:12".
+                    if ((manageModuleString + ",").IndexOf(string.Format(",{0},", cblManagerModule.Items[i].Value)) >= 0) cblManagerModule.Items[i].Selected = true;
                 }
             }
 
