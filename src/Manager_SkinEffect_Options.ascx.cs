@@ -120,9 +120,9 @@ namespace NorteNor.Modules.xBlog
                     // no_image placeholder.
                     imgThemeThumbnails.Attributes.Add("onError", string.Format("this.src='{0}Resource/images/no_image.png'", ModulePath));
                     imgThemeThumbnails.ToolTip = Settings_SkinEffectThemeName;
-                    // Matching is a case-insensitive substring test, so a saved name of "Blue"
-                    // also matches a folder "DarkBlue"; the first match in folder order wins.
-                    KeyValueEntity kvd = kvds.Find(r1 => r1.Key.IndexOf(Settings_SkinEffectThemeName, StringComparison.CurrentCultureIgnoreCase) >= 0);
+                    // Matching is a case-insensitive comparison of the whole folder name, so a
+                    // saved name of "Blue" does not match a folder "DarkBlue".
+                    KeyValueEntity kvd = kvds.Find(r1 => string.Equals(r1.Key, Settings_SkinEffectThemeName, StringComparison.CurrentCultureIgnoreCase));
                     // With no match the URL is empty and the onError fallback shows the
                     // placeholder.
                     imgThemeThumbnails.ImageUrl = (kvd != null ? kvd.Value.ToString() : "");
@@ -141,7 +141,8 @@ namespace NorteNor.Modules.xBlog
             SetThemeSettings();
             // Saves the selected item's Text, the folder name, not its Value, which is the
             // thumbnail URL.
-            UpdateModuleSetting("xBlog_SkinEffectThemeName", ddlThemeName.Items[ddlThemeName.SelectedIndex].Text);
+            if (ddlThemeName.SelectedIndex >= 0)
+                UpdateModuleSetting("xBlog_SkinEffectThemeName", ddlThemeName.Items[ddlThemeName.SelectedIndex].Text);
         }
 
         /// <summary>
