@@ -65,7 +65,7 @@ namespace NorteNor.Modules.xBlog
                 pic.Attributes.Add("onError", string.Format("this.src='{0}Resource/images/no_image.png'", ModulePath));
                 if (!string.IsNullOrEmpty(model.Thumbnails))
                 {
-                    if (model.Thumbnails.IndexOf("http://", StringComparison.CurrentCultureIgnoreCase) >= 0) pic.ImageUrl = model.Thumbnails;
+                    if (model.Thumbnails.IndexOf("http://", StringComparison.CurrentCultureIgnoreCase) >= 0 || model.Thumbnails.IndexOf("https://", StringComparison.CurrentCultureIgnoreCase) >= 0) pic.ImageUrl = model.Thumbnails;
                     else pic.ImageUrl = string.Format("{0}SkinEffects/{1}/{2}", ModulePath, model.Name, model.Thumbnails);
                 }
 
