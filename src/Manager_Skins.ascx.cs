@@ -113,7 +113,7 @@ namespace NorteNor.Modules.xBlog
                     imgPicture.Attributes.Add("onError", string.Format("this.src='{0}Resource/images/no_image.png'", ModulePath));
                     if (!string.IsNullOrEmpty(entity.Thumbnails))
                     {
-                        if (entity.Thumbnails.IndexOf("http://", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                        if (entity.Thumbnails.IndexOf("http://", StringComparison.CurrentCultureIgnoreCase) >= 0 || entity.Thumbnails.IndexOf("https://", StringComparison.CurrentCultureIgnoreCase) >= 0)
                             imgPicture.ImageUrl = entity.Thumbnails;
                         else
                             imgPicture.ImageUrl = string.Format("{0}Skins/{1}/{2}", ModulePath, item.Name, entity.Thumbnails);
