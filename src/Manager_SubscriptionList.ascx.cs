@@ -105,18 +105,18 @@ namespace NorteNor.Modules.xBlog
                     args.Add(string.Format("sort_f={0}", Orderfld));
                 }
 
-                // Leaves out sort_t when it is 0. The next request then falls back to the default
-                // of 1, so a 0 is not carried over.
-                if (OrderType > 0)
+                // Writes sort_t for 0 as well, so an ascending sort is carried over to the next
+                // request instead of falling back to the default of 1.
+                if (OrderType >= 0)
                 {
                     args.Add(string.Format("sort_t={0}", OrderType));
                 }
 
                 if (!String.IsNullOrEmpty(Search_Title))
                 {
-                    // Search_Title is put in as-is. btnSearch_Click URL-encodes it before it gets
-                    // here, and BindSearch decodes it again.
-                    args.Add(string.Format("SearchText={0}", Search_Title));
+                    // Search_Title holds plain text and is URL-encoded here. The request decodes
+                    // it again when the query string is read.
+                    args.Add(string.Format("SearchText={0}", HttpUtility.UrlEncode(Search_Title)));
                 }
 
                 return xUrl("", "", "NewsletterList", args.ToArray());
@@ -273,8 +273,8 @@ namespace NorteNor.Modules.xBlog
             {
                 // Refills the search box with the decoded text so the user sees what was typed and
                 // not its URL-encoded form.
-                this.txtSearch.Text = HttpUtility.UrlDecode(this.Search_Title);
-                where.Add(new SearchParam("SubscriptionEmail", HttpUtility.UrlDecode(this.Search_Title), SearchType.Like));
+                this.txtSearch.Text = this.Search_Title;
+                where.Add(new SearchParam("SubscriptionEmail", this.Search_Title, SearchType.Like));
             }
 
             return where;
@@ -333,9 +333,12 @@ namespace NorteNor.Modules.xBlog
             }
             else
             {
-                // RowCreated also fires for footer and pager rows. It relies on DataBinder.Eval
-                // finding an ID on whatever DataItem those rows carry.
-                ArticleID = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
+                // RowCreated also fires for footer and pager rows, and for rows recreated from
+                // view state. The ID is read only when a DataItem is present.
+                if (e.Row.DataItem != null)
+                {
+                    ArticleID = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
+                }
 
                 //添加复选框
                 TableCell Cell = new TableCell();
@@ -361,8 +364,8 @@ namespace NorteNor.Modules.xBlog
                     var btnRemove = e.Row.FindControl("btnRemove") as LinkButton;
                     var btnMobileRemove = e.Row.FindControl("btnMobileRemove") as LinkButton;
                     btnRemove.CommandArgument = btnMobileRemove.CommandArgument = item.ID.ToString();
-                    btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
-                    btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                    btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
+                    btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
                     // Edit links always go to the NewsletterEmail control and pass the row's real
                     // type. The edit page then switches panels on that type.
                     hlMobileEdit.NavigateUrl =
@@ -441,7 +444,7 @@ namespace NorteNor.Modules.xBlog
                         }
                         else
                         {
-                            this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.success, this, item.SubscriptionEmail);
+                            this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.error, this, item.SubscriptionEmail);
                         }
 
                         this.BindDataList();
@@ -458,9 +461,9 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                // Encoded here and decoded in BindSearch, so text with & or = cannot break the
-                // query string that CurrentUrl builds.
-                this.Search_Title = HttpUtility.UrlEncode(this.txtSearch.Text.Trim());
+                // Kept as plain text here. CurrentUrl encodes it, so text with & or = cannot break
+                // the query string it builds.
+                this.Search_Title = this.txtSearch.Text.Trim();
                 Response.Redirect(this.CurrentUrl, false);
             }
             catch (Exception ex)
@@ -502,7 +505,7 @@ namespace NorteNor.Modules.xBlog
                                     }
                                     else
                                     {
-                                        this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.success, this, item.SubscriptionEmail);
+                                        this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.error, this, item.SubscriptionEmail);
                                     }
                                 }
                                 else
