@@ -125,37 +125,44 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    // These overloads take To and BCC but no CC argument, and the body format is
-                    // given as the string "html".
+                    // These calls use the same overload as above, with the SSL flag false.
                     if (!string.IsNullOrEmpty(mailInfo.Attachments))
                     {
                         strResult = DotNetNuke.Services.Mail.Mail.SendMail(
                             sMailFrom,
                             mailInfo.MailTo,
+                            mailInfo.MailCC,
                             mailInfo.MailBCC,
+                            DotNetNuke.Services.Mail.MailPriority.Normal,
                             mailInfo.Subject,
+                            MailFormat.Html,
+                            Encoding.UTF8,
                             mailInfo.Content,
                             mailInfo.Attachments, //attachments
-                            "html",               //body Format
                             mailInfo.SMTPServer,
                             mailInfo.SMTPAuthentication,
                             mailInfo.SMTPUsername,
-                            mailInfo.SMTPPassword);
+                            mailInfo.SMTPPassword,
+                            bUseEmailDigest);
                     }
                     else
                     {
                         strResult = DotNetNuke.Services.Mail.Mail.SendMail(
                             sMailFrom,
                             mailInfo.MailTo,
+                            mailInfo.MailCC,
                             mailInfo.MailBCC,
+                            DotNetNuke.Services.Mail.MailPriority.Normal,
                             mailInfo.Subject,
+                            MailFormat.Html,
+                            Encoding.UTF8,
                             mailInfo.Content,
                             "", //attachments
-                            "html",               //body Format
                             mailInfo.SMTPServer,
                             mailInfo.SMTPAuthentication,
                             mailInfo.SMTPUsername,
-                            mailInfo.SMTPPassword);
+                            mailInfo.SMTPPassword,
+                            bUseEmailDigest);
                     }
                 }
             }
