@@ -253,7 +253,31 @@ namespace NorteNor.Modules.xBlog
                             item = list[0];
                             // QuoteCount is recomputed from the articles rather than incremented,
                             // so calling this repeatedly for the same tags gives the same count.
-                            item.QuoteCount = NorteNor_xBlog_Articles.FindCount(q2);
+                            // The LIKE tests also match longer tags that start or end with this
+                            // text, so the candidates are checked tag by tag here.
+                            int candidates = NorteNor_xBlog_Articles.FindCount(q2);
+                            int quoteCount = 0;
+                            if (candidates > 0)
+                            {
+                                int tc2 = 0;
+                                q2.PageSize = candidates;
+                                List<NorteNor_xBlog_Articles> articles = NorteNor_xBlog_Articles.FindAll(q2, out tc2);
+                                if (articles != null)
+                                {
+                                    foreach (NorteNor_xBlog_Articles article in articles)
+                                    {
+                                        foreach (string articleTag in WebHelper.GetList(article.Tags))
+                                        {
+                                            if (articleTag != null && string.Equals(articleTag.Trim(), TagItem.Trim(), StringComparison.OrdinalIgnoreCase))
+                                            {
+                                                quoteCount++;
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                            item.QuoteCount = quoteCount;
                             // A tag that no article in this module and site still uses is deleted,
                             // which is how unused tags are cleared.
                             if (item.QuoteCount > 0)
