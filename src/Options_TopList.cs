@@ -91,7 +91,7 @@ namespace NorteNor.Modules.xBlog
             controller.UpdateModuleSetting(ModuleId, "xBlog_TopList_DisplayNumber", txtDisplayNumber.Text.Trim());
             controller.UpdateModuleSetting(ModuleId, "xBlog_TopList_Type", rblTopListType.Items[rblTopListType.SelectedIndex].Value);
             controller.UpdateModuleSetting(ModuleId, "xBlog_TopList_Feature", rblFeature.Items[rblFeature.SelectedIndex].Value);
-            controller.UpdateModuleSetting(ModuleId, "xBlog_TopList_Categories", ddlCategories.Items[ddlCategories.SelectedIndex].Value);
+            controller.UpdateModuleSetting(ModuleId, "xBlog_TopList_Categories", ddlCategories.SelectedIndex >= 0 ? ddlCategories.Items[ddlCategories.SelectedIndex].Value : string.Empty);
             mTips.IsPostBack = true;
             mTips.LoadMessage("UpdateSettingsSuccess", EnumTips.Success, this, "");
             SynchronizeModule();
