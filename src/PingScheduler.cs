@@ -40,23 +40,28 @@ namespace NorteNor.Modules.xBlog
             private Thread worker;
             private Queue<PingArticleInfo> queueMessage;
             private bool working = false;
+            private readonly object syncRoot = new object();
             /// <summary>
             /// 消息队列数量
             /// </summary>
             public int Count
             {
-                get { return queueMessage.Count; }
+                get { lock (syncRoot) { return queueMessage.Count; } }
             }
 
             public void Start()
             {
-                if (!working)
+                lock (syncRoot)
                 {
-                    queueMessage = new Queue<PingArticleInfo>();
-                    worker = new Thread(WorkerHandler);
-                    worker.IsBackground = true;
-                    worker.Priority = ThreadPriority.BelowNormal;
-                    worker.Start();
+                    if (!working)
+                    {
+                        working = true;
+                        queueMessage = new Queue<PingArticleInfo>();
+                        worker = new Thread(WorkerHandler);
+                        worker.IsBackground = true;
+                        worker.Priority = ThreadPriority.BelowNormal;
+                        worker.Start();
+                    }
                 }
             }
 
@@ -71,10 +76,13 @@ namespace NorteNor.Modules.xBlog
 
             public int AssignMessage(PingArticleInfo message)
             {
-                Start();
+                lock (syncRoot)
+                {
+                    Start();
 
-                queueMessage.Enqueue(message);
-                return Count;
+                    queueMessage.Enqueue(message);
+                    return Count;
+                }
             }
 
             ~Worker()
@@ -88,11 +96,15 @@ namespace NorteNor.Modules.xBlog
 
                 while (working)
                 {
-                    while (queueMessage.Count > 0)
+                    while (Count > 0)
                     {
                         try
                         {
-                            PingArticleInfo message = queueMessage.Dequeue();
+                            PingArticleInfo message;
+                            lock (syncRoot)
+                            {
+                                message = queueMessage.Dequeue();
+                            }
                             PingHelper objPing = new PingHelper(message);
                             objPing.SendPing(message.Urls);
                         }
