@@ -52,8 +52,8 @@ namespace NorteNor.Modules.xBlog
 
         /// <summary>
         /// Rebuilds this popup's address from the current field values, so a redirect carries the
-        /// list state forward. Each parameter is added only when set: Status when &gt;= 0, sort_f
-        /// when non-empty, sort_t and UserType when &gt; 0, and SearchText when non-empty. For
+        /// list state forward. Each parameter is added only when set: Status and sort_t when
+        /// &gt;= 0, sort_f when non-empty, UserType when &gt; 0, and SearchText when non-empty. For
         /// example, Orderfld "Title" with OrderType 1 adds &amp;sort_f=Title&amp;sort_t=1.
         /// PageIndex is never written, so every redirect lands on page 1.
         /// </summary>
@@ -63,10 +63,10 @@ namespace NorteNor.Modules.xBlog
             {
                 List<string> param = new List<string>();
                 if (ArticleStatus >= 0) { param.Add(string.Format("Status={0}", ArticleStatus)); }
-                if (!string.IsNullOrEmpty(Orderfld)) { param.Add(string.Format("sort_f={0}", Orderfld)); }
-                if (OrderType > 0) { param.Add(string.Format("sort_t={0}", OrderType)); }
+                if (!string.IsNullOrEmpty(Orderfld)) { param.Add(string.Format("sort_f={0}", System.Web.HttpUtility.UrlEncode(Orderfld))); }
+                if (OrderType >= 0) { param.Add(string.Format("sort_t={0}", OrderType)); }
                 if (Search_UserType > 0) { param.Add(string.Format("UserType={0}", Search_UserType)); }
-                if (!string.IsNullOrEmpty(Search_Title)) { param.Add(string.Format("SearchText={0}", Search_Title)); }
+                if (!string.IsNullOrEmpty(Search_Title)) { param.Add(string.Format("SearchText={0}", System.Web.HttpUtility.UrlEncode(Search_Title))); }
 
                 StringBuilder sb = new StringBuilder();
                 sb.AppendFormat("{0}?Master=Popup_Authors&PortalId={1}&TabId={2}&ModuleId={3}&language={4}", "Popup_Masters.aspx", PortalId, TabId, ModuleId, language);
