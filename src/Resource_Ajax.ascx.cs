@@ -400,8 +400,8 @@ namespace NorteNor.Modules.xBlog
                         {
                             strRes.Append(",");
                         }
-                        // Tag text goes into the JSON unescaped.
-                        strRes.AppendFormat("{{ \"id\": \"{0}\", \"label\": \"{1}\", \"value\": \"{1}\" }}", Tags[i].ID, Tags[i].ContentText);
+                        // Tag text is JSON-escaped before it goes into the string values.
+                        strRes.AppendFormat("{{ \"id\": \"{0}\", \"label\": \"{1}\", \"value\": \"{1}\" }}", Tags[i].ID, HttpUtility.JavaScriptStringEncode(Tags[i].ContentText));
                         list.Add(Tags[i].ContentText);
                     }
                 }
@@ -442,7 +442,7 @@ namespace NorteNor.Modules.xBlog
                         // module folder.
                         strCoverUrl = string.Format(@"{0}NorteNor_xBlog\thumbnails\{1}\{2}_{3}_{4}_{5}.{6}",
                                 PortalSettings.HomeDirectoryMapPath, objFile.ModuleId, objFile.ID, nWidth, nHeight
-                                , mode, objFile.FileExtension);
+                                , Path.GetFileName(mode), objFile.FileExtension);
                     }
 
                     FileInfo downloadFile = new FileInfo(strCoverUrl);
@@ -496,8 +496,7 @@ namespace NorteNor.Modules.xBlog
 
         #region Sitemap
         /// <summary>
-        /// Exceptions are swallowed, so any error leaves whatever has been written so far as the
-        /// response.
+        /// Any error is logged and answered with a 500 status and an empty body.
         /// </summary>
         private void PushSiteMap()
         {
@@ -510,6 +509,13 @@ namespace NorteNor.Modules.xBlog
             }
             catch (Exception ex)
             {
+                if (!(ex is System.Threading.ThreadAbortException))
+                {
+                    DotNetNuke.Services.Exceptions.Exceptions.LogException(ex);
+                    Response.Clear();
+                    Response.StatusCode = 500;
+                    Response.End();
+                }
             }
         }
 
@@ -638,6 +644,9 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
+                XmlConvert.VerifyXmlChars(URL);
+                XmlConvert.VerifyXmlChars(changefreq);
+                XmlConvert.VerifyXmlChars(priority);
                 writer.WriteStartElement("url");
                 writer.WriteElementString("loc", URL);
                 // lastmod is formatted with a fixed +00:00 offset whatever the DateTime kind, so
@@ -650,6 +659,7 @@ namespace NorteNor.Modules.xBlog
             }
             catch (Exception exc)
             {
+                DotNetNuke.Services.Exceptions.Exceptions.LogException(exc);
             }
         }
         #endregion
