@@ -66,7 +66,7 @@ namespace NorteNor.Modules.xBlog
                 writer.WriteStartElement("author");
                 writer.WriteAttributeString("id", user.UserID.ToString());
                 writer.WriteAttributeString("date-created", user.CreatedOnDate.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
-                writer.WriteAttributeString("date-modified", user.CreatedOnDate.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("date-modified", user.LastModifiedOnDate.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("approved", user.Membership.Approved ? "true" : "false");
                 writer.WriteAttributeString("email", user.Email);
                 writer.WriteAttributeString("displayname", user.DisplayName);
@@ -278,7 +278,7 @@ namespace NorteNor.Modules.xBlog
                     // The post-url is built by CommonFriendlyUrls from the post and this page.
                     writer.WriteAttributeString("post-url", CommonFriendlyUrls.ArticleFriendlyUrl(post, this));
                     writer.WriteAttributeString("type", "normal");
-                    writer.WriteAttributeString("hasexcerpt", (!string.IsNullOrEmpty(post.ContentText)).ToString().ToLowerInvariant());
+                    writer.WriteAttributeString("hasexcerpt", (!string.IsNullOrEmpty(post.Summary)).ToString().ToLowerInvariant());
                     writer.WriteAttributeString("views", post.ViewCount.ToString());
                     // Only Status 1 exports as published and any other status gives false, while
                     // approved is always true.

@@ -32,6 +32,7 @@ namespace DotNetNuke.Entities.Users
         public bool IsDeleted { get; set; }
         public int AffiliateID { get; set; } = -1;
         public DateTime CreatedOnDate { get; set; }
+        public DateTime LastModifiedOnDate { get; set; }
         public UserMembership Membership { get; set; } = new UserMembership();
         public UserProfile Profile { get { return profile ?? (profile = new UserProfile(UserID)); } }
 
@@ -88,7 +89,7 @@ namespace DotNetNuke.Entities.Users
 
     public class UserController : Framework.ServiceLocator<IUserController, UserController>, IUserController
     {
-        private const string Select = "SELECT u.UserID, u.Username, u.FirstName, u.LastName, u.DisplayName, u.Email, u.IsSuperUser, u.IsDeleted, u.AffiliateId, u.UpdatePassword, u.CreatedOnDate, up.PortalId, up.Authorised, up.CreatedDate"
+        private const string Select = "SELECT u.UserID, u.Username, u.FirstName, u.LastName, u.DisplayName, u.Email, u.IsSuperUser, u.IsDeleted, u.AffiliateId, u.UpdatePassword, u.CreatedOnDate, u.LastModifiedOnDate, up.PortalId, up.Authorised, up.CreatedDate"
             + " FROM {o}Users u LEFT JOIN {o}UserPortals up ON up.UserId = u.UserID AND up.PortalId = @p0 WHERE (up.PortalId IS NOT NULL OR u.IsSuperUser = 1) ";
 
         protected override Func<IUserController> GetFactory() { return () => new UserController(); }
@@ -100,6 +101,7 @@ namespace DotNetNuke.Entities.Users
                 UserID = HostDb.Int(r, "UserID"), PortalID = HostDb.Int(r, "PortalId"), Username = HostDb.Str(r, "Username"), FirstName = HostDb.Str(r, "FirstName"),
                 LastName = HostDb.Str(r, "LastName"), DisplayName = HostDb.Str(r, "DisplayName"), Email = HostDb.Str(r, "Email"), IsSuperUser = HostDb.Bool(r, "IsSuperUser"),
                 IsDeleted = HostDb.Bool(r, "IsDeleted"), AffiliateID = HostDb.Int(r, "AffiliateId"), CreatedOnDate = HostDb.Date(r, "CreatedOnDate"),
+                LastModifiedOnDate = HostDb.Date(r, "LastModifiedOnDate"),
                 Membership = new UserMembership { Approved = HostDb.Bool(r, "Authorised") || HostDb.Bool(r, "IsSuperUser"), CreatedDate = HostDb.Date(r, "CreatedOnDate"), UpdatePassword = HostDb.Bool(r, "UpdatePassword") }
             };
         }
@@ -149,8 +151,8 @@ namespace DotNetNuke.Entities.Users
 
         public static void UpdateUser(int portalId, UserInfo user)
         {
-            HostDb.Execute("UPDATE {o}Users SET Username = @p1, FirstName = @p2, LastName = @p3, DisplayName = @p4, Email = @p5, IsDeleted = @p6, UpdatePassword = @p7 WHERE UserID = @p0",
-                user.UserID, user.Username, user.FirstName, user.LastName, user.DisplayName, user.Email, user.IsDeleted, user.Membership.UpdatePassword);
+            HostDb.Execute("UPDATE {o}Users SET Username = @p1, FirstName = @p2, LastName = @p3, DisplayName = @p4, Email = @p5, IsDeleted = @p6, UpdatePassword = @p7, LastModifiedOnDate = @p8 WHERE UserID = @p0",
+                user.UserID, user.Username, user.FirstName, user.LastName, user.DisplayName, user.Email, user.IsDeleted, user.Membership.UpdatePassword, DateTime.Now);
             HostDb.Execute("UPDATE {o}UserPortals SET Authorised = @p2 WHERE UserId = @p0 AND PortalId = @p1", user.UserID, portalId, user.Membership.Approved);
             var current = HttpContext.Current?.Items["UserInfo"] as UserInfo;
             if (current != null && current.UserID == user.UserID) HttpContext.Current.Items["UserInfo"] = user;

@@ -71,7 +71,7 @@ namespace DotNetNuke.HostSite
             HostDb.Execute("INSERT INTO {o}HostSettings (SettingName, SettingValue) VALUES ('FileExtensions', 'jpg,jpeg,gif,png,bmp,webp,svg,txt,pdf,doc,docx,xls,xlsx,zip,xml,mp3,mp4')");
             foreach (var u in Users)
             {
-                int id = HostDb.Insert("INSERT INTO {o}Users (Username, FirstName, LastName, DisplayName, Email, IsSuperUser, Password, CreatedOnDate) VALUES (@p0, @p0, '', @p1, @p2, @p3, @p4, @p5)",
+                int id = HostDb.Insert("INSERT INTO {o}Users (Username, FirstName, LastName, DisplayName, Email, IsSuperUser, Password, CreatedOnDate, LastModifiedOnDate) VALUES (@p0, @p0, '', @p1, @p2, @p3, @p4, @p5, @p5)",
                     u[0], u[2], u[0] + "@example.com", u[3] == "1", UserController.HashPassword(u[1]), DateTime.Now);
                 HostDb.Execute("INSERT INTO {o}UserPortals (UserId, PortalId, CreatedDate, Authorised) VALUES (@p0, 0, @p1, 1)", id, DateTime.Now);
                 foreach (string role in new[] { "Registered Users", u[4] }.Where(r => r != ""))
