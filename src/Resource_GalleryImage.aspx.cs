@@ -44,8 +44,8 @@ namespace NorteNor.Modules.xBlog
                 List<string> marrurl = new List<string>();
                 if (ArticleStatus >= 0) marrurl.Add(string.Format("Status={0}", ArticleStatus));
                 if (!string.IsNullOrEmpty(Orderfld)) marrurl.Add(string.Format("sort_f={0}", Orderfld));
-                if (OrderType > 0) marrurl.Add(string.Format("sort_t={0}", OrderType));
-                if (!string.IsNullOrEmpty(Search_Title)) marrurl.Add(string.Format("SearchText={0}", Search_Title));
+                if (OrderType >= 0) marrurl.Add(string.Format("sort_t={0}", OrderType));
+                if (!string.IsNullOrEmpty(Search_Title)) marrurl.Add(string.Format("SearchText={0}", HttpUtility.UrlEncode(Search_Title)));
                 // The picker is hosted by the featured image, gallery and attachments pages: back to the one in use.
                 if (!string.IsNullOrEmpty(Request.QueryString["Insert"])) marrurl.Add(string.Format("Insert={0}", HttpUtility.UrlEncode(Request.QueryString["Insert"])));
                 StringBuilder sb = new StringBuilder();
@@ -96,7 +96,7 @@ namespace NorteNor.Modules.xBlog
             if (!Request.FilePath.EndsWith("Resource_Attachments.aspx", StringComparison.OrdinalIgnoreCase))
                 llSearch.Add(new SearchParam("FileExtension", "'jpg','jpeg','gif','png','bmp','webp','svg'", SearchType.In));
             if (ArticleStatus >= 0) llSearch.Add(new SearchParam("Status", ArticleStatus, SearchType.Equal));
-            if (!String.IsNullOrEmpty(Search_Title)) { txtSearch.Text = HttpUtility.UrlDecode(Search_Title); llSearch.Add(new SearchParam("Name", HttpUtility.UrlDecode(Search_Title), SearchType.Like)); }
+            if (!String.IsNullOrEmpty(Search_Title)) { txtSearch.Text = Search_Title; llSearch.Add(new SearchParam("Name", Search_Title, SearchType.Like)); }
             return llSearch;
         }
         #endregion
@@ -145,7 +145,7 @@ namespace NorteNor.Modules.xBlog
                     }
                 }
             }
-            else
+            else if (e.Row.RowType == DataControlRowType.DataRow && e.Row.DataItem != null)
             {
                 id = Convert.ToInt32(DataBinder.Eval(e.Row.DataItem, "ID"));
                 string FilePath = Convert.ToString(DataBinder.Eval(e.Row.DataItem, "FilePath"));
@@ -170,7 +170,7 @@ namespace NorteNor.Modules.xBlog
                 TableCell chk = new TableCell();
                 chk.Width = Unit.Pixel(5);
                 chk.Text = string.Format(" <input name='Checkbox' id='Checkbox' value='{0}' title='{1}' file='{2}' type='checkbox' data-json='{3}'  />", id,
-                       GetPhotoExtension(FileExtension, FilePath), FileName, js.Serialize(dicMedia));
+                       HttpUtility.HtmlAttributeEncode(GetPhotoExtension(FileExtension, FilePath)), HttpUtility.HtmlAttributeEncode(FileName), HttpUtility.HtmlAttributeEncode(js.Serialize(dicMedia)));
                 e.Row.Cells.AddAt(0, chk);
             }
         }
@@ -220,7 +220,7 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                Search_Title = HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                Search_Title = txtSearch.Text.Trim();
                 Response.Redirect(CurrentUrl);
             }
             catch (Exception ex)

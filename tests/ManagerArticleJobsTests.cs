@@ -159,9 +159,9 @@ namespace NorteNor.Modules.xBlog.Tests
             var author = site.Open("author", "author123");
             string url = Module + "Resource_FeaturedImage.aspx" + Query + "&Insert=true";
             string images = author.Get(url);
-            Assert.Contains("data-json='{\"ID\":\"" + id + "\",\"Name\":\"picker-lighthouse\"", images);
+            Assert.Contains("data-json='{&quot;ID&quot;:&quot;" + id + "&quot;,&quot;Name&quot;:&quot;picker-lighthouse&quot;", images);
             Assert.DoesNotContain("picker-manual", images);
-            Assert.Contains("data-json='{\"ID\":\"" + manual + "\",\"Name\":\"picker-manual\"", author.Get(Module + "Resource_Attachments.aspx" + Query));
+            Assert.Contains("data-json='{&quot;ID&quot;:&quot;" + manual + "&quot;,&quot;Name&quot;:&quot;picker-manual&quot;", author.Get(Module + "Resource_Attachments.aspx" + Query));
 
             string found = author.PostBack(url, "Resource_GalleryImage$btnSearch", new Dictionary<string, string> { { "Resource_GalleryImage$txtSearch", "lighthouse" } });
             Assert.Contains("action=\"Resource_FeaturedImage.aspx?PortalId=0&amp;TabId=1&amp;ModuleId=1&amp;language=&amp;Status=1&amp;sort_t=1&amp;SearchText=lighthouse&amp;Insert=true\"", found);
