@@ -112,6 +112,7 @@ namespace NorteNor.Modules.xBlog
         private void HandleMethod(HttpContext context)
         {
             if (!IsEdit) throw new HttpRequestValidationException("You are not permitted to access this page! :(");
+            if (ModuleConfiguration == null || ModuleConfiguration.PortalID != PortalId) throw new HttpRequestValidationException("You are not permitted to access this page! :(");
             switch (context.Request.HttpMethod)
             {
                 case "HEAD":
@@ -153,7 +154,7 @@ namespace NorteNor.Modules.xBlog
         {
             int id = WebHelper.GetIntParam(context.Request, "ID", 0);
             NorteNor_xBlog_Multimedia f = NorteNor_xBlog_Multimedia.FindByKeyForEdit(id);
-            if (f != null && f.ID > 0)
+            if (f != null && f.ID > 0 && f.ModuleId == ModuleId && f.PortalId == PortalId)
                 {
                     string filePath = HttpContext.Current.Server.MapPath(GetPhotoPath(f.FilePath));
                     //删除文章与媒体的关系
@@ -226,7 +227,7 @@ namespace NorteNor.Modules.xBlog
                     xt.FileSize = inputStream.ContentLength / 1024;
                     xt.FileMate = WebHelper.leftx(FileSystemUtils.GetContentType(Path.GetExtension(xt.FileName).Replace(".", "")), 30);
                     xt.FileExtension = (Path.GetExtension(xt.FileName)).Replace(".", "");
-                    xt.Name = Common.ReplaceNoCase(Path.GetFileName(filename).Replace(xt.FileExtension, ""), ".", "");
+                    xt.Name = Path.GetFileNameWithoutExtension(filename);
                     xt.Status = 1;
                     try
                     {
@@ -265,6 +266,7 @@ namespace NorteNor.Modules.xBlog
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     QueryParam qp = new QueryParam();
                     qp.ReturnFields = qp.Orderfld = "Sort"; qp.OrderType = 1;
@@ -293,7 +295,7 @@ namespace NorteNor.Modules.xBlog
                         xt.FileSize = file.ContentLength / 1024;
                         xt.FileMate = WebHelper.leftx(FileSystemUtils.GetContentType(Path.GetExtension(xt.FileName).Replace(".", "")), 30);
                         xt.FileExtension = (Path.GetExtension(xt.FileName)).Replace(".", "");
-                        xt.Name = Common.ReplaceNoCase(Path.GetFileName(filename).Replace(xt.FileExtension, ""), ".", "");
+                        xt.Name = Path.GetFileNameWithoutExtension(filename);
                         xt.Status = 1;
                         try
                         {
@@ -332,6 +334,7 @@ namespace NorteNor.Modules.xBlog
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                         QueryParam qp = new QueryParam();
                         qp.ReturnFields = qp.Orderfld = "Sort"; qp.OrderType = 1;
