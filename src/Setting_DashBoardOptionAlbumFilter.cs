@@ -33,6 +33,12 @@ namespace NorteNor.Modules.xBlog
             txtDisplaySize.Text = Settings["xBlog_DashBoard_DisplaySize"] != null ? Convert.ToString(Settings["xBlog_DashBoard_DisplaySize"]) : "0";
             WebHelper.BindList(rblSequence, typeof(EnumArticleSequence));
             WebHelper.SelectedListByValue(rblSequence, Settings["xBlog_DashBoard_ArticleSequence"] != null ? Convert.ToInt32(Settings["xBlog_DashBoard_ArticleSequence"]) : 0);
+            ListItem liAlbumsDisplay = rblAlbumsDisplay.Items.FindByValue(Settings["xBlog_DashBoard_AlbumsDisplay"] != null ? Convert.ToString(Settings["xBlog_DashBoard_AlbumsDisplay"]) : "");
+            if (liAlbumsDisplay != null)
+            {
+                rblAlbumsDisplay.ClearSelection();
+                liAlbumsDisplay.Selected = true;
+            }
             WebHelper.BindList<NorteNor_xBlog_Categorys>(lboxChooseCategories, NorteNor_xBlog_Categorys.FindAllByModuleID(Settings_ModuleID), "Name", "ID");
             WebHelper.BindItem(lboxChooseCategories, "All Categories", "");
             List<string> lCategoryIDs = WebHelper.GetList(Settings["xBlog_DashBoard_ChooseCategories"] != null ? Convert.ToString(Settings["xBlog_DashBoard_ChooseCategories"]) : "");
@@ -89,7 +95,7 @@ namespace NorteNor.Modules.xBlog
                     objModules.UpdateModuleSetting(ModuleId, "xBlog_DashBoard_ArticleSequence", rblSequence.Items[rblSequence.SelectedIndex].Value);
                 }
 
-                if (divAlbumsDisplay.Visible)
+                if (divAlbumsDisplay.Visible && rblAlbumsDisplay.SelectedIndex >= 0)
                 {
                     objModules.UpdateModuleSetting(ModuleId, "xBlog_DashBoard_AlbumsDisplay", rblAlbumsDisplay.Items[rblAlbumsDisplay.SelectedIndex].Value);
                 }
