@@ -15,6 +15,7 @@ namespace NorteNor.Modules.xBlog
         private static readonly ShareProviders provider;
         private basePortalModule _Context;
         private List<ServiceDB> _ServiceDBs = new List<ServiceDB>();
+        private readonly object _syncRoot = new object();
 
         /// <summary>
         /// The static constructor creates the single instance once per AppDomain, so every request
@@ -61,17 +62,22 @@ namespace NorteNor.Modules.xBlog
         /// </summary>
         public virtual bool Execute(basePortalModule baseModule, NorteNor_xBlog_Articles Article)
         {
-            // Context is kept on the shared instance, so the ServiceDBs getter below resolves the
-            // XML path from this module.
-            Context = baseModule;
             bool flag = false;
-            string shareItems = Context.ViewSettingT<string>("Share.ShareEnable", "");
+            string shareItems = baseModule.ViewSettingT<string>("Share.ShareEnable", "");
             if (!string.IsNullOrEmpty(shareItems))
             {
                 List<string> shareItemd = WebHelper.GetList(shareItems);
                 if (shareItemd != null && shareItemd.Count > 0)
                 {
-                    List<ServiceDB> ServiceDBs = this.ServiceDBs;
+                    List<ServiceDB> ServiceDBs;
+                    // Context is kept on the shared instance, so the ServiceDBs getter resolves the
+                    // XML path from this module; the lock keeps another request from changing it
+                    // in between.
+                    lock (_syncRoot)
+                    {
+                        Context = baseModule;
+                        ServiceDBs = this.ServiceDBs;
+                    }
                     if (ServiceDBs != null && ServiceDBs.Count > 0)
                     {
                         foreach (string ShareItem in shareItemd)
@@ -93,7 +99,7 @@ namespace NorteNor.Modules.xBlog
                                         // was created.
                                         if (iSend != null && !string.IsNullOrEmpty(serviceDB.Name))
                                         {
-                                            bool result = iSend.Execute(Context, Article);
+                                            bool result = iSend.Execute(baseModule, Article);
                                             if (result)
                                             {
                                                 flag = true;
