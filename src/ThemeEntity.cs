@@ -140,6 +140,7 @@ namespace NorteNor.Modules.xBlog
                     try
                     {
                         DotNetNuke.Common.Utilities.FileSystemUtils.DownloadFile(strZipFile);
+                        Result = true;
                     }
                     catch
                     {
