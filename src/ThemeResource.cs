@@ -11,6 +11,7 @@ namespace NorteNor.Modules.xBlog
         private string _FileName = string.Empty;
         private string _FilePath = string.Empty;
         private string _Suffix = string.Empty;
+        private static readonly string[] AllowedResourceTypes = new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp", ".ico", ".svg", ".css", ".js", ".htm", ".html", ".txt", ".xml", ".swf", ".ttf", ".otf", ".eot", ".woff", ".woff2" };
 
         public ThemeResource(FileInfo Resource)
         {
@@ -55,6 +56,10 @@ namespace NorteNor.Modules.xBlog
             bool Result = false;
             if (Path.GetExtension(PostedFile.FileName).ToLower() != ".zip")
             {
+                if (Array.IndexOf(AllowedResourceTypes, Path.GetExtension(PostedFile.FileName).ToLower()) < 0)
+                {
+                    return Result;
+                }
                 string realTheme = pmb.Server.MapPath(string.Format("{0}Resource/Themes/{1}/{2}", pmb.ModulePath, ThemeItem.Name, Path.GetFileName(PostedFile.FileName)));
                 FileInfo fi = new FileInfo(realTheme);
                 //判断是否为根目录
