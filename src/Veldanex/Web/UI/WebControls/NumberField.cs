@@ -26,16 +26,27 @@ namespace Veldanex.Web.UI.WebControls
             base.InitializeCell(cell, cellType, rowState, rowIndex);
             if (cellType == DataControlCellType.DataCell)
             {
-                // rowIndex is the row's position on the current page, so numbering restarts at 1
-                // on every page; IsContinuousArrange is not read here.
-                cell.Text = Convert.ToString(rowIndex + 1);
+                // rowIndex is the row's position on the current page; when IsContinuousArrange is
+                // set, numbering continues across pages.
+                int number = rowIndex + 1;
+                GridView grid = Control as GridView;
+                if (_IsContinuousArrange && grid != null && grid.AllowPaging)
+                {
+                    number += grid.PageIndex * grid.PageSize;
+                }
+                cell.Text = Convert.ToString(number);
             }
         }
         protected override DataControlField CreateField()
         {
-            // Needed when the framework clones fields; the clone starts with IsContinuousArrange
-            // reset to true.
+            // Needed when the framework clones fields; CopyProperties carries IsContinuousArrange
+            // over to the clone.
             return new NumberField();
+        }
+        protected override void CopyProperties(DataControlField newField)
+        {
+            ((NumberField)newField).IsContinuousArrange = _IsContinuousArrange;
+            base.CopyProperties(newField);
         }
     }
 }
