@@ -109,7 +109,7 @@ namespace NorteNor.Modules.xBlog
             {
                 if (DataItem != null && DataItem.ID > 0 && DataItem.Status != (int)EnumStatus.已删除 && (DataItem.ModuleId == ModuleId || DataItem.ModuleId == Settings_ModuleID))
                 {
-                    if ((DataItem.Status == (int)EnumStatus.已通过 && IsPublishTime(DataItem)) || (Preview && DataItem.Status == (int)EnumStatus.待审核))
+                    if ((DataItem.Status == (int)EnumStatus.已通过 && IsPublishTime(DataItem)) || (Preview && (IsEditable || (UserId > 0 && DataItem.CreateUser == UserId)) && DataItem.Status == (int)EnumStatus.待审核))
                     {
                         //状态为预览，判断访问用户是否具有浏览权限
                         if (IsPreView(DataItem))
@@ -277,7 +277,7 @@ namespace NorteNor.Modules.xBlog
             xQuery.Orderfld = string.Format("{0} desc ,{1}", "LevelID", "ID");
             xQuery.OrderType = 1;
             xQuery.PageSize = PageSize;
-            xQuery.PageIndex = PageIndex;
+            xQuery.PageIndex = ParentID > 0 ? 1 : PageIndex;
             xQuery.Where.Add(new SearchParam("Status", (int)EnumStatus.已通过, SearchType.Equal));
             xQuery.Where.Add(new SearchParam("ParentID", ParentID, SearchType.Equal));
             xQuery.Where.Add(new SearchParam("ArticleID", DataItem.ID, SearchType.Equal));
@@ -410,7 +410,7 @@ namespace NorteNor.Modules.xBlog
         /// <returns></returns>
         int SubmitComments()
         {
-            int state = (int)EnumStatus.已通过;
+            int state = int.MinValue;
             string Contents = WebHelper.GetStringParam(Request, string.Format("CtlTextArea{0}", Settings_ModuleID), "", true);
             int Reply_ID = WebHelper.GetIntParam(Request, hfReply_ID.UniqueID, 0);
             string Reply_UserName = WebHelper.GetStringParam(Request, hfReply_UserName.UniqueID, "", true);
@@ -503,9 +503,9 @@ namespace NorteNor.Modules.xBlog
                 ht.Add("Comment", Comment);
 
                 // 发送评论回复到邮箱
-                if (Comment.ParentID > 0 && _userinfo.Email.ToLower() != Comment.Email.ToLower())
+                NorteNor_xBlog_Comments parentComment = Comment.ParentID > 0 ? NorteNor_xBlog_Comments.FindByKeyForEdit(Comment.ParentID) : null;
+                if (parentComment != null && !string.Equals(parentComment.Email, Comment.Email, StringComparison.OrdinalIgnoreCase))
                 {
-                    NorteNor_xBlog_Comments parentComment = NorteNor_xBlog_Comments.FindByKeyForEdit(Comment.ParentID);
                     ht.Add("ParentComment", parentComment);
                     xEmailInfo.Content = ViewTemplate(DB, "mail_commentreply.html", ht, xf);
                     xEmailInfo.Subject = string.Format(Localization.GetString("Email_CommentReplyTitle.EmailText", Localization.GetResourceFile(this, "Message.ascx.resx")), "", ArticleItem.Title);
@@ -639,7 +639,7 @@ namespace NorteNor.Modules.xBlog
                     //评论
                     int r = SubmitComments();
                     string message = string.Empty;
-                    if (r != (int)EnumStatus.已通过)
+                    if (r != int.MinValue && r != (int)EnumStatus.已通过)
                     {
                         message = ViewResourceText("CommentNotify", "Comment submitted and will be displayed after review.");
                     }

@@ -124,15 +124,18 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Matches("<div class=\"xblog-comment xblog-reply\"><strong>Replier</strong>[^<]*<p>@Visitor thanks</p>", page);
             Assert.Equal(first.ID, Comments(article.ID).Last().ParentID);
             Assert.StartsWith("New reply to your comment on \"" + article.Title + "\"", Mail("visitor@example.org", "<blockquote>@Visitor thanks</blockquote>"));
+
+            site.Open("author", "author123").PostBack(url, "ctr1$ctl00$SubmitButton", new Dictionary<string, string> { { "CtlTextArea1", "@Visitor from the author" }, { "ctr1$ctl00$hfReply_ID", first.ID.ToString() }, { "ctr1$ctl00$hfReply_UserName", "Visitor" } });
+            Assert.NotNull(Mail("visitor@example.org", "<blockquote>@Visitor from the author</blockquote>"));
         }
 
         [Fact]
-        public void EmptyCommentStoresNothingAndShowsTheCodesMessage()
+        public void EmptyCommentStoresNothingAndClaimsNoSuccess()
         {
             Setting(Blog, "xBlog_EnabledComment", "1");
             var article = Article("Empty comment");
             string page = site.Open(null, null).PostBack("Default.aspx?tabid=1&ArticleID=" + article.ID, "ctr1$ctl00$SubmitButton", new Dictionary<string, string> { { "CtlTextArea1", "" }, { "CtlTextUserName1", "Nobody" } });
-            Assert.Contains("Comments have been submitted successfully.", page);
+            Assert.DoesNotContain("Comments have been submitted successfully.", page);
             Assert.Empty(Comments(article.ID));
         }
 
