@@ -688,7 +688,7 @@ namespace NorteNor.Modules.xBlog
                             if (i > 0) qp.WhereSql.Append(" OR ");
                             qp.WhereSql.Append(new SearchParam(NorteNor_xBlog_Articles._.Per_Roles, string.Format(",{0},", role), SearchType.Like).ToSql());
                             qp.WhereSql.Append(" OR ");
-                            qp.WhereSql.Append(new SearchParam(NorteNor_xBlog_Articles._.Per_Roles, role, SearchType.Like).ToSql());
+                            qp.WhereSql.Append(string.Format(" (',' + {0} + ',') LIKE '%,{1},%' ", NorteNor_xBlog_Articles._.Per_Roles, role.Replace("'", "''")));
                             i++;
                         }
                         qp.WhereSql.Append(" ) ");

@@ -35,6 +35,9 @@ namespace SqlServer.StandIn
             new KeyValuePair<Regex, string>(new Regex(@"\bLEN\s*\(", Opt), "LENGTH("),
             new KeyValuePair<Regex, string>(new Regex(@"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", Opt), "last_insert_rowid()"),
             new KeyValuePair<Regex, string>(new Regex(@"@@ROWCOUNT\b", Opt), "changes()"),
+            // + beside a string literal joins text.
+            new KeyValuePair<Regex, string>(new Regex("(?<=\u0001\\d+\u0001)\\s*\\+"), " ||"),
+            new KeyValuePair<Regex, string>(new Regex("\\+\\s*(?=\u0001\\d+\u0001)"), "|| "),
         };
         static readonly Regex Token = new Regex(@"\w+|[();]");
         static readonly string[] Starts = { "INSERT", "UPDATE", "DELETE", "CREATE", "DROP", "ALTER" };
