@@ -278,7 +278,7 @@ namespace NorteNor.Modules.xBlog
                         //Show error message. Email is error.
                         mTips.IsPostBack = true;
                         // Reached when the posted email is empty.
-                        mTips.LoadMessage("SubscribeError", EnumTips.Success, this, "");
+                        mTips.LoadMessage("SubscribeError", EnumTips.Error, this, "");
                     }
                 }
                 else
