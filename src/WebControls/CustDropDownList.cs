@@ -141,7 +141,10 @@ namespace NorteNor.Modules.xBlog.WebControls
             // Binding first and inserting afterwards puts the blank entry at index 0 above the
             // bound items; in the other order, binding would clear it.
             base.DataBind();
-            AddDefaultItem();
+            if (this.DataSource != null || !String.IsNullOrEmpty(this.DataSourceID))
+            {
+                AddDefaultItem();
+            }
         }
 
         /// <summary>
