@@ -254,7 +254,7 @@ namespace NorteNor.Modules.xBlog
                         foreach (PropertyInfo info in infos)
                         {
                             object _value = info.GetValue(item, null);
-                            result.AppendFormat("      <{0}><![CDATA[{1}]]></{0}>", info.Name, FormatValueToString(_value, info.PropertyType)).AppendLine();
+                            result.AppendFormat("      <{0}><![CDATA[{1}]]></{0}>", info.Name, FormatValueToString(_value, info.PropertyType).Replace("]]>", "]]]]><![CDATA[>")).AppendLine();
                         }
                         result.Append("    </ArticleItem>").AppendLine();
                     }
@@ -285,7 +285,7 @@ namespace NorteNor.Modules.xBlog
                         foreach (PropertyInfo info in infos)
                         {
                             object _value = info.GetValue(item, null);
-                            result.AppendFormat("      <{0}><![CDATA[{1}]]></{0}>", info.Name, FormatValueToString(_value, info.PropertyType)).AppendLine();
+                            result.AppendFormat("      <{0}><![CDATA[{1}]]></{0}>", info.Name, FormatValueToString(_value, info.PropertyType).Replace("]]>", "]]]]><![CDATA[>")).AppendLine();
                         }
                         result.Append("    </ArticleItem>").AppendLine();
                     }
@@ -296,7 +296,7 @@ namespace NorteNor.Modules.xBlog
                 {
                     Type type = typeof(GallerySettingsEntity);
                     PropertyInfo[] infos = type.GetProperties();
-                    result.AppendFormat("  <{0}List>", type.Name).AppendLine();
+                    resultGallery.AppendFormat("  <{0}List>", type.Name).AppendLine();
                     foreach (GallerySettingsEntity item in Settings)
                     {
                         // Settings items are named after their type, as GallerySettingsEntityItem,
@@ -305,7 +305,7 @@ namespace NorteNor.Modules.xBlog
                         foreach (PropertyInfo info in infos)
                         {
                             object _value = info.GetValue(item, null);
-                            resultGallery.AppendFormat("      <{0}><![CDATA[{1}]]></{0}>", info.Name, FormatValueToString(_value, info.PropertyType)).AppendLine();
+                            resultGallery.AppendFormat("      <{0}><![CDATA[{1}]]></{0}>", info.Name, FormatValueToString(_value, info.PropertyType).Replace("]]>", "]]]]><![CDATA[>")).AppendLine();
                         }
                         resultGallery.AppendFormat("    </{0}Item>", type.Name).AppendLine();
                     }
