@@ -130,7 +130,13 @@ namespace NorteNor.Modules.xBlog
                         if (fileName != string.Empty)
                         {
                             //extract file
-                            FileStream fw = File.Create(Path + aEntry.Name);
+                            string fwDir = System.IO.Path.GetDirectoryName(Path + aEntry.Name);
+                            if (!string.IsNullOrEmpty(fwDir))
+                            {
+                                Directory.CreateDirectory(fwDir);
+                            }
+                            using (FileStream fw = File.Create(Path + aEntry.Name))
+                            {
                             int size = 2048;
                             byte[] buffer = new byte[2048];
                             while (true)
@@ -150,6 +156,7 @@ namespace NorteNor.Modules.xBlog
                             fw.Dispose();
                             fw.Close();
                             fw.Dispose();
+                            }
                         }
                     }
                 }
@@ -170,6 +177,8 @@ namespace NorteNor.Modules.xBlog
             string ReturnValue = "";
             //压缩文件为压缩文件流
             ZipInputStream fromPath = new ZipInputStream(strFromPath);
+            try
+            {
             //压缩文件实体
             ZipEntry aEntry;
             //自动提取压缩文件目录结构到zip File文件路径
@@ -207,7 +216,8 @@ namespace NorteNor.Modules.xBlog
                     if (FileToUp != string.Empty)
                     {
                         //解压文件
-                        FileStream fw = File.Create(FileToUp);
+                        using (FileStream fw = File.Create(FileToUp))
+                        {
                         installinfo = installinfo + "<strong>Info  Created</strong> " + FileToUp + "<br>";
                         int size = 2048;
                         byte[] buffer = new byte[2048];
@@ -225,6 +235,7 @@ namespace NorteNor.Modules.xBlog
                         }
                         fw.Close();
                         fw.Dispose();
+                        }
                     }
                 }
                 else
@@ -239,8 +250,12 @@ namespace NorteNor.Modules.xBlog
             }
 
 
+            }
+            finally
+            {
             fromPath.Close();
             fromPath.Dispose();
+            }
             return ReturnValue;
         }
 
@@ -276,7 +291,7 @@ namespace NorteNor.Modules.xBlog
 
             if (filesPath.Length == 0 && directoryPath.Length == 0)
             {
-                AllFilesPath.Add(strParentDirectoryPath);
+                AllFilesPath.Add(strParentDirectoryPath + "/");
             }
         }
 
@@ -535,6 +550,7 @@ namespace NorteNor.Modules.xBlog
                         }
                         else
                         {
+                            Directory.CreateDirectory(Path.GetDirectoryName(aaaa));
                             ZipedFile = File.Create(aaaa);
                             int size = 2048;
                             byte[] buffer = new byte[2048];
