@@ -73,7 +73,7 @@ namespace NorteNor.Modules.xBlog
                     param.PageIndex = i;
                     List<NorteNor_xBlog_Articles> results = Entity<NorteNor_xBlog_Articles>.FindAll(param, out t);
 
-                    foreach (NorteNor_xBlog_Articles result in results)
+                    foreach (NorteNor_xBlog_Articles result in results.Take(total - (i - 1) * 100))
                     {
                         // Beyond the query filters, an article is indexed only if its last change
                         // time, in UTC, lies after beginDateUtc and before now; articles not
