@@ -610,11 +610,11 @@ namespace NorteNor.Modules.xBlog
             string allAdmin = xBlog_ManagerModuleAdmin;
             if (!string.IsNullOrEmpty(allAdmin))
             {
-                if (allAdmin.IndexOf(string.Format(",user:{0}", uInfo.UserID)) >= 0)
+                if ((allAdmin + ",").IndexOf(string.Format(",user:{0},", uInfo.UserID)) >= 0)
                     isAdmin = true;//设置为当前模块"管理员角色"
                 foreach (string role in uInfo.Roles)
                 {
-                    if (allAdmin.IndexOf(string.Format(",role:{0}", role)) >= 0)
+                    if ((allAdmin + ",").IndexOf(string.Format(",role:{0},", role)) >= 0)
                         isAdmin = true;//设置为当前模块"管理员角色"
                 }
 

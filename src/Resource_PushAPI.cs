@@ -413,13 +413,13 @@ namespace NorteNor.Modules.xBlog
             if (!string.IsNullOrEmpty(ManagerModuleAdmin))
             {
 
-                if (ManagerModuleAdmin.IndexOf(string.Format(",user:{0}", uInfo.UserID)) >= 0)
+                if ((ManagerModuleAdmin + ",").IndexOf(string.Format(",user:{0},", uInfo.UserID)) >= 0)
                 {
                     result = true;
                 }
                 foreach (string item in uInfo.Roles)
                 {
-                    if (ManagerModuleAdmin.IndexOf(string.Format(",role:{0}", item)) >= 0)
+                    if ((ManagerModuleAdmin + ",").IndexOf(string.Format(",role:{0},", item)) >= 0)
                     {
                         result = true;
                     }

@@ -338,7 +338,7 @@ namespace NorteNor.Modules.xBlog
             {
                 string admins = xBlog_ManagerModuleAdmin;
                 if (string.IsNullOrEmpty(admins) || UserId <= 0) return false;
-                return admins.IndexOf(string.Format(",user:{0}", UserId)) >= 0 || UserInfo.Roles.Any(r => admins.IndexOf(string.Format(",role:{0}", r)) >= 0);
+                return (admins + ",").IndexOf(string.Format(",user:{0},", UserId)) >= 0 || UserInfo.Roles.Any(r => (admins + ",").IndexOf(string.Format(",role:{0},", r)) >= 0);
             }
         }
 

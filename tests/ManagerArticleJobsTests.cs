@@ -120,6 +120,10 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal(2, Article("Waiting for review").Status);
             string mail = Eventually(() => string.Join("\n", Directory.GetFiles(Path.Combine(site.Site, "App_Data", "Mail")).Select(File.ReadAllText)), "Subject: Article to review: Waiting for review");
             Assert.Contains("To: admin@example.com\r\nSubject: Article to review: Waiting for review", mail);
+
+            Setting("xBlog_ManagerModule", ",role:Registered Users Group");
+            Write(site.Open("author", "author123"), "Waiting again", "Article$cmdPublish");
+            Assert.Equal(2, Article("Waiting again").Status);
         }
 
         [Fact]
