@@ -605,7 +605,7 @@ namespace NorteNor.Modules.xBlog
                             }
                             qp.WhereSql.Append(new SearchParam("Per_Roles", string.Format(",{0},", s), SearchType.Like).ToSql());
                             qp.WhereSql.Append(" OR ");
-                            qp.WhereSql.Append(new SearchParam("Per_Roles", s, SearchType.Like).ToSql());
+                            qp.WhereSql.Append(string.Format(" (',' + Per_Roles + ',') LIKE '%,{0},%' ", s.Replace("'", "''")));
                             i++;
                         }
                         qp.WhereSql.Append(" ) ");

@@ -368,7 +368,7 @@ namespace NorteNor.Modules.xBlog
                 foreach (string role in UserInfo.Roles)
                 {
                     parts.Add(new SearchParam("Per_Roles", string.Format(",{0},", role), SearchType.Like).ToSql());
-                    parts.Add(new SearchParam("Per_Roles", role, SearchType.Like).ToSql());
+                    parts.Add(string.Format(" (',' + Per_Roles + ',') LIKE '%,{0},%' ", role.Replace("'", "''")));
                 }
                 if (qp.WhereSql.Length > 0) qp.WhereSql.Append(" AND ");
                 qp.WhereSql.AppendFormat(" ( {0} ) ", string.Join(" OR ", parts));

@@ -41,6 +41,19 @@ namespace NorteNor.Modules.xBlog.Tests
         }
 
         [Fact]
+        public void ArticleForARoleIsListedOnlyForThatRole()
+        {
+            var members = new NorteNor_xBlog_Articles { Title = "Members " + Guid.NewGuid().ToString("N"), ModuleId = 1, Status = 1, CreateUser = 1, Per_AllUsers = 1, Per_Roles = "Subscribers", PublishTime = DateTime.UtcNow.AddDays(-1) };
+            var others = new NorteNor_xBlog_Articles { Title = "Others " + Guid.NewGuid().ToString("N"), ModuleId = 1, Status = 1, CreateUser = 1, Per_AllUsers = 1, Per_Roles = "Subscribers Plus", PublishTime = DateTime.UtcNow.AddDays(-1) };
+            site.InDatabase(() => { members.Insert(); others.Insert(); });
+
+            string list = site.Open("user", "user123").Get("Default.aspx?tabid=1");
+            Assert.Contains(members.Title, list);
+            Assert.DoesNotContain(others.Title, list);
+            Assert.DoesNotContain(members.Title, site.Open(null, null).Get("Default.aspx?tabid=1"));
+        }
+
+        [Fact]
         public void WidgetBoundToTheBlogInItsSettingsKeepsTheBinding()
         {
             var admin = site.Open("admin", "admin123");
