@@ -62,9 +62,9 @@ namespace NorteNor.Modules.xBlog
                 if (!string.IsNullOrEmpty(Orderfld)) { _result.Add(string.Format("sort_f={0}", Orderfld)); }
                 // sort_t is added only when it is 0, because 1 is what GetIntParam falls back to.
                 if (OrderType == 0) { _result.Add(string.Format("sort_t={0}", OrderType)); }
-                // Search_Title is already URL-encoded here (see btnSearch_Click and BindSearch),
-                // so it is appended as-is.
-                if (!string.IsNullOrEmpty(Search_Title)) { _result.Add(string.Format("SearchText={0}", Search_Title)); }
+                // Search_Title holds plain text and is URL-encoded here; reading the query string
+                // decodes it.
+                if (!string.IsNullOrEmpty(Search_Title)) { _result.Add(string.Format("SearchText={0}", HttpUtility.UrlEncode(Search_Title))); }
 
                 return xUrl("", "", "Tags", _result.ToArray());
             }
@@ -78,10 +78,10 @@ namespace NorteNor.Modules.xBlog
 
             if (!string.IsNullOrEmpty(Search_Title))
             {
-                // Search_Title holds the encoded form, so it is decoded both for the text box and
-                // for the LIKE filter.
-                txtSearch.Text = HttpUtility.UrlDecode(Search_Title);
-                _webParam.Add(new SearchParam("ContentText", HttpUtility.UrlDecode(Search_Title), SearchType.Like));
+                // Search_Title was decoded when the query string was read, so it is used as is
+                // for the text box and for the LIKE filter.
+                txtSearch.Text = Search_Title;
+                _webParam.Add(new SearchParam("ContentText", Search_Title, SearchType.Like));
             }
             return _webParam;
         }
@@ -134,7 +134,7 @@ namespace NorteNor.Modules.xBlog
                 cmdDelete.Visible = true;
                 // Confirmation runs in the browser; returning false from the prompt cancels the
                 // postback.
-                this.cmdDelete.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                this.cmdDelete.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
 
                 NorteNor_xBlog_Tags _blogTags = NorteNor_xBlog_Tags.FindByKeyForEdit(TagID);
                 txtName.Text = _blogTags.ContentText;
@@ -196,7 +196,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    mTips.LoadMessage("DeleteTagError", EnumTips.Success, this, _blogTags.ContentText);
+                    mTips.LoadMessage("DeleteTagError", EnumTips.Error, this, _blogTags.ContentText);
                 }
                 BindDataList();
             }
@@ -217,7 +217,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    mTips.LoadMessage("DeleteTagError", EnumTips.Success, this, _blogTags.ContentText);
+                    mTips.LoadMessage("DeleteTagError", EnumTips.Error, this, _blogTags.ContentText);
                 }
 
                 // Passing false avoids a thread abort; the redirect back to the list drops the ID
@@ -261,7 +261,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    mTips.LoadMessage("SaveTagError", EnumTips.Success, this, _blogTags.ContentText);
+                    mTips.LoadMessage("SaveTagError", EnumTips.Error, this, _blogTags.ContentText);
                 }
 
                 Response.Redirect(xUrl("Tags"), false);
@@ -344,8 +344,8 @@ namespace NorteNor.Modules.xBlog
                 // CommandArgument.
                 string _btnArg = _btnMobileRemove.CommandArgument = _btnRemove.CommandArgument = _blog.ID.ToString();
 
-                _btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
-                _btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                _btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
+                _btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
 
                 HyperLink _hlArticleTitle = (HyperLink)e.Row.FindControl("hlTagName") as HyperLink;
                 _hlArticleTitle.Text = _blog.ContentText;
@@ -412,8 +412,8 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                // Encoded before it enters the URL; BindSearch decodes it back.
-                Search_Title = HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                // Stored as typed; CurrentUrl encodes it for the URL.
+                Search_Title = txtSearch.Text.Trim();
                 Response.Redirect(CurrentUrl, false);
             }
             catch (Exception ex)
