@@ -77,9 +77,9 @@ namespace NorteNor.Modules.xBlog
                 }
                 if (!string.IsNullOrEmpty(Search_Title))
                 {
-                    // Search_Title holds the URL-encoded text set by btnSearch_Click, so it can be
-                    // appended as is.
-                    listvalue.Add(string.Format("SearchText={0}", Search_Title));
+                    // Search_Title holds plain text and is URL-encoded here; reading the query
+                    // string decodes it.
+                    listvalue.Add(string.Format("SearchText={0}", System.Web.HttpUtility.UrlEncode(Search_Title)));
                 }
                 return xUrl("", "", "Categories", listvalue.ToArray());
             }
@@ -142,10 +142,10 @@ namespace NorteNor.Modules.xBlog
             l.Add(new SearchParam("ModuleId", ModuleId, SearchType.Equal));
             if (!string.IsNullOrEmpty(Search_Title))
             {
-                // The query string carries the search text URL-encoded, so it is decoded before it
-                // is shown and before it is used for the Like match.
-                txtSearch.Text = System.Web.HttpUtility.UrlDecode(Search_Title);
-                l.Add(new SearchParam("Name", System.Web.HttpUtility.UrlDecode(Search_Title), SearchType.Like));
+                // The search text was decoded when the query string was read, so it is shown and
+                // used for the Like match as is.
+                txtSearch.Text = Search_Title;
+                l.Add(new SearchParam("Name", Search_Title, SearchType.Like));
             }
             return l;
         }
@@ -217,7 +217,7 @@ namespace NorteNor.Modules.xBlog
             {
                 cmdDelete.Visible = true;
                 // The confirm text is placed inside a single-quoted JavaScript string.
-                cmdDelete.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                cmdDelete.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
                 NorteNor_xBlog_Categorys Category = CategoryItem;
                 txtName.Text = Category.Name;
                 WebHelper.SelectedListByValue(ddlParent, Category.ParentID);
@@ -367,7 +367,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    mTips.LoadMessage("DeleteCategoryError", EnumTips.Success, this, Category.Name);
+                    mTips.LoadMessage("DeleteCategoryError", EnumTips.Error, this, Category.Name);
                 }
                 this.BindDataList();
             }
@@ -390,7 +390,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    mTips.LoadMessage("DeleteCategoryError", EnumTips.Success, this, Category.Name);
+                    mTips.LoadMessage("DeleteCategoryError", EnumTips.Error, this, Category.Name);
                 }
                 // Passing false to Redirect ends the request without throwing ThreadAbortException
                 // inside the try block.
@@ -463,7 +463,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    mTips.LoadMessage("SaveCategoryError", EnumTips.Success, this, Category.Name);
+                    mTips.LoadMessage("SaveCategoryError", EnumTips.Error, this, Category.Name);
                 }
                 Response.Redirect(xUrl("Categories"), false);
             }
@@ -569,8 +569,8 @@ namespace NorteNor.Modules.xBlog
                 LinkButton btnMobileRemove = e.Row.FindControl("btnMobileRemove") as LinkButton;
                 btnMobileRemove.CommandArgument = btnRemove.CommandArgument = cg.ID.ToString();
 
-                btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
-                btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                btnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
+                btnMobileRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
 
                 HyperLink linkHouse = e.Row.FindControl("hlCategorie") as HyperLink;
                 // The name is prefixed with "-" filling according to the depth stored in
@@ -648,9 +648,8 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                // The text is encoded here because CurrentUrl appends it to the query string
-                // without encoding it again.
-                Search_Title = System.Web.HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                // Stored as typed; CurrentUrl encodes it for the query string.
+                Search_Title = txtSearch.Text.Trim();
                 Response.Redirect(CurrentUrl, false);
             }
             catch (Exception exc)
