@@ -172,7 +172,7 @@ namespace NorteNor.Modules.xBlog
                 }
                 else
                 {
-                    this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.success, this, item.ID.ToString());
+                    this.mTips.LoadMessage("DeleteSubscriptionError", EnumTips.error, this, item.ID.ToString());
                 }
 
                 Response.Redirect(this.xUrl("NewsletterList"), false);
@@ -194,11 +194,11 @@ namespace NorteNor.Modules.xBlog
         {
             if (this.SubscriptionID > 0)
             {
-                // The confirm text is spliced into a JavaScript string literal, so a localized
-                // text that contains an apostrophe would end the literal early.
+                // The confirm text is encoded for a JavaScript string literal, so a localized
+                // text that contains an apostrophe cannot end the literal early.
                 this.cmdDelete.Attributes.Add(
                                               "onClick",
-                                              "javascript:return confirm('" + Localization.GetString("DeleteItem")
+                                              "javascript:return confirm('" + System.Web.HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem"))
                                               + "');");
                 this.cmdDelete.Visible = true;
             }
