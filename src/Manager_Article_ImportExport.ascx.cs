@@ -37,7 +37,7 @@ namespace NorteNor.Modules.xBlog
                 if (!this.IsPostBack)
                 {
                     // Returning the confirm result cancels the postback when the user declines.
-                    cmdImportFormXml.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("ImportArticle", LocalResourceFile) + "');");
+                    cmdImportFormXml.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("ImportArticle", LocalResourceFile)) + "');");
                     hlExportToBlogML.NavigateUrl = string.Format("{0}Resource_BlogML.aspx?PortalId={1}&TabId={2}&ModuleId={3}&language={4}", ModulePath, PortalId, TabId, ModuleId, language);
 
                     System.Collections.Generic.List<EnumEntity> el = EnumHelper.GetEnumList(typeof(EnumImportType));
@@ -102,7 +102,7 @@ namespace NorteNor.Modules.xBlog
                 else
                 {
                     mTips.IsPostBack = true;
-                    mTips.LoadMessage("ExportArticleError", EnumTips.Success, this, string.Empty);
+                    mTips.LoadMessage("ExportArticleError", EnumTips.Error, this, string.Empty);
                 }
             }
             catch (Exception ex)
