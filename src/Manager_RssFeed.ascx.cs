@@ -100,8 +100,8 @@ namespace NorteNor.Modules.xBlog
                 LinkButton lbtnRemove = e.Row.FindControl("btnRemove") as LinkButton;
                 LinkButton lbtnRemove2 = e.Row.FindControl("btnMobileRemove") as LinkButton;
                 lbtnRemove.CommandArgument = lbtnRemove2.CommandArgument = model.ID.ToString();
-                lbtnRemove.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
-                lbtnRemove2.Attributes.Add("onClick", "javascript:return confirm('" + Localization.GetString("DeleteItem") + "');");
+                lbtnRemove.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
+                lbtnRemove2.Attributes.Add("onClick", "javascript:return confirm('" + HttpUtility.JavaScriptStringEncode(Localization.GetString("DeleteItem")) + "');");
 
                 HyperLink hlEdit = e.Row.FindControl("hlEdit") as HyperLink;
                 HyperLink hlEdit2 = e.Row.FindControl("hlMobileEdit") as HyperLink;
