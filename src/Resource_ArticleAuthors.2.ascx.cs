@@ -52,9 +52,9 @@ namespace NorteNor.Modules.xBlog
                 List<string> param = new List<string>();
                 if (ArticleStatus >= 0) { param.Add(string.Format("Status={0}", ArticleStatus)); }
                 if (!string.IsNullOrEmpty(Orderfld)) { param.Add(string.Format("sort_f={0}", Orderfld)); }
-                if (OrderType > 0) { param.Add(string.Format("sort_t={0}", OrderType)); }
+                if (OrderType >= 0) { param.Add(string.Format("sort_t={0}", OrderType)); }
                 if (Search_UserType > 0) { param.Add(string.Format("UserType={0}", Search_UserType)); }
-                if (!string.IsNullOrEmpty(Search_Title)) { param.Add(string.Format("SearchText={0}", Search_Title)); }
+                if (!string.IsNullOrEmpty(Search_Title)) { param.Add(string.Format("SearchText={0}", System.Web.HttpUtility.UrlEncode(Search_Title))); }
 
                 StringBuilder sb = new StringBuilder();
                 sb.AppendFormat("{0}?PortalId={1}&TabId={2}&ModuleId={3}&language={4}", "Resource_ArticleAuthors.aspx", PortalId, TabId, ModuleId, language);
@@ -150,8 +150,8 @@ namespace NorteNor.Modules.xBlog
             }
             if (!string.IsNullOrEmpty(Search_Title))
             {
-                txtSearch.Text = System.Web.HttpUtility.UrlDecode(Search_Title);
-                lsp.Add(new SearchParam("Name", System.Web.HttpUtility.UrlDecode(Search_Title), SearchType.Like));
+                txtSearch.Text = Search_Title;
+                lsp.Add(new SearchParam("Name", Search_Title, SearchType.Like));
             }
             return lsp;
         }
@@ -244,7 +244,7 @@ namespace NorteNor.Modules.xBlog
         {
             try
             {
-                Search_Title = System.Web.HttpUtility.UrlEncode(txtSearch.Text.Trim());
+                Search_Title = txtSearch.Text.Trim();
                 Search_UserType = WebHelper.GetIntParam(Request, ddlUserType.UniqueID, (int)EnumSearchUserType.UserName);
                 Response.Redirect(CurrentUrl);
             }
