@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>The handlers other programs call (J42–J45), run from their URLs on the started site.</summary>
+    /// <summary>The handlers other programs call, run from their URLs on the started site.</summary>
     public class HandlerJobsTests : IClassFixture<SiteFixture>
     {
         const string Module = "DesktopModules/NorteNor_xBlog/";

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>Writing an article (J19): the journal share, through the host's journal.</summary>
+    /// <summary>Writing an article: the journal share, through the host's journal.</summary>
     public class JournalShareJobsTests : IClassFixture<SiteFixture>
     {
         private const string Manager = "DesktopModules/NorteNor_xBlog/Index_Manager.aspx?PortalId=0&TabId=1&ModuleId=1&language=&Token=";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>Categories, tags, comment moderation, the media library with its upload popup and folder synchronisation (J20–J24).</summary>
+    /// <summary>Categories, tags, comment moderation, the media library with its upload popup and folder synchronisation.</summary>
     public class LibraryJobsTests : IClassFixture<SiteFixture>
     {
         private const string Manager = "DesktopModules/NorteNor_xBlog/Index_Manager.aspx?PortalId=0&TabId=1&ModuleId=1&Token=";

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>The licence screen (J40), the article list (J18), writing an article (J19) and the pickers it opens (J46), in the manager shell.</summary>
+    /// <summary>The licence screen, the article list, writing an article and the pickers it opens, in the manager shell.</summary>
     public class ManagerArticleJobsTests : IClassFixture<SiteFixture>
     {
         private const string Manager = "DesktopModules/NorteNor_xBlog/Index_Manager.aspx?PortalId=0&TabId=1&ModuleId=1&language=&Token=";

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>The manager shell (J17), opened from the blog page's manager link.</summary>
+    /// <summary>The manager shell, opened from the blog page's manager link.</summary>
     public class ManagerShellJobsTests : IClassFixture<SiteFixture>
     {
         private readonly SiteFixture site;

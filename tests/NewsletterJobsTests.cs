@@ -12,7 +12,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>The newsletter: subscribe (J6), confirm (J4), unsubscribe (J5), subscribers (J25), the send popup (J26), e-mail settings (J27) and the subscription mail schedule (J49).</summary>
+    /// <summary>The newsletter: subscribe, confirm, unsubscribe, subscribers, the send popup, e-mail settings and the subscription mail schedule.</summary>
     public class NewsletterJobsTests : IClassFixture<SiteFixture>
     {
         private const string Manager = "DesktopModules/NorteNor_xBlog/Index_Manager.aspx?PortalId=0&TabId=1&ModuleId=1&Token=";

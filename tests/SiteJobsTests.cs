@@ -17,7 +17,7 @@ namespace NorteNor.Modules.xBlog.Tests
         [Fact]
         public void ArticleInTheDatabaseIsListedOnTheBlogPageUnderTheTrialNoticeAndOpens()
         {
-            var article = new NorteNor_xBlog_Articles { Title = "Job J1 " + Guid.NewGuid().ToString("N"), Summary = "Summary", ModuleId = 1, Status = 1, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
+            var article = new NorteNor_xBlog_Articles { Title = "Listed article " + Guid.NewGuid().ToString("N"), Summary = "Summary", ModuleId = 1, Status = 1, CreateUser = 1, PublishTime = DateTime.UtcNow.AddDays(-1) };
             site.InDatabase(() => article.Insert());
 
             string list = site.Open(null, null).Get("Default.aspx?tabid=1");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
 {
-    /// <summary>Skins (J37), the gallery effect of the article view (J38), the DashBoard module (J15) and its effects (J39), run from the manager shell and the pages.</summary>
+    /// <summary>Skins, the gallery effect of the article view, the DashBoard module and its effects, run from the manager shell and the pages.</summary>
     public class SkinJobsTests : IClassFixture<SiteFixture>
     {
         private const string Blog = "DesktopModules/NorteNor_xBlog/Index_Manager.aspx?PortalId=0&TabId=1&ModuleId=1&Token=";
