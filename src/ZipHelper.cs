@@ -538,20 +538,20 @@ namespace NorteNor.Modules.xBlog
                 {
                     if (theEntry.Name != string.Empty)
                     {
-                        string aaaa = Path.Combine(ZipedFolder, theEntry.Name);
-                        if (!IsWithinFolder(ZipedFolder, aaaa))
+                        string entryPath = Path.Combine(ZipedFolder, theEntry.Name);
+                        if (!IsWithinFolder(ZipedFolder, entryPath))
                         {
                             continue;
                         }
-                        if (aaaa.EndsWith("/") || aaaa.EndsWith("\\"))
+                        if (entryPath.EndsWith("/") || entryPath.EndsWith("\\"))
                         {
 
-                            Directory.CreateDirectory(aaaa);
+                            Directory.CreateDirectory(entryPath);
                         }
                         else
                         {
-                            Directory.CreateDirectory(Path.GetDirectoryName(aaaa));
-                            ZipedFile = File.Create(aaaa);
+                            Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
+                            ZipedFile = File.Create(entryPath);
                             int size = 2048;
                             byte[] buffer = new byte[2048];
                             while (true)
