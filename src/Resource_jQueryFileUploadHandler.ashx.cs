@@ -204,8 +204,8 @@ namespace NorteNor.Modules.xBlog
         {
             List<Resource_FilesStatus> statuses = new List<Resource_FilesStatus>();
             var headers = context.Request.Headers;
-            string syes = WebHelper.GetStringParam(context.Request, "type", "", true);
-            if (!string.IsNullOrEmpty(syes) && syes == "DELETE") { DeleteFile(context); return; }
+            string requestType = WebHelper.GetStringParam(context.Request, "type", "", true);
+            if (!string.IsNullOrEmpty(requestType) && requestType == "DELETE") { DeleteFile(context); return; }
             if (String.IsNullOrEmpty(headers["X-File-Name"])) UploadWholeFile(context, statuses);
             else UploadPartialFile(headers["X-File-Name"], context, statuses);
             WriteJsonIframeSafe(context, statuses);
@@ -216,8 +216,8 @@ namespace NorteNor.Modules.xBlog
             var inputStream = context.Request.Files[0];
             if (inputStream != null && !string.IsNullOrEmpty(inputStream.FileName) && inputStream.ContentLength > 0)
             {
-                bool falg = FileSystemUtils.CheckValidFileName(inputStream.FileName);
-                if (falg)
+                bool validName = FileSystemUtils.CheckValidFileName(inputStream.FileName);
+                if (validName)
                 {
                     String filename = Common.ReplaceNoCase(inputStream.FileName, " ", "");
                     NorteNor_xBlog_Multimedia xt = new NorteNor_xBlog_Multimedia();
@@ -284,8 +284,8 @@ namespace NorteNor.Modules.xBlog
                 var file = context.Request.Files[i];
                 if (file != null && !string.IsNullOrEmpty(file.FileName) && file.ContentLength > 0)
                 {
-                    bool falg = FileSystemUtils.CheckValidFileName(file.FileName);
-                    if (falg)
+                    bool validName = FileSystemUtils.CheckValidFileName(file.FileName);
+                    if (validName)
                     {
                         String filename = Common.ReplaceNoCase(file.FileName, " ", "");
                         NorteNor_xBlog_Multimedia xt = new NorteNor_xBlog_Multimedia();
