@@ -318,7 +318,7 @@ namespace NorteNor.Modules.xBlog
 
         /// <summary>
         /// Unzip a package into the folder, creating its sub-folders; entries that would land
-        /// outside the folder are skipped.
+        /// outside the folder, and files the web server would run, are skipped.
         /// </summary>
         public static void xUnzipFile(string ZipFile, string Folder, DotNetNuke.Entities.Portals.PortalSettings Settings)
         {
@@ -329,7 +329,7 @@ namespace NorteNor.Modules.xBlog
                 while ((entry = zip.GetNextEntry()) != null)
                 {
                     string target = System.IO.Path.GetFullPath(System.IO.Path.Combine(root, entry.Name.Replace('\\', '/')));
-                    if (!target.StartsWith(root)) continue;
+                    if (!target.StartsWith(root) || ZipHelper.IsServerFile(entry.Name)) continue;
                     if (entry.IsDirectory) { Directory.CreateDirectory(target); continue; }
                     Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
                     using (FileStream fw = File.Create(target)) zip.CopyTo(fw);

@@ -41,6 +41,7 @@ namespace NorteNor.Modules.xBlog
                 string Dirname = fuThemeFile.FileName.Replace(".zip", "");
                 string dirPath = Server.MapPath(string.Format("{0}SkinEffects/{1}/Themes/{2}/", ModulePath, Settings_SkinEffectName, Dirname));
                 DirectoryInfo ldic = new DirectoryInfo(dirPath);
+                if (ldic.Parent == null || ldic.Parent.Name != "Themes") throw new ArgumentException("Theme name is not allowed: " + Dirname);
                 if (!ldic.Exists) ldic.Create();
                 zip.UnZipDir(pFile.InputStream, ldic.FullName, "", ref messageZip);
 

@@ -88,6 +88,8 @@ namespace NorteNor.Modules.xBlog
                     }
                     catch
                     {
+                        zipStream.Close();
+                        throw;
                     }
                 }
 
@@ -185,7 +187,7 @@ namespace NorteNor.Modules.xBlog
             while ((aEntry = fromPath.GetNextEntry()) != null)
             {
                 string FileToUp = strToPath + aEntry.Name;
-                if (!IsWithinFolder(strToPath, FileToUp))
+                if (!IsWithinFolder(strToPath, FileToUp) || IsServerFile(aEntry.Name))
                 {
                     continue;
                 }
@@ -257,6 +259,16 @@ namespace NorteNor.Modules.xBlog
             fromPath.Dispose();
             }
             return ReturnValue;
+        }
+
+        /// <summary>
+        /// A file that the web server would run or read as its configuration; such entries of an
+        /// uploaded package are not extracted.
+        /// </summary>
+        internal static bool IsServerFile(string name)
+        {
+            string extension = System.IO.Path.GetExtension(name).TrimStart('.').ToLowerInvariant();
+            return Array.IndexOf(new string[] { "aspx", "ascx", "ashx", "asmx", "asax", "axd", "svc", "master", "config", "cs", "vb", "dll", "exe", "asp", "cshtml", "vbhtml", "soap", "rem" }, extension) >= 0;
         }
 
         private static bool IsWithinFolder(string folder, string target)

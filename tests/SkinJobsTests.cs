@@ -33,10 +33,11 @@ namespace NorteNor.Modules.xBlog.Tests
             admin.PostBack(Blog + "Skin_Style", "Skin_Style$cmdUpdate", new Dictionary<string, string> { { "Skin_Style$txtContent", ".xblog-heading { color: #c00; }" } });
             Assert.Contains(".xblog-heading { color: #c00; }", admin.Get("DesktopModules/NorteNor_xBlog/Skins/Simple/Theme/Style.css"));
 
-            string list = Upload(Blog + "Skin_Install", "Skin_Install$cmdUpdate", "Skin_Install$fuThemeFile", "Blue.zip", Zip("Blue/SkinDB.xml", "<NorteNor_xBlog><XmlDB><Name>Blue</Name><Version>1.0.0</Version></XmlDB></NorteNor_xBlog>", "Blue/view_article_list.html", "<div class=\"blue\"></div>"));
+            string list = Upload(Blog + "Skin_Install", "Skin_Install$cmdUpdate", "Skin_Install$fuThemeFile", "Blue.zip", Zip("Blue/SkinDB.xml", "<NorteNor_xBlog><XmlDB><Name>Blue</Name><Version>1.0.0</Version></XmlDB></NorteNor_xBlog>", "Blue/view_article_list.html", "<div class=\"blue\"></div>", "Blue/page.aspx", "<%@ Page %>"));
             Assert.Contains("id=\"Skin_Skin_gvSkinList\"", list);
             Assert.Contains("Blue is installed.", list);
             Assert.Matches("labName_\\d\">Blue</span>", list);
+            Assert.False(File.Exists(Path.Combine(site.Site, "DesktopModules", "NorteNor_xBlog", "Skins", "Blue", "page.aspx")));
             Assert.StartsWith("PK", admin.PostBack(Blog + "Skin_Install", "Skin_Install$cmdExport", new Dictionary<string, string>()));
         }
 
@@ -60,7 +61,7 @@ namespace NorteNor.Modules.xBlog.Tests
             var admin = site.Open("admin", "admin123");
             Apply(admin, Blog + "Skin_Skin", "gvSkinList", "Simple");
             Apply(admin, Blog + "Effect_List", "gvEffectList", "Gallery");
-            Upload(Blog + "Effect_Install", "Effect_Install$cmdUpdate", "Effect_Install$fuThemeFile", "Dark.zip", Zip("Style.css", ".xblog-gallery { background: #000; }", "image.jpg", "-"));
+            Upload(Blog + "Effect_Install", "Effect_Install$cmdUpdate", "Effect_Install$fuThemeFile", "Dark.zip", Zip("Style.css", ".xblog-gallery { background: #000; }", "image.jpg", "-", "web.config", "<configuration />"));
             admin.PostBack(Blog + "Effect_Options", "Effect_Options$cmdUpdate", new Dictionary<string, string> { { "Effect_Options$ddlThemeName", "/DesktopModules/NorteNor_xBlog/SkinEffects/Gallery/Themes/Dark/image.jpg" }, { "CtlShowNames", "on" } });
             admin.PostBack(Blog + "Effect_Style", "Effect_Style$cmdUpdate", new Dictionary<string, string> { { "Effect_Style$txtContent", ".xblog-gallery img { border: 3px solid red; }" } });
 
@@ -70,6 +71,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Contains("src=\"/Portals/0/xBlog/uploads/second.jpg\"", page);
             Assert.Contains("SkinEffects/Gallery/Themes/Dark/Style.css", page);
             Assert.Contains("border: 3px solid red;", admin.Get("DesktopModules/NorteNor_xBlog/SkinEffects/Gallery/Themes/Dark/Style.css"));
+            Assert.False(File.Exists(Path.Combine(site.Site, "DesktopModules", "NorteNor_xBlog", "SkinEffects", "Gallery", "Themes", "Dark", "web.config")));
         }
 
         [Fact]
