@@ -15,8 +15,8 @@ namespace NorteNor.Modules.xBlog
 {
     public class Resource_PushAPI : BasePage
     {
-        private string ReturnMsg_OK = WebHelper.GetStringParam(HttpContext.Current.Request, "Retrun[ok]", "[ok]");
-        private string ReturnMsg_Error = WebHelper.GetStringParam(HttpContext.Current.Request, "Retrun[error]", "[error].{0}");
+        private string ReturnMsg_OK = HttpUtility.HtmlEncode(WebHelper.GetStringParam(HttpContext.Current.Request, "Retrun[ok]", "[ok]"));
+        private string ReturnMsg_Error = HttpUtility.HtmlEncode(WebHelper.GetStringParam(HttpContext.Current.Request, "Retrun[error]", "[error].{0}"));
         private string AppVerify = WebHelper.GetStringParam(HttpContext.Current.Request, "AppVerify", "");
         private string Username = WebHelper.GetStringParam(HttpContext.Current.Request, "UserName", "");
         private string Password = WebHelper.GetStringParam(HttpContext.Current.Request, "Password", "");
@@ -51,7 +51,7 @@ namespace NorteNor.Modules.xBlog
             string ReturnMessage = ReturnMsg_OK;
             if (!string.IsNullOrEmpty(AppVerify))
             {
-                if (AppVerify.ToLower() == Settings_AppVerify.ToLower() || AppVerify.ToLower() == "dnnhost")
+                if (AppVerify.ToLower() == Settings_AppVerify.ToLower())
                 {
                     if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password))
                     {
@@ -277,13 +277,23 @@ namespace NorteNor.Modules.xBlog
                 entity.FilePath = string.Format("xBlog/uploads/{0}/{1}/{2}/{3}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, filename);
 
                 FileInfo fileInfo = new FileInfo(HttpContext.Current.Server.MapPath(string.Format("{0}{1}", PortalSettings.HomeDirectory, entity.FilePath)));
+                // A picture of the same name pushed the same day gets a numbered name, as uploads do.
+                string name = Path.GetFileNameWithoutExtension(filename), nameExtension = Path.GetExtension(filename);
+                for (int i = 1; fileInfo.Exists; i++)
+                {
+                    filename = string.Format("{0}_{1}{2}", name, i, nameExtension);
+                    entity.FilePath = string.Format("xBlog/uploads/{0}/{1}/{2}/{3}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, filename);
+                    fileInfo = new FileInfo(HttpContext.Current.Server.MapPath(string.Format("{0}{1}", PortalSettings.HomeDirectory, entity.FilePath)));
+                }
                 if (!Directory.Exists(fileInfo.Directory.FullName))
                 {
                     Directory.CreateDirectory(fileInfo.Directory.FullName);
                 }
                 try
                 {
-                    WebClientX client = new WebClientX();
+                    // Only from a public address, and without following redirects to another one.
+                    if (!IsPublicAddress(imageUri)) return 0;
+                    WebClientX client = new WebClientX { AllowAutoRedirect = false };
                     client.DownloadFile(imageUri, fileInfo.FullName);
                 }
                 catch
@@ -304,6 +314,21 @@ namespace NorteNor.Modules.xBlog
                 }
             }
             return result;
+        }
+
+        private static bool IsPublicAddress(Uri uri)
+        {
+            foreach (System.Net.IPAddress address in System.Net.Dns.GetHostAddresses(uri.DnsSafeHost))
+            {
+                byte[] b = (address.IsIPv4MappedToIPv6 ? address.MapToIPv4() : address).GetAddressBytes();
+                if (System.Net.IPAddress.IsLoopback(address) || address.IsIPv6LinkLocal || address.IsIPv6SiteLocal || address.Equals(System.Net.IPAddress.IPv6Any)
+                    || (b.Length == 4 && (b[0] == 0 || b[0] == 10 || b[0] == 127 || (b[0] == 169 && b[1] == 254) || (b[0] == 172 && (b[1] & 0xF0) == 16) || (b[0] == 192 && b[1] == 168) || (b[0] == 100 && (b[1] & 0xC0) == 64)))
+                    || (b.Length == 16 && (b[0] & 0xFE) == 0xFC))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private static bool IsImageExtension(string extension)

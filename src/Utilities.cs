@@ -39,12 +39,18 @@ namespace NorteNor.Modules.xBlog
     {
         public int Timeout { get; set; } = 30000;
 
+        public bool AllowAutoRedirect { get; set; } = true;
+
         protected override WebRequest GetWebRequest(Uri address)
         {
             WebRequest request = base.GetWebRequest(address);
             request.Timeout = Timeout;
             var http = request as HttpWebRequest;
-            if (http != null) http.UserAgent = "Mozilla/5.0 (compatible; xBlog)";
+            if (http != null)
+            {
+                http.UserAgent = "Mozilla/5.0 (compatible; xBlog)";
+                http.AllowAutoRedirect = AllowAutoRedirect;
+            }
             return request;
         }
     }
