@@ -321,7 +321,7 @@ namespace NorteNor.Modules.xBlog
                 {
                     strResult.Append(",");
                 }
-                strResult.AppendFormat("'{0}'", DataItem.Title);
+                strResult.AppendFormat("'{0}'", HttpUtility.JavaScriptStringEncode(DataItem.Title));
             }
             return strResult.ToString();
         }
@@ -353,7 +353,7 @@ namespace NorteNor.Modules.xBlog
                 if (LastNumber.IndexOf(",") >= 0)
                     LastNumber = LastNumber.Replace(",", ".");
 
-                float num = float.Parse(FirstNumber) / float.Parse(LastNumber);
+                float num = float.Parse(FirstNumber, System.Globalization.CultureInfo.InvariantCulture) / float.Parse(LastNumber, System.Globalization.CultureInfo.InvariantCulture);
                 if (num > 0)
                 {
                     result = num.ToString("0.00");
@@ -1872,7 +1872,7 @@ namespace NorteNor.Modules.xBlog
         public String ViewReplyButton(NorteNor_xBlog_Comments Comment, String Title)
         {
             Title = ViewLanguage(Title, "Reply");
-            return string.Format("<a href=\"#comment_form\" onclick=\"Reply('{0}',{1})\">{2}</a>", Comment.UserName, Comment.ID, Title);
+            return string.Format("<a href=\"#comment_form\" onclick=\"Reply('{0}',{1})\">{2}</a>", HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlDecode(Comment.UserName))), Comment.ID, Title);
         }
 
         public object ViewSetting(string Name, object DefaultValue)

@@ -415,7 +415,10 @@ namespace NorteNor.Modules.xBlog
             int Reply_ID = WebHelper.GetIntParam(Request, hfReply_ID.UniqueID, 0);
             string Reply_UserName = WebHelper.GetStringParam(Request, hfReply_UserName.UniqueID, "", true);
 
-            if (!string.IsNullOrEmpty(Contents))
+            // Only where the page shows the comment form: comments enabled, the module's own
+            // service, and a signed-in user when the settings ask for one.
+            if (!string.IsNullOrEmpty(Contents) && ViewSettingT<int>("xBlog_EnabledComment", 0) == 1 && ViewSettingT<int>("xBlog_CommentService", 0) == 0
+                && (UserId > 0 || ViewSettingT<int>("xBlog_LoginComment", 0) != 1))
             {
                 //判断是否回复内容
                 if (Contents.IndexOf("@" + Reply_UserName) < 0)

@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using DotNetNuke.Entities.Modules;
+using DotNetNuke.Entities.Users;
 using Xunit;
 
 namespace NorteNor.Modules.xBlog.Tests
@@ -127,6 +128,20 @@ namespace NorteNor.Modules.xBlog.Tests
 
             site.Open("author", "author123").PostBack(url, "ctr1$ctl00$SubmitButton", new Dictionary<string, string> { { "CtlTextArea1", "@Visitor from the author" }, { "ctr1$ctl00$hfReply_ID", first.ID.ToString() }, { "ctr1$ctl00$hfReply_UserName", "Visitor" } });
             Assert.NotNull(Mail("visitor@example.org", "<blockquote>@Visitor from the author</blockquote>"));
+
+            Action<string> authorName = name => site.InDatabase(() => { var author = UserController.GetUserById(0, 3); author.DisplayName = name; UserController.UpdateUser(0, author); });
+            authorName("Blog O'Author");
+            page = site.Open("author", "author123").PostBack(url, "ctr1$ctl00$SubmitButton", new Dictionary<string, string> { { "CtlTextArea1", "Signed" } });
+            authorName("Blog Author");
+            Assert.Contains("<strong>Blog O'Author</strong>", page);
+            Assert.DoesNotContain("Reply('Blog O'Author'", page);
+
+            Setting(Blog, "xBlog_LoginComment", "1");
+            visitor.PostBack(url, "ctr1$ctl00$SubmitButton", new Dictionary<string, string> { { "CtlTextArea1", "Signed out" }, { "CtlTextUserName1", "Visitor" }, { "CtlTextEmail1", "visitor@example.org" } });
+            Setting(Blog, "xBlog_LoginComment", "0");
+            Setting(Blog, "xBlog_EnabledComment", "0");
+            visitor.PostBack(url, "ctr1$ctl00$SubmitButton", new Dictionary<string, string> { { "CtlTextArea1", "While closed" }, { "CtlTextUserName1", "Visitor" }, { "CtlTextEmail1", "visitor@example.org" } });
+            Assert.Equal(4, Comments(article.ID).Count);
         }
 
         [Fact]
