@@ -283,7 +283,9 @@ namespace NorteNor.Modules.xBlog
             System.Web.Script.Serialization.JavaScriptSerializer jsSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             Dictionary<string, string> jsonitem = new Dictionary<string, string>();
             int idBox = WebHelper.GetIntParam(Request, "idBox", 0);
-            if (idBox > 0)
+            // A vote is one to five stars, as the rating widget posts it.
+            int rate = WebHelper.GetIntParam(Request, "rate", 0);
+            if (idBox > 0 && rate >= 1 && rate <= 5)
             {
                 var item = NorteNor_xBlog_Articles.FindByKeyForEdit(idBox);
                 if (item != null && item.ID > 0)
@@ -300,8 +302,6 @@ namespace NorteNor.Modules.xBlog
                     {
                         list = new List<KeyValueEntity>();
                     }
-                    int rate = WebHelper.GetIntParam(Request, "rate", 0);
-
                     if (list.Exists(r => r.Key == "RatingScore"))
                     {
                         var k = list.Find(r => r.Key == "RatingScore");
