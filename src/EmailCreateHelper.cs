@@ -147,7 +147,7 @@ namespace NorteNor.Modules.xBlog
             {
                 // The subscription ID is encrypted and URL-encoded so it can go in the query
                 // string.
-                myReturn = DotNetNuke.Common.Globals.NavigateURL("", "Token=SubscribeConfirm", "SubscribeID=" + HttpUtility.UrlEncode(CryptionHelper.EncryptString1(SubscribeID.ToString(), "SUBSCRIBE_KEY_PLACEHOLDER")));
+                myReturn = DotNetNuke.Common.Globals.NavigateURL("", "Token=SubscribeConfirm", "SubscribeID=" + HttpUtility.UrlEncode(CryptionHelper.EncryptString1(SubscribeID.ToString(), "SUBSCRIBE_KEY_PLACEHOLDER" + DotNetNuke.Entities.Host.Host.GUID)));
                 // NavigateURL can return a relative path; an e-mail link needs an absolute one, so
                 // the host and scheme are added.
                 if (myReturn.ToLower().IndexOf("http://") < 0 && myReturn.ToLower().IndexOf("https://") < 0)

@@ -123,10 +123,17 @@ namespace NorteNor.Modules.xBlog
         {
             // Controls are bound only on the first request. On postback the values typed by the
             // user must survive for SetDataItem to read.
-            if (!IsPostBack)
+            try
             {
-                this.BindPageItem();
-                this.BindDataItem();
+                if (!IsPostBack)
+                {
+                    this.BindPageItem();
+                    this.BindDataItem();
+                }
+            }
+            catch (Exception ex)
+            {
+                this.ProcessModuleLoadException(ex);
             }
         }
 

@@ -232,10 +232,10 @@ namespace NorteNor.Modules.xBlog
         #region 退订URL
         public string CreateUnsubscribeUrl(string _Email)
         {
-            // The unsubscribe token is the address encrypted with a fixed key and then
-            // URL-encoded. The receiving page must decrypt it with the same key, so the key must
-            // not change on its own.
-            return ModuleSettings.Get<string>("RedirectUnsubscribeService", "") + HttpUtility.UrlEncode(CryptionHelper.EncryptString1(_Email, "xBlog#Unsubscribe123"));
+            // The unsubscribe token is the address encrypted with a key made secret by the
+            // installation's GUID, then URL-encoded. The receiving page must decrypt it with the
+            // same key, so the key must not change on its own.
+            return ModuleSettings.Get<string>("RedirectUnsubscribeService", "") + HttpUtility.UrlEncode(CryptionHelper.EncryptString1(_Email, "xBlog#Unsubscribe123" + DotNetNuke.Entities.Host.Host.GUID));
         }
 
         #endregion

@@ -407,7 +407,7 @@ namespace NorteNor.Modules.xBlog
             string UnsubscribeUrl = Globals.NavigateURL();
             if (!string.IsNullOrEmpty(_Email))
             {
-                UnsubscribeUrl = Globals.NavigateURL("", "Token=Unsubscribe", "Email=" + HttpUtility.UrlEncode(CryptionHelper.EncryptString1(_Email, "xBlog#Unsubscribe123")));
+                UnsubscribeUrl = Globals.NavigateURL("", "Token=Unsubscribe", "Email=" + HttpUtility.UrlEncode(CryptionHelper.EncryptString1(_Email, "xBlog#Unsubscribe123" + DotNetNuke.Entities.Host.Host.GUID)));
 
                 // NavigateURL can return a relative path. The scheme and host are added so the
                 // link works from inside an email client.

@@ -27,7 +27,7 @@ namespace NorteNor.Modules.xBlog
                 {
                     try
                     {
-                        var hashInfo = CryptionHelper.DecryptString1(WebHelper.GetStringParam(System.Web.HttpContext.Current.Request, "SubscribeID", "", true),"SUBSCRIBE_KEY_PLACEHOLDER");
+                        var hashInfo = CryptionHelper.DecryptString1(WebHelper.GetStringParam(System.Web.HttpContext.Current.Request, "SubscribeID", "", true),"SUBSCRIBE_KEY_PLACEHOLDER" + DotNetNuke.Entities.Host.Host.GUID);
                         if (!string.IsNullOrEmpty(hashInfo))
                         {
                             if (int.TryParse(hashInfo, out _SubscribeID)) { }

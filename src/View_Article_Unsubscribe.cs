@@ -49,7 +49,7 @@ namespace NorteNor.Modules.xBlog
                     {
                         // Any exception while decrypting is swallowed and leaves the address
                         // empty, which every caller treats as having no usable link.
-                        _UnsubscribeEmail = CryptionHelper.DecryptString1(WebHelper.GetStringParam(HttpContext.Current.Request, "Email", "", true), "xBlog#Unsubscribe123");
+                        _UnsubscribeEmail = CryptionHelper.DecryptString1(WebHelper.GetStringParam(HttpContext.Current.Request, "Email", "", true), "xBlog#Unsubscribe123" + DotNetNuke.Entities.Host.Host.GUID);
                     }
                     catch
                     { }

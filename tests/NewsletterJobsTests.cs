@@ -133,6 +133,10 @@ namespace NorteNor.Modules.xBlog.Tests
             string deleted = admin.PostBack(Manager + "NewsletterEmail&type=0&ID=" + id, "NewsletterEmail$cmdDelete", new Dictionary<string, string>());
             Assert.Equal("The subscription " + id + " has been deleted.", Messages(deleted));
             Assert.DoesNotContain("<td>" + email + "</td>", deleted);
+
+            var elsewhere = new NorteNor_xBlog_Subscription { SubscriptionEmail = Unique("other"), ModuleId = 2, StartTime = DateTime.Now, EndTime = DateTime.Now.AddYears(1), LastTime = DateTime.Now };
+            site.InDatabase(() => elsewhere.Insert());
+            Assert.Contains("dnnFormValidationSummary\">Error:", admin.Get(Manager + "NewsletterEmail&type=0&ID=" + elsewhere.ID));
         }
 
         private static Dictionary<string, string> Form(string page, string button, Dictionary<string, string> values)
@@ -181,6 +185,7 @@ namespace NorteNor.Modules.xBlog.Tests
             var article = Article("Leaving " + sent);
             admin.PostBack(Popup + "ArticleID=" + article.ID, "Resource_Newsletter$cmdSend", new Dictionary<string, string> { { "Resource_Newsletter$ddlRoles", "-999" } });
             string link = Link(Mails(sent).Single().Value, "unsubscribe");
+            Assert.DoesNotContain(CryptionHelper.EncryptString1(sent, "xBlog#Unsubscribe123"), link);
             Subscriber(scheduled);
             RunSchedule(admin);
             string redirect = Link(Mails(scheduled).First().Value, "unsubscribe");

@@ -18,6 +18,8 @@ namespace DotNetNuke.Entities.Host
         public static bool EnableSMTPSSL { get { return HostSettings.GetHostSetting("SMTPEnableSSL") == "Y"; } }
 
         public static string HostEmail { get { return HostSettings.GetHostSetting("HostEmail"); } }
+
+        public static string GUID { get { return HostSettings.GetHostSetting("GUID"); } }
     }
 
     public class HostSettings

@@ -68,6 +68,7 @@ namespace DotNetNuke.HostSite
             HostDb.Execute("INSERT INTO {o}Portals (PortalID, PortalName, HomeDirectory, DefaultLanguage, HomeTabId, AdministratorRoleId) VALUES (0, 'xBlog', 'Portals/0', 'en-US', @p0, @p1)", pages[0], admins);
             HostDb.Execute("INSERT INTO {o}PortalAlias (PortalID, HTTPAlias, IsPrimary) VALUES (0, @p0, 1)", alias);
             HostDb.Execute("INSERT INTO {o}HostSettings (SettingName, SettingValue) VALUES ('HostEmail', 'host@example.com')");
+            HostDb.Execute("INSERT INTO {o}HostSettings (SettingName, SettingValue) VALUES ('GUID', @p0)", Guid.NewGuid().ToString());
             HostDb.Execute("INSERT INTO {o}HostSettings (SettingName, SettingValue) VALUES ('FileExtensions', 'jpg,jpeg,gif,png,bmp,webp,svg,txt,pdf,doc,docx,xls,xlsx,zip,xml,mp3,mp4')");
             foreach (var u in Users)
             {
