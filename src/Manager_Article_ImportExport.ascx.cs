@@ -277,6 +277,7 @@ namespace NorteNor.Modules.xBlog
             }
             catch (Exception)
             {
+                throw;
             }
 
             ImportRecordCount = i;

@@ -363,6 +363,7 @@ namespace NorteNor.Modules.xBlog
                 // another module instance. The list is bound again so the removed row disappears.
                 if (Category.ID > 0 && Category.ModuleId == ModuleId && Category.Delete() > 0)
                 {
+                    NorteNor_xBlog_Category_Relationships.DeleteByCategoryID(Category.ID);
                     mTips.LoadMessage("DeleteCategorySuccess", EnumTips.Success, this, Category.Name);                   
                 }
                 else

@@ -189,8 +189,8 @@ namespace NorteNor.Modules.xBlog
                 NorteNor_xBlog_Tags _blogTags = NorteNor_xBlog_Tags.FindByKeyForEdit(_sender.CommandArgument);
                 mTips.IsPostBack = true;
                 // A lookup on an unknown key yields a record with ID 0, which is treated as a
-                // failure without calling Delete.
-                if (_blogTags.ID > 0 && _blogTags.Delete() > 0)
+                // failure without calling Delete, as is a tag of another module instance.
+                if (_blogTags.ID > 0 && _blogTags.ModuleId == ModuleId && _blogTags.Delete() > 0)
                 {
                     mTips.LoadMessage("DeleteTagSuccess", EnumTips.Success, this, _blogTags.ContentText);
                 }
@@ -211,7 +211,7 @@ namespace NorteNor.Modules.xBlog
             try
             {
                 NorteNor_xBlog_Tags _blogTags = NorteNor_xBlog_Tags.FindByKeyForEdit(TagID);
-                if (_blogTags.ID > 0 && _blogTags.Delete() > 0)
+                if (_blogTags.ID > 0 && _blogTags.ModuleId == ModuleId && _blogTags.Delete() > 0)
                 {
                     mTips.LoadMessage("DeleteTagSuccess", EnumTips.Success, this, _blogTags.ContentText);
                 }
@@ -391,7 +391,7 @@ namespace NorteNor.Modules.xBlog
                         if (int.TryParse(arr_CB[i], out intBlogId))
                         {
                             NorteNor_xBlog_Tags _blogTags = NorteNor_xBlog_Tags.FindByKeyForEdit(intBlogId);
-                            if (_blogTags != null && _blogTags.ID > 0)
+                            if (_blogTags != null && _blogTags.ID > 0 && _blogTags.ModuleId == ModuleId)
                             {
                                 mTips.IsPostBack = true;
                                 _blogTags.Delete();

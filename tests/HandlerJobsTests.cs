@@ -186,6 +186,7 @@ namespace NorteNor.Modules.xBlog.Tests
             Func<int, string> vote = rate => client.PostAsync(site.BaseUrl + Module + "Resource_Service.aspx" + Query + "&Token=ArticleRating", new FormUrlEncodedContent(new Dictionary<string, string> { { "idBox", article.ID.ToString() }, { "rate", rate.ToString() } })).Result.Content.ReadAsStringAsync().Result;
             vote(4);
             Assert.Contains("\"server\":\"ok!\"", vote(2));
+            Assert.Contains("\"error\":\"true\"", vote(1000));
             site.InDatabase(() => Assert.Equal("[{\"Key\":\"RatingScore\",\"Value\":6},{\"Key\":\"RatingRequest\",\"Value\":2}]", NorteNor_xBlog_Articles.FindByKeyForEdit(article.ID).Options));
             Assert.Contains("<option value=\"3\" selected=\"selected\">3</option>", client.GetStringAsync(site.BaseUrl + "Default.aspx?tabid=1&ArticleID=" + article.ID).Result);
             string page = Get("Resource_Service.aspx", "&Token=AjaxArticles&PageIndex=1&LoadDisplay=50&jsoncallback=show");
@@ -198,21 +199,24 @@ namespace NorteNor.Modules.xBlog.Tests
         [Fact]
         public void PushApiStoresArticlesOfEditorsAndAnswersErrors()
         {
-            Func<string, string, string, string> push = (user, verify, title) => Post("Resource_PushAPI.aspx", new FormUrlEncodedContent(new Dictionary<string, string> {
+            Func<string, string, string, string, string> push = (user, verify, title, picture) => Post("Resource_PushAPI.aspx", new FormUrlEncodedContent(new Dictionary<string, string> {
                 { "AppVerify", verify }, { "UserName", user }, { "Password", user + "123" }, { "Title", title }, { "Summary", "Pushed summary" },
-                { "ContentText", "<p>Pushed</p>" }, { "Tags", "push" }, { "Categories", "Uncategorized" } }));
+                { "ContentText", "<p>Pushed</p>" }, { "Tags", "push" }, { "Categories", "Uncategorized" }, { "Picture", picture } }));
             string key = Guid.NewGuid().ToString("N");
-            Assert.Equal("[ok]", push("author", "123", "Push one " + key));
-            Assert.Equal("[ok]", push("author", "123", "Push two " + key));
-            Assert.Equal("[error].The verification string is wrong; see the push settings screen.", push("author", "wrong", "Push three " + key));
-            Assert.Equal("[error].The article title is empty; check the pushed data.", push("author", "123", ""));
-            Assert.StartsWith("[error].Sign-in failed", push("user", "123", "Push four " + key));
+            Assert.Equal("[ok]", push("author", "123", "Push one " + key, ""));
+            Assert.Equal("[ok]", push("author", "123", "Push two " + key, site.BaseUrl + Module + "Resource/images/no_image.png"));
+            Assert.Equal("[error].The verification string is wrong; see the push settings screen.", push("author", "wrong", "Push three " + key, ""));
+            Assert.Equal("[error].The verification string is wrong; see the push settings screen.", push("author", "dnnhost", "Push three " + key, ""));
+            Assert.Equal("[error].The article title is empty; check the pushed data.", push("author", "123", "", ""));
+            Assert.StartsWith("[error].Sign-in failed", push("user", "123", "Push four " + key, ""));
+            Assert.Equal("&lt;i&gt;[error]&lt;/i&gt;", Post("Resource_PushAPI.aspx", new FormUrlEncodedContent(new Dictionary<string, string> { { "Retrun[error]", "<i>[error]</i>" } })));
 
             site.InDatabase(() =>
             {
                 var stored = NorteNor_xBlog_Articles.FindAll("ModuleId", 1).Where(a => a.Title.EndsWith(key)).ToList();
                 Assert.Equal(new[] { "Push one " + key, "Push two " + key }, stored.Select(a => a.Title).OrderBy(t => t));
                 Assert.All(stored, a => Assert.Equal((int)EnumArticleStatus.Pending, a.Status));
+                Assert.All(stored, a => Assert.Equal(0, a.AdditionalPicture));
                 Assert.All(stored, a => Assert.Equal("Uncategorized", NorteNor_xBlog_Categorys.FindAllByArticle(a).Single().Name));
             });
         }

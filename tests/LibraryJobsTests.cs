@@ -78,6 +78,11 @@ namespace NorteNor.Modules.xBlog.Tests
             string unnamed = Regex.Match(list, "CategoryID=(\\d+)\"></a>").Groups[1].Value;
             list = admin.PostBack(url, "Categories$btnApply", Form("Categories$ddlStatus", "1", "Checkbox", unnamed + "," + travel));
             Assert.Equal(new[] { "Uncategorized", "Food" }, Names(list, "hlCategorie"));
+
+            int food = int.Parse(Regex.Match(list, ">Food</a>.*?CategoryID=(\\d+)", RegexOptions.Singleline).Groups[1].Value);
+            site.InDatabase(() => new NorteNor_xBlog_Category_Relationships { ArticleID = article.ID, CategoryID = food }.Insert());
+            Assert.Equal(new[] { "Uncategorized" }, Names(ClickInRow(admin, url, "hlCategorie", "Food", "btnRemove"), "hlCategorie"));
+            site.InDatabase(() => Assert.Empty(NorteNor_xBlog_Category_Relationships.FindAll("CategoryID", food)));
         }
 
         [Fact]
@@ -96,6 +101,11 @@ namespace NorteNor.Modules.xBlog.Tests
             Assert.Equal("The tag sunshine was deleted.", Message(list));
             Assert.Empty(Names(list, "hlTagName"));
             Assert.Equal("The tag  was saved.", Message(admin.PostBack(url, "Tags$cmdUpdate", Form("Tags$txtName", ""))));
+
+            var elsewhere = new NorteNor_xBlog_Tags { ContentText = "elsewhere", ModuleId = 2 };
+            site.InDatabase(() => elsewhere.Insert());
+            admin.PostBack(url, "Tags$btnApply", Form("Tags$ddlStatus", "1", "Checkbox", elsewhere.ID.ToString()));
+            site.InDatabase(() => Assert.Equal("elsewhere", NorteNor_xBlog_Tags.FindByKeyForEdit(elsewhere.ID).ContentText));
         }
 
         [Fact]
