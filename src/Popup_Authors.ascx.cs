@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DotNetNuke.Entities.Modules;
 using System.Web.UI.WebControls;
 using DotNetNuke.Common.Utilities;
@@ -132,7 +133,7 @@ namespace NorteNor.Modules.xBlog
                     if (pi.AllowAccess && pi.PermissionKey == "EDIT")
                     {
                         // A UserID above -1 marks a grant to one user. Only a placeholder holding
-                        // the ID is stored, and it is filled in after paging.
+                        // the ID is stored, and it is filled in before sorting or after paging.
                         if (pi.UserID > -1)
                         {
                             if (!Users.Exists(r => r.UserID == pi.UserID))
@@ -160,6 +161,16 @@ namespace NorteNor.Modules.xBlog
                     }
                 }
             }
+            // A sort field that names a user property orders the whole list before it is paged,
+            // with the placeholders loaded first; the default "ID" names none and keeps the
+            // permission order.
+            System.Reflection.PropertyInfo sortField = typeof(UserInfo).GetProperty(qp.Orderfld);
+            if (sortField != null)
+            {
+                Users = Users.Select(u => u.UserID > 0 && string.IsNullOrWhiteSpace(u.Username) ? UserController.GetUserById(PortalId, u.UserID) : u).ToList();
+                Func<UserInfo, object> sortValue = u => u == null ? null : sortField.GetValue(u, null);
+                Users = (qp.OrderType == (int)OrderTypeEnum.Ascending ? Users.OrderBy(sortValue) : Users.OrderByDescending(sortValue)).ToList();
+            }
             // The count is taken before slicing, so it is the total across all pages, and qp.Pages
             // is read from it later.
             qp.RecordCount = Users.Count;
@@ -169,9 +180,9 @@ namespace NorteNor.Modules.xBlog
             {
                 for (int i = 0; i < Users.Count; i++)
                 {
-                    // Only placeholders from direct grants lack a Username. Loading them after
-                    // Common.Split means at most ten lookups per request. An ID of 0 or below is
-                    // not loaded, and RowDataBound skips such rows.
+                    // Only placeholders from direct grants lack a Username. Unsorted, loading them
+                    // after Common.Split means at most ten lookups per request. An ID of 0 or below
+                    // is not loaded, and RowDataBound skips such rows.
                     if (Users[i].UserID > 0 && string.IsNullOrWhiteSpace(Users[i].Username))
                     {
                         Users[i] = UserController.GetUserById(PortalId, Users[i].UserID);

@@ -141,7 +141,11 @@ namespace NorteNor.Modules.xBlog.Tests
                 Setting("xBlog_EnablePingService", "True");
                 Setting("xBlog_PingService", "http://127.0.0.1:" + port + "/ping/");
                 var admin = site.Open("admin", "admin123");
-                Assert.Contains("ReturnUser('Blog Author',3,", WebUtility.HtmlDecode(admin.Get(Module + "Popup_Masters.aspx?Master=Popup_Authors&PortalId=0&TabId=1&ModuleId=1&language=")));
+                string popup = Module + "Popup_Masters.aspx?Master=Popup_Authors&PortalId=0&TabId=1&ModuleId=1&language=";
+                Assert.Contains("ReturnUser('Blog Author',3,", WebUtility.HtmlDecode(admin.Get(popup)));
+                Func<int, string[]> byUserName = order => Regex.Matches(WebUtility.HtmlDecode(admin.Get(popup + "&sort_f=Username&sort_t=" + order)), "ReturnUser\\('([^']*)'").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+                Assert.Equal(new[] { "Site Administrator", "Blog Author" }, byUserName(0));
+                Assert.Equal(new[] { "Blog Author", "Site Administrator" }, byUserName(1));
 
                 Write(admin, "Pinged article", "Article$cmdPublish", new Dictionary<string, string> { { "Article$ddlArticleStatus", "1" }, { "Article$hfArticleAuthor", "3" } });
 
